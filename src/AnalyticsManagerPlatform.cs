@@ -1,0 +1,7 @@
+/// <summary>
+/// On Android, analytics takes all its behaviour from the dummy manager.
+/// </summary>
+public class AnalyticsManagerPlatform : AnalyticsManagerDummy
+{
+    
+}

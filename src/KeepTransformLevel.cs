@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class KeepTransformLevel : MonoBehaviour
+{
+    static	Quaternion quaternion = Quaternion.identity;
+
+	void Update ()
+    {
+        // Forces identity rotation every frame, cancelling any parent rotation.
+        transform.rotation = quaternion;
+
+    }
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class ScaleThroughGear : TransformThroughGear {
+
+    private Vector3 initialPosition;
+    private Vector3 initialScale;
+
+    // down or up
+    public int scaleDirection = -1;
+
+    protected override void Initialize() {
+        initialPosition = transform.position;
+        initialScale = transform.localScale;
+    }
+
+    protected override void UpdateTransform(Vector3 transmission) {
+        Vector3 newScale = transmission;
+        // Growth is added to the starting scale, so a zero transmission restores the original
+        // size.
+        transform.localScale = newScale + initialScale;
+
+        // position
+        transform.position = (scaleDirection * newScale / 2) + initialPosition;
+    }
+}

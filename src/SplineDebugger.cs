@@ -1,0 +1,24 @@
+using UnityEngine;
+
+/// <summary>
+/// This only draws a debug cube at the chosen parameter.
+/// </summary>
+[RequireComponent(typeof(Spline))]
+public class SplineDebugger : MonoBehaviour
+{
+	[Range(0.0f, 1.0f)]
+	public float parameter;
+
+	Spline spline;
+	// Use this for initialization
+	void Start () 
+	{
+		spline = GetComponent<Spline>();
+	}
+	
+	void OnDrawGizmos()
+	{
+		Gizmos.color = Color.cyan;
+		Gizmos.DrawCube(spline.GetPositionOnSpline(parameter), Vector3.one);
+	}
+}
