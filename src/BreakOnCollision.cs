@@ -3,7 +3,6 @@ using System;
 using UnityEngine;
 using UnityEngine.Events;
 using Platform;
-using Platform.Android;
 
 public class BreakOnCollision : MonoBehaviour
 {

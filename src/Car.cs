@@ -1,6 +1,4 @@
 using UnityEngine;
-using DentedPixel;
-using TouchControlsKit;
 
 /// <summary>
 /// A character that eases in to full speed and brakes over fullStopDistance before a target on its

@@ -1,6 +1,4 @@
 using UnityEngine;
-using UI;
-using welvero.Core;
 
 /// <summary>
 /// A component that collects various debugging actions that are generally nice to have during development

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using System;
 using UnityDebugger;
+using DigitalRuby.ThunderAndLightning;
 
 /// <summary>
 /// Drives the level-ending cutscene. The character walks to a spot, puzzle input is turned off,

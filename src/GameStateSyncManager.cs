@@ -1,6 +1,5 @@
 using System.Collections;
 using System;
-using CI.QuickSave;
 using UnityEngine;
 
 #region Dummy Service

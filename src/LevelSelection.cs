@@ -1,6 +1,3 @@
-using welvero.Core;
-using UI;
-using UI.Menus;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameController;
 
 public class LoadNextLevelOnTap : MonoBehaviour {
 	void Start () {
@@ -9,7 +8,7 @@ public class LoadNextLevelOnTap : MonoBehaviour {
 	void Update () {
 		// Fires once, when the primary button is released, not while it is held.
 		if(Input.GetMouseButtonUp(0)){
-			LevelList.LoadNextLevel();
+			GameController.LevelList.LoadNextLevel();
 		}
 	}
 }

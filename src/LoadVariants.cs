@@ -21,7 +21,7 @@ public class LoadVariants : MonoBehaviour
 
 		CoroutineDummy.Instantiate();
 
-		yield return LevelLoader.LoadLevelLoader();
+		yield return LevelLoader.LoadLevelLoader(null);
 	}
 
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameScripting;
 
 public class PauseOnEnable : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameScripting;
 
 [RequireComponent (typeof(Rigidbody))]
 public class PausePhysicsOnShaping : MonoBehaviour

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GameScripting;
 
 public class PickLevelColor : MonoBehaviour
 {

@@ -1,7 +1,16 @@
 using System;
 using UnityEngine;
 
-public abstract class Range<T> {
+/// <summary>
+/// Base class for ranges.
+/// </summary>
+public abstract class Range {}
+
+/// <summary>
+/// A range that when 'get' returns a value between 'Minimum' and 'Maximum'.
+/// </summary>
+/// <typeparam name="T">One of the types available: RangeIntegers, RangeFloats</typeparam>
+public abstract class Range<T> : Range {
 	#region Fields
 	[Tooltip("Minimum value (inclusive)")]
 	public T Minimum;

@@ -1,5 +1,4 @@
 using System;
-using CI.QuickSave;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using Platform;
-using Platform.Android;
 
 public class Tappable : MonoBehaviour, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler
 {

@@ -1,9 +1,10 @@
 namespace Platform.Android
 {
     /// <summary>
-    /// On Android rumble does nothing; the pointer overloads just forward to the plain ones.
+    /// On Android rumble does nothing: it inherits the no-op native rumble, and the pointer overloads
+    /// just forward to the plain ones.
     /// </summary>
-    public class RumbleController
+    public class RumbleController : Native.RumbleController
     {
         public static void StartRumble(RumblePattern pattern)
         {

@@ -1,5 +1,4 @@
 using System;
-using UnityDebugger.Impl;
 using UnityEngine;
 using UnityEngine.Events;
 

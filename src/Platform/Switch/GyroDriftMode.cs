@@ -1,0 +1,11 @@
+namespace Platform.Switch {
+    /// <summary>
+    /// How strongly the gyro's drift is corrected.
+    /// </summary>
+    public enum GyroDriftMode {
+        None,
+        Loose,
+        Standard,
+        Tight
+    }
+}

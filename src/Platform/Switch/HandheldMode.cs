@@ -1,0 +1,10 @@
+namespace Platform.Switch {
+    /// <summary>
+    /// How many attached Joy-Cons it takes to use the handheld controls.
+    /// </summary>
+    public enum HandheldMode {
+        Dual,
+        Single,
+        None
+    }
+}

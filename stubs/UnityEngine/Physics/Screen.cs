@@ -1,0 +1,53 @@
+// Stand-in for the engine's Screen and QualitySettings (UnityEngine): screen size set by the host, display modes and quality values kept as data.
+namespace UnityEngine
+{
+    public sealed class Screen
+    {
+        const int DefaultWidth = 1920, DefaultHeight = 1080;
+
+        static int w = DefaultWidth, h = DefaultHeight;
+
+        public static int width => w;
+        public static int height => h;
+        public static float dpi => 160f;
+        public static bool fullScreen { get; set; } = true;
+
+        public static Resolution currentResolution => Mode(w, h);
+
+        public static Resolution[] resolutions => new Resolution[]
+        {
+            Mode(1280, 720), Mode(1366, 768), Mode(1600, 900), Mode(1920, 1080), Mode(2560, 1440)
+        };
+
+        static Resolution Mode(int width, int height)
+        {
+            return new Resolution { width = width, height = height, refreshRate = 60 };
+        }
+
+        // ---- Host-facing part: the window size the game sees. ----
+        public static void SetSize(int width, int height)
+        {
+            w = width;
+            h = height;
+        }
+
+        internal static void ResetInternal()
+        {
+            w = DefaultWidth;
+            h = DefaultHeight;
+            fullScreen = true;
+        }
+    }
+
+    public sealed class QualitySettings
+    {
+        public static int vSyncCount { get; set; } = 1;
+        public static int antiAliasing { get; set; }
+
+        internal static void ResetInternal()
+        {
+            vSyncCount = 1;
+            antiAliasing = 0;
+        }
+    }
+}

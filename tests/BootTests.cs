@@ -1,0 +1,35 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class BootTests
+{
+    [Fact]
+    public void BootLoadsTheSavedCurrentLevelAndSavesIt()
+    {
+        string folder = Fresh.Start();
+        File.WriteAllText(Path.Combine(folder, "GameState.omj"), "{\"levelProgress\":3,\"currentLevel\":3}");
+
+        Scenes.Boot();
+        Fresh.Frames(300);
+
+        Assert.Equal("03 River", SceneManager.GetActiveScene().name);
+        Assert.Contains(EngineHost.Log, line => line.Contains("Finished loading scene '03 River'"));
+        var saved = JsonUtility.FromJson<GameState>(File.ReadAllText(Path.Combine(folder, "GameState.omj")));
+        Assert.Equal(3, saved.currentLevel);
+        Assert.False(EngineHost.QuitRequested);
+    }
+
+    [Fact]
+    public void BootWithoutSaveStartsAtTheStartLevel()
+    {
+        Fresh.Start();
+
+        Scenes.Boot();
+        Fresh.Frames(300);
+
+        Assert.Equal("02 Meadow", SceneManager.GetActiveScene().name);
+        Assert.Equal(2, GameState.CurrentLevel);
+    }
+}
