@@ -16,13 +16,10 @@ public abstract class AnalyticsManager : SingletonBehavior<AnalyticsManager> {
         return name;
     }
 
-    /// <summary>
-    /// Values are formatted with ToString, so a null value throws here.
-    /// </summary>
     protected virtual void LogAnalytics(string eventName, IDictionary<string, object> eventData) {
         string log = string.Format("Analytics Event '{0}':", eventName);
         foreach (KeyValuePair<string, object> parameter in eventData) {
-            log += string.Format("\n\t{0,-20}: {1}", "'" + parameter.Key + "'", parameter.Value.ToString());
+            log += string.Format("\n\t{0,-20}: {1}", "'" + parameter.Key + "'", parameter.Value);
         }
         // Nothing is printed unless the static LoggingEnabled is true.
         Log(log);

@@ -20,6 +20,12 @@ public class ApplyForceDuration : ApplyForce
 	/// </summary>
 	float appliedDuration = -1.0f;
 
+	new void Start()
+	{
+		base.Start();
+		startEvent.Action = StartApplying;
+	}
+
 	public void StartApplying()
     {
 		appliedDuration = 0.0f;

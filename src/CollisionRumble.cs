@@ -14,7 +14,6 @@ public class CollisionRumble : MonoBehaviour
 
 	void Start()
 	{
-		onCollision = new SubscriptionFloat ();
 		onCollision.Action = OnEvent;
 	}
 

@@ -9,4 +9,8 @@ public abstract class DebugProperty<T> : MonoBehaviour {
     protected virtual T Value { set { this.value = value; } }
     protected T DefaultValue { get { return default(T); } }
     protected abstract T propertyValue { get; }
+
+    void Update() {
+        Value = propertyValue;
+    }
 }

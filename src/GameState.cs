@@ -223,13 +223,21 @@ public class GameState
 	public static int MusicVolume 
 	{
 		get { return gameState.settings.musicVolume; }
-		set {}
+		set
+		{
+			gameState.settings.musicVolume = value;
+			GameState.SaveGameState ();
+		}
 	}
 	
 	public static int SFXVolume 
 	{
 		get { return gameState.settings.sfxVolume; }
-		set {}
+		set
+		{
+			gameState.settings.sfxVolume = value;
+			GameState.SaveGameState ();
+		}
 	}
 
 	public static bool HapticFeedback

@@ -144,12 +144,12 @@ public class MoveCameraTo : MoveTo {
     /// <param name="cameraTarget"></param>
     /// <returns></returns>
     public bool StartMove(CameraTarget cameraTarget) {
-        MoveTo(cameraTarget);
-        if (isMoving) {
-            // The target is stored only when a move really started, so a refused move leaves the
-            // previous rotation target in place.
+        if (cameraTarget != null) {
+            // Stored before the move starts, as GetTween turns the camera to its rotation; a null
+            // target is refused and leaves the previous target in place.
             CurrentCameraTarget = cameraTarget;
         }
+        MoveTo(cameraTarget);
         return isMoving;
     }
 

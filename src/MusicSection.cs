@@ -82,12 +82,12 @@ public class MusicSection : StateMachineBehaviour
         if (current > modulo)
         {
             distanceR = current - modulo;
-            distanceL = current - gridLength - modulo;
+            distanceL = current - 1 - modulo;
         }
         else
         {
             distanceL = current - modulo;
-            distanceR = current + gridLength - modulo;
+            distanceR = current + 1 - modulo;
         }
 
         // Picks whichever of the two wrap-around offsets has the smaller magnitude.

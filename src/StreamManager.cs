@@ -36,7 +36,9 @@ public class StreamManager : SingletonBehavior<StreamManager>
 		while (sortedStreamables.Count > 0 && sortedStreamables.Keys [0] <= activate_before_x) {
 			var streamable = sortedStreamables.Values [0];
 			var max_x = streamable.gameObject.GetBounds ().max.x;
-			// Two streamables with the same max x make Add throw.
+			// Same max x values are nudged as in Add, since the key must be unique.
+			while (cleanUpStreamables.ContainsKey (max_x))
+				max_x -= 0.01f;
 			cleanUpStreamables.Add (max_x, streamable);
 			streamable.Activate ();
 			sortedStreamables.RemoveAt (0);

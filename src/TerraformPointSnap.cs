@@ -193,8 +193,9 @@ public class TerraformPointSnap : TerraformPoint {
                 .setEaseType(hardSnapEasing)
                 .onUpdate(delegate (AbstractGoTween tween) {
                     // The tween moves the transform directly, so the node must report each step
-                    // for the spline to follow.
+                    // for the spline to follow, and OnSnapFinished reads where it ended.
                     formableNodeToEase.SendPositionUpdated();
+                    snappedPositionY = formableNodeToEase.transform.position.y;
                 })
                 .onComplete(delegate (AbstractGoTween tween) {
                     OnSnapFinished();

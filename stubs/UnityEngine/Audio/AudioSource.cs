@@ -55,6 +55,7 @@ namespace UnityEngine
         AudioClip currentClip;
         float currentPitch = 1f;
         bool playing;
+        bool looping;
         double startDsp;          // when the playback (re)starts advancing
         double startPos;          // clip position in seconds at startDsp
         double endDsp = double.PositiveInfinity;
@@ -63,7 +64,21 @@ namespace UnityEngine
         Dictionary<AudioSourceCurveType, AnimationCurve> curves = new Dictionary<AudioSourceCurveType, AnimationCurve>();
 
         public bool playOnAwake { get; set; } = true;
-        public bool loop { get; set; }
+        // Changing it mid-play keeps the position, so turning looping off lets the current pass play out.
+        public bool loop
+        {
+            get { return looping; }
+            set
+            {
+                double pos;
+                if (Active(out pos) && AudioSettings.dspTime >= startDsp)
+                {
+                    startPos = pos;
+                    startDsp = AudioSettings.dspTime;
+                }
+                looping = value;
+            }
+        }
         public float volume { get; set; } = 1f;
         public float spatialBlend { get; set; }
         public float panStereo { get; set; }

@@ -56,7 +56,8 @@ namespace UnityEngine
         }
 
         // One frame each: time, pending loads, fixed steps (FixedUpdate, physics, WaitForFixedUpdate), Start, Update,
-        // Invoke, coroutines, LateUpdate, end of input frame, async loads, end-of-frame destruction, quit message.
+        // Invoke, coroutines, LateUpdate, OnPreRender on enabled cameras' behaviours, end of input frame, async loads,
+        // end-of-frame destruction, quit message.
         public static void Step(int frames = 1)
         {
             for (int i = 0; i < frames; i++)
@@ -83,6 +84,20 @@ namespace UnityEngine
             Engine.RunInvokes();
             Coroutine.Resume(false);
             Engine.Run(m => m.LateUpdate);
+            foreach (Camera camera in Object.FindObjectsOfType<Camera>())
+            {
+                if (!camera.enabled)
+                {
+                    continue;
+                }
+                foreach (MonoBehaviour behaviour in camera.GetComponents<MonoBehaviour>())
+                {
+                    if (behaviour.isActiveAndEnabled)
+                    {
+                        Messages.Call(behaviour, Messages.Find(behaviour.GetType(), "OnPreRender", 0), null);
+                    }
+                }
+            }
             Input.EndFrameInternal();
             SceneManagement.SceneManager.ProgressAsyncLoads();
             Engine.ProcessDestroyQueue();

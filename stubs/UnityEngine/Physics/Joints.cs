@@ -29,6 +29,7 @@ namespace UnityEngine
         public float limit { get; set; }
     }
 
+    [RequireComponent(typeof(Rigidbody))]
     public class Joint : Component
     {
         public Rigidbody connectedBody { get; set; }

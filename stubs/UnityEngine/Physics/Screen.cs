@@ -1,4 +1,4 @@
-// Stand-in for the engine's Screen and QualitySettings (UnityEngine): screen size set by the host, display modes and quality values kept as data.
+// Stand-in for the engine's Screen and QualitySettings (UnityEngine): screen size and density set by the host, display modes and quality values kept as data.
 namespace UnityEngine
 {
     public sealed class Screen
@@ -6,10 +6,11 @@ namespace UnityEngine
         const int DefaultWidth = 1920, DefaultHeight = 1080;
 
         static int w = DefaultWidth, h = DefaultHeight;
+        static float d = 160f;
 
         public static int width => w;
         public static int height => h;
-        public static float dpi => 160f;
+        public static float dpi => d;
         public static bool fullScreen { get; set; } = true;
 
         public static Resolution currentResolution => Mode(w, h);
@@ -24,17 +25,23 @@ namespace UnityEngine
             return new Resolution { width = width, height = height, refreshRate = 60 };
         }
 
-        // ---- Host-facing part: the window size the game sees. ----
+        // ---- Host-facing part: the window size and density the game sees. ----
         public static void SetSize(int width, int height)
         {
             w = width;
             h = height;
         }
 
+        public static void SetDpi(float dpi)
+        {
+            d = dpi;
+        }
+
         internal static void ResetInternal()
         {
             w = DefaultWidth;
             h = DefaultHeight;
+            d = 160f;
             fullScreen = true;
         }
     }
