@@ -9,7 +9,7 @@ namespace UnityEngine
     // The engine messages a type declares (private, protected and inherited ones too).
     internal sealed class MessageSet
     {
-        public MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnDisable, OnDestroy;
+        public MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnGUI, OnDisable, OnDestroy;
         public MethodInfo OnApplicationFocus, OnApplicationPause, OnApplicationQuit;
     }
 
@@ -33,6 +33,7 @@ namespace UnityEngine
                     Update = Find(type, "Update", 0),
                     FixedUpdate = Find(type, "FixedUpdate", 0),
                     LateUpdate = Find(type, "LateUpdate", 0),
+                    OnGUI = Find(type, "OnGUI", 0),
                     OnDisable = Find(type, "OnDisable", 0),
                     OnDestroy = Find(type, "OnDestroy", 0),
                     OnApplicationFocus = Find(type, "OnApplicationFocus", 1),

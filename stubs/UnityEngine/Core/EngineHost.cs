@@ -56,7 +56,7 @@ namespace UnityEngine
         }
 
         // One frame each: time, pending loads, fixed steps (FixedUpdate, physics, WaitForFixedUpdate), Start, Update,
-        // Invoke, coroutines, LateUpdate, OnPreRender on enabled cameras' behaviours, end of input frame, async loads,
+        // Invoke, coroutines, LateUpdate, OnPreRender on enabled cameras' behaviours, OnGUI, end of input frame, async loads,
         // end-of-frame destruction, quit message.
         public static void Step(int frames = 1)
         {
@@ -98,6 +98,7 @@ namespace UnityEngine
                     }
                 }
             }
+            Engine.Run(m => m.OnGUI);
             Input.EndFrameInternal();
             SceneManagement.SceneManager.ProgressAsyncLoads();
             Engine.ProcessDestroyQueue();
