@@ -13,12 +13,9 @@ public abstract class CursorInputModule : BaseInputModule
 	private readonly Dictionary<int, PointerEventData> pointerData = new Dictionary<int, PointerEventData>();
 
 	/// <summary>
-	/// The cursors this module reads; by default the ones on its own object.
+	/// The cursors this module reads.
 	/// </summary>
-	protected virtual CursorInput[] GetInputModules()
-	{
-		return GetComponents<CursorInput>();
-	}
+	protected abstract CursorInput[] GetInputModules();
 
 	/// <summary>
 	/// Worth running only while one of its cursors has a controller.

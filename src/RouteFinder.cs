@@ -240,7 +240,7 @@ public class RouteFinder : MonoBehaviour
 
     /// <summary>
     /// Keeps the start, the target and both ends of each switch; of two points at the same place on
-    /// the same spline only one.
+    /// the same spline only one. The mover chains them through next when it starts the route.
     /// </summary>
     static LinkedList<Waypoint> ToWaypoints(List<Node> path)
     {
@@ -269,9 +269,6 @@ public class RouteFinder : MonoBehaviour
         LinkedList<Waypoint> route = new LinkedList<Waypoint>();
         foreach (Node node in kept)
             route.AddLast(node.intersection != null ? new Waypoint(node.intersection) : new Waypoint(node.spline, node.parameter));
-
-        for (LinkedListNode<Waypoint> listNode = route.First; listNode != null; listNode = listNode.Next)
-            listNode.Value.next = listNode.Next == null ? null : listNode.Next.Value;
         return route;
     }
 

@@ -253,9 +253,6 @@ public class Spline : MonoBehaviour
     /// </summary>
     public float GetClosestPointParam(Vector3 point, int iterations = 5, float start = 0f, float end = 1f, float step = .01f)
     {
-        if (step <= 0f)
-            step = .01f;
-
         float best = start;
         float bestDistance = float.MaxValue;
         float from = start, to = end;

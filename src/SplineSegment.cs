@@ -10,11 +10,11 @@ public class SplineSegment
         EndNode = endNode;
     }
 
-    public Spline ParentSpline { get; private set; }
+    public Spline ParentSpline { get; }
 
-    public SplineNode StartNode { get; private set; }
+    public SplineNode StartNode { get; }
 
-    public SplineNode EndNode { get; private set; }
+    public SplineNode EndNode { get; }
 
     /// <summary>
     /// The segment's share of the spline's length, as stored for the start node by the last

@@ -19,8 +19,7 @@ namespace Platform
 			this.smoothTime = smoothTime;
 		}
 
-		static readonly ControllerValues _def = new ControllerValues(0.02f, 0.1f);
-		public static ControllerValues def { get { return _def; } }
+		public static readonly ControllerValues def = new ControllerValues(0.02f, 0.1f);
 
 		/// <summary>
 		/// Moves oldValue towards currentRaw by timeDelta / smoothTime of the way (all the way when

@@ -3,9 +3,6 @@ namespace Platform.Switch {
     /// How strongly the gyro's drift is corrected.
     /// </summary>
     public enum GyroDriftMode {
-        None,
-        Loose,
-        Standard,
-        Tight
+        Standard
     }
 }

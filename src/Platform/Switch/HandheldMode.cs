@@ -3,8 +3,5 @@ namespace Platform.Switch {
     /// How many attached Joy-Cons it takes to use the handheld controls.
     /// </summary>
     public enum HandheldMode {
-        Dual,
-        Single,
-        None
     }
 }

@@ -3,7 +3,5 @@ namespace Platform.Switch {
     /// How a single Joy-Con is held.
     /// </summary>
     public enum JoyHoldType {
-        Vertical,
-        Horizontal
     }
 }
