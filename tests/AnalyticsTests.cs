@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using GameAnalyticsSDK;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -18,7 +16,7 @@ public class AnalyticsTests
         EngineHost.SetBuildScenes(Level);
         EngineHost.FrameDelta = 0.5f;
         GameAnalytics.RecordedEvents.Clear();
-        typeof(StatsManager).GetField("hasSessionStarted", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        Fresh.SetStatic(typeof(StatsManager), "hasSessionStarted", false);
         LevelStats.ResetLevelCount();
     }
 
@@ -39,16 +37,9 @@ public class AnalyticsTests
         return game;
     }
 
-    static GameObject Child(GameObject parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go;
-    }
-
     static T Child<T>(GameObject parent, string name) where T : Component
     {
-        return Child(parent, name).AddComponent<T>();
+        return Fresh.Child(parent, name).AddComponent<T>();
     }
 
     static string Recorded()
@@ -205,10 +196,10 @@ public class AnalyticsTests
         Start();
         var form = new GameObject("Feedback Form");
         form.SetActive(false);
-        Child(form, "InputField");
-        Child(form, "Cancel");
+        Fresh.Child(form, "InputField");
+        Fresh.Child(form, "Cancel");
         var feedback = form.AddComponent<FeedbackForm>();
-        var thanks = Child(form, "Thanks");
+        var thanks = Fresh.Child(form, "Thanks");
         thanks.SetActive(false);
         feedback.onSubmitted.AddPersistentListener(thanks, "SetActive", true);
         var submit = Child<Button>(form, "Submit");
@@ -223,13 +214,13 @@ public class AnalyticsTests
         credits.onClick.AddPersistentListener(link, "OpenURLNow");
         Fresh.Frames(1);
 
-        Click(submit);
+        Fresh.Click(submit.gameObject);
         Assert.False(form.transform.Find("InputField").gameObject.activeSelf);
         Assert.True(thanks.activeSelf);
-        Click(rate);
-        Click(credits);
+        Fresh.Click(rate.gameObject);
+        Fresh.Click(credits.gameObject);
         link.URL = "https://example.com/credits";
-        Click(credits);
+        Fresh.Click(credits.gameObject);
 
         Assert.Equal(new[]
         {
@@ -237,10 +228,5 @@ public class AnalyticsTests
             "https://play.google.com/store/apps/details?id=com.example.game",
             "https://example.com/credits",
         }, EngineHost.OpenedUrls);
-    }
-
-    static void Click(Button button)
-    {
-        ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
     }
 }

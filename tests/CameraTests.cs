@@ -24,13 +24,9 @@ public class CameraTests
         stats.AddComponent<StatsManager>();
         stats.AddComponent<AnalyticsManagerDummy>();
         stats.AddComponent<LevelStats>();
-        var camera = new GameObject("Main Camera");
-        camera.tag = "MainCamera";
-        camera.transform.position = cameraPosition;
-        cam = camera.AddComponent<Camera>();
-        camera.AddComponent<MainCamera>();
-        mover = camera.AddComponent<MoveCameraTo>();
-        ground = Line(new Vector3(-10, 0, 0), new Vector3(30, 0, 0));
+        cam = Fresh.MainCamera(cameraPosition);
+        mover = cam.gameObject.AddComponent<MoveCameraTo>();
+        ground = Fresh.StraightSpline("Spline", new Vector3(-10, 0, 0), new Vector3(30, 0, 0));
         var body = new GameObject("Character");
         body.tag = "Character";
         body.AddComponent<BoxCollider>();
@@ -38,22 +34,6 @@ public class CameraTests
         character = body.AddComponent<MoveOnSpline>();
         character.speed = 10;
         character.Set(ground, 0.25f);
-    }
-
-    static Spline Line(Vector3 a, Vector3 b)
-    {
-        var spline = new GameObject("Spline").AddComponent<Spline>();
-        spline.interpolationMode = Spline.InterpolationMode.Linear;
-        foreach (var p in new[] { a, b })
-        {
-            var node = new GameObject("Node").AddComponent<SplineNode>();
-            node.transform.SetParent(spline.transform);
-            node.transform.position = p;
-            node.spline = spline;
-            spline.splineNodesArray.Add(node);
-        }
-        spline.UpdateSpline();
-        return spline;
     }
 
     static T Place<T>(string name, Vector3 position) where T : Component

@@ -10,17 +10,13 @@ public class HillsTests
     /// <summary>The main camera at z -10, and the game controller with its outline parameters.</summary>
     internal static Camera Level()
     {
-        var camera = new GameObject("Main Camera");
-        camera.tag = "MainCamera";
-        camera.transform.position = new Vector3(0f, 0f, -10f);
-        camera.AddComponent<Camera>();
-        camera.AddComponent<MainCamera>();
+        var camera = Fresh.MainCamera(new Vector3(0f, 0f, -10f));
 
         var controller = new GameObject("Game Controller");
         controller.tag = "GameController";
         controller.AddComponent<GameController>();
         controller.AddComponent<OutlineParameters>();
-        return camera.GetComponent<Camera>();
+        return camera;
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -80,11 +79,6 @@ public class InputTests
         {
             pointerId = pointerId, position = new Vector2(x, y), dragging = dragging, pressEventCamera = camera
         };
-    }
-
-    static void SetField(object target, string name, object value)
-    {
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 
     [Fact]
@@ -350,7 +344,7 @@ public class InputTests
         template.frame = (RectTransform)prefab.transform;
         template.moveInset = 5;
         var canvas = new GameObject("Pointer Canvas").AddComponent<PointerCanvas>();
-        SetField(canvas, "pointerPrefab", template);
+        Fresh.SetField(canvas, "pointerPrefab", template);
         var cursor = new GameObject("Cursor");
         cursor.AddComponent<Image>();
         cursor.AddComponent<AnimatedCursor>();

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
@@ -8,60 +7,14 @@ using Xunit;
 
 public class LevelsTests
 {
-    // Boots to the saved level and returns the level list asset (the loader's; a level's GameController holds the same).
-    static LevelList Boot()
-    {
-        Scenes.Boot();
-        Fresh.Frames(300);
-        var loader = Object.FindObjectOfType<LevelLoader>();
-        return (LevelList)Field(loader, "levelList").GetValue(loader);
-    }
-
-    // The level's GameController object, as a level scene holds it.
-    static GameController Controller(LevelList list)
-    {
-        var go = new GameObject("Game Controller");
-        go.SetActive(false);
-        var controller = go.AddComponent<GameController>();
-        Field(controller, "levelList").SetValue(controller, list);
-        go.SetActive(true);
-        return controller;
-    }
-
-    static FieldInfo Field(object target, string name)
-    {
-        return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-    }
-
-    static GameState Saved(string folder)
-    {
-        return JsonUtility.FromJson<GameState>(File.ReadAllText(Path.Combine(folder, "GameState.omj")));
-    }
-
-    static void Key(KeyCode key)
-    {
-        Input.SetKey(key, true);
-        Fresh.Frames(1);
-        Input.SetKey(key, false);
-        Fresh.Frames(1);
-    }
-
-    static void Tap()
-    {
-        Input.SetMouseButton(0, true);
-        Fresh.Frames(1);
-        Input.SetMouseButton(0, false);
-        Fresh.Frames(1);
-    }
-
     // ---- Job 3: levels and progress ----
 
     [Fact]
     public void NextLevelButtonReportsCompletionSavesProgressAndLoadsTheNextScene()
     {
         string folder = Fresh.Start();
-        var list = Boot();
-        var controller = Controller(list);
+        var list = Fresh.BootIntoTheSavedLevel();
+        var controller = Fresh.LevelGameController(list);
         int finished = 0;
         controller.levelFinished.AddListener(() => finished++);
         var load = new GameObject("Next Button").AddComponent<LoadLevel>();
@@ -73,38 +26,38 @@ public class LevelsTests
 
         Assert.Equal(1, finished);
         Assert.Equal("03 River", SceneManager.GetActiveScene().name);
-        Assert.Equal(2, Saved(folder).levelProgress);
-        Assert.Equal(3, Saved(folder).currentLevel);
+        Assert.Equal(2, Fresh.SavedGameState(folder).levelProgress);
+        Assert.Equal(3, Fresh.SavedGameState(folder).currentLevel);
     }
 
     [Fact]
     public void TapsOnTheWinCanvasAndOnTheLastLevelLoadTheNextLevel()
     {
         Fresh.Start();
-        var list = Boot();
-        Controller(list);
+        var list = Fresh.BootIntoTheSavedLevel();
+        Fresh.LevelGameController(list);
         var canvasObject = new GameObject("WinCanvas");
         var canvas = canvasObject.AddComponent<Canvas>();
         canvas.enabled = false;
         canvasObject.AddComponent<TapToContinue>();
         Fresh.Frames(1);
 
-        Tap();
+        Fresh.Tap();
         Fresh.Frames(300);
         Assert.Equal("02 Meadow", SceneManager.GetActiveScene().name);
 
         canvas.enabled = true;
-        Tap();
+        Fresh.Tap();
         Fresh.Frames(300);
         Assert.Equal("03 River", SceneManager.GetActiveScene().name);
 
         // From the last scene in the build list, the next level wraps to the start level.
         list.LoadLevel("05 Ending");
         Fresh.Frames(300);
-        Controller(list);
+        Fresh.LevelGameController(list);
         new GameObject("Tap").AddComponent<LoadNextLevelOnTap>();
         Fresh.Frames(1);
-        Tap();
+        Fresh.Tap();
         Fresh.Frames(300);
         Assert.Equal("02 Meadow", SceneManager.GetActiveScene().name);
         Assert.Equal(2, GameState.CurrentLevel);
@@ -114,11 +67,11 @@ public class LevelsTests
     public void FadeColoursFollowTheLevel()
     {
         Fresh.Start();
-        var list = Boot();
+        var list = Fresh.BootIntoTheSavedLevel();
         list.levelColors[2].colorIn = Color.red;
         list.levelColors[2].colorOut = Color.blue;
         list.levelColors[3].colorIn = Color.green;
-        Controller(list);
+        Fresh.LevelGameController(list);
         var fadeIn = new GameObject("Fade In").AddComponent<Image>();
         fadeIn.gameObject.AddComponent<PickLevelColor>().inOrOut = PickLevelColor.LevelColorMode.colorIn;
         var fadeOut = new GameObject("Fade Out").AddComponent<Image>();
@@ -150,24 +103,24 @@ public class LevelsTests
     {
         string folder = Fresh.Start();
         File.WriteAllText(Path.Combine(folder, "GameState.omj"), "{\"levelProgress\":3,\"currentLevel\":4}");
-        var list = Boot();
+        var list = Fresh.BootIntoTheSavedLevel();
         Assert.Equal("04 Lanterns", SceneManager.GetActiveScene().name);
         Assert.Equal("04 Lanterns", list.FirstUnfinishedLevel());
-        var controller = Controller(list);
+        var controller = Fresh.LevelGameController(list);
         int aborted = 0;
         controller.levelAborted.AddListener(() => aborted++);
         controller.LevelFinished();
-        Assert.Equal(4, Saved(folder).levelProgress);
+        Assert.Equal(4, Fresh.SavedGameState(folder).levelProgress);
 
         controller.LevelAborted();
         list.LoadPreviousLevel();
         Fresh.Frames(300);
         Assert.Equal(1, aborted);
         Assert.Equal("03 River", SceneManager.GetActiveScene().name);
-        Assert.Equal(3, Saved(folder).currentLevel);
+        Assert.Equal(3, Fresh.SavedGameState(folder).currentLevel);
 
         // Finishing an earlier level keeps the progress; reloading directly restarts the same scene.
-        Controller(list).LevelFinished();
+        Fresh.LevelGameController(list).LevelFinished();
         Assert.Equal(4, GameState.LevelProgress);
         list.ReloadLevel(true);
         Fresh.Frames(100);
@@ -218,7 +171,7 @@ public class LevelsTests
     {
         string folder = Fresh.Start();
         File.WriteAllText(Path.Combine(folder, "GameState.omj"), "{\"levelProgress\":3,\"currentLevel\":3}");
-        var list = Boot();
+        var list = Fresh.BootIntoTheSavedLevel();
         var menu = Menu(list, 5, out var buttons);
 
         Assert.Equal(new[] { true, true, true, true, false }, System.Array.ConvertAll(buttons, b => b.interactable));
@@ -234,14 +187,14 @@ public class LevelsTests
         menu.SetLevelButtonSelected(buttons[2]);
         Fresh.Frames(300);
         Assert.Equal("04 Lanterns", SceneManager.GetActiveScene().name);
-        Assert.Equal(4, Saved(folder).currentLevel);
+        Assert.Equal(4, Fresh.SavedGameState(folder).currentLevel);
     }
 
     [Fact]
     public void MenuUnlocksAllOnTheFifthTapAndEscapeGoesBackThenQuits()
     {
         string folder = Fresh.Start();
-        var list = Boot();
+        var list = Fresh.BootIntoTheSavedLevel();
         var menu = Menu(list, 4, out var buttons);
         Assert.False(buttons[2].interactable);
 
@@ -250,15 +203,15 @@ public class LevelsTests
         Assert.False(buttons[2].interactable);
         menu.UnlockAllLevels();
         Assert.True(buttons[3].interactable);
-        Assert.Equal(15, Saved(folder).levelProgress);
+        Assert.Equal(15, Fresh.SavedGameState(folder).levelProgress);
 
         var animator = menu.GetComponent<Animator>();
         animator.Play("Settings");
-        Key(KeyCode.Escape);
+        Fresh.PressKey(KeyCode.Escape);
         Assert.True(animator.GetBool("Main"));
         Assert.False(EngineHost.QuitRequested);
         animator.Play("Main");
-        Key(KeyCode.Escape);
+        Fresh.PressKey(KeyCode.Escape);
         Assert.True(EngineHost.QuitRequested);
     }
 
@@ -281,7 +234,7 @@ public class LevelsTests
         GameState.AudioEnabled = false;
 
         // The next start reads the file back and mutes the master group at once.
-        typeof(GameState).GetField("_gameState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        Fresh.SetStatic(typeof(GameState), "_gameState", null);
         var nextMix = new AudioMixer();
         GameState.Initialize(nextMix);
         Assert.False(GameState.AudioEnabled);
@@ -291,7 +244,7 @@ public class LevelsTests
         Assert.True(nextMix.GetFloat("MasterVolume", out master) && master == -80f);
         Assert.Equal(8, GameState.CurrentSettings().musicVolume);
         Assert.True(File.Exists(Path.Combine(folder, "GameState.omj")));
-        Controller(null);
+        Fresh.LevelGameController(null);
         Fresh.Frames(1);
         Assert.False(iOSHapticFeedback.Instance.useHaptic);
         iOSHapticFeedback.Instance.useHaptic = true;
@@ -303,7 +256,7 @@ public class LevelsTests
     public void ShapingOutlinesAndInputGatingGoThroughTheController()
     {
         Fresh.Start();
-        var controller = Controller(null);
+        var controller = Fresh.LevelGameController(null);
         int started = 0, done = 0, outlines = 0;
         controller.shapingStarted.AddListener(() => started++);
         controller.shapingDone.AddListener(() => done++);
@@ -349,7 +302,7 @@ public class LevelsTests
     {
         Fresh.Start();
         Screen.SetSize(800, 600);
-        var controller = Controller(null);
+        var controller = Fresh.LevelGameController(null);
         var cameraObject = new GameObject("Main Camera");
         cameraObject.tag = "MainCamera";
         cameraObject.AddComponent<Camera>();
@@ -386,7 +339,7 @@ public class LevelsTests
     public void PausingStopsTimeLocksInputAndRestoresItOnResume()
     {
         Fresh.Start();
-        var controller = Controller(null);
+        var controller = Fresh.LevelGameController(null);
         var listener = new GameObject("Pause Listener").AddComponent<OnPause>();
         int paused = 0, resumed = 0;
         listener.onPause.AddListener(() => paused++);
@@ -439,15 +392,15 @@ public class LevelsTests
         buttonController.EnableUICanvas();
         Assert.True(other.transform.parent.GetComponent<Canvas>().enabled);
 
-        Key(KeyCode.Escape);
+        Fresh.PressKey(KeyCode.Escape);
         Assert.True(animator.GetBool("pause panel"));
         pause.OnPausePanelShown();
         Assert.True(canvas.enabled);
         animator.SetBool("exit panel", true);
-        Key(KeyCode.Escape);
+        Fresh.PressKey(KeyCode.Escape);
         Assert.False(animator.GetBool("exit panel"));
         Assert.True(animator.GetBool("pause panel"));
-        Key(KeyCode.Escape);
+        Fresh.PressKey(KeyCode.Escape);
         Assert.False(animator.GetBool("pause panel"));
         pause.OnPausePanelHidden();
         Assert.False(canvas.enabled);

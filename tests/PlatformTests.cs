@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -14,37 +13,11 @@ using Xunit;
 /// </summary>
 public class PlatformTests
 {
-    static GameObject Inactive(string name)
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        return go;
-    }
-
-    static void Press(KeyCode key)
-    {
-        Input.SetKey(key, true);
-        Fresh.Frames(1);
-        Input.SetKey(key, false);
-        Fresh.Frames(1);
-    }
-
-    // The first level after boot, with the level's game controller holding the level list.
+    // The first level after boot, with the level's game controller holding a new level list.
     static void BootIntoTheFirstLevel()
     {
-        Scenes.Boot();
-        Fresh.Frames(300);
-        var levelList = ScriptableObject.CreateInstance<LevelList>();
-        JsonUtility.FromJsonOverwrite(JsonUtility.ToJson(new LevelListData { list = Scenes.BuildScenes }), levelList);
-        var controller = Inactive("Game Controller").AddComponent<GameController>();
-        typeof(GameController).GetField("levelList", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(controller, levelList);
-        controller.gameObject.SetActive(true);
-    }
-
-    [Serializable]
-    class LevelListData
-    {
-        public string[] list;
+        Fresh.BootIntoTheSavedLevel();
+        Fresh.LevelGameController(Fresh.LevelListOfTheBuildScenes());
     }
 
     [Fact]
@@ -89,7 +62,7 @@ public class PlatformTests
     public void TheVideoIsPreparedFromStreamingAssetsPlayedStoppedAndDisposed()
     {
         Fresh.Start();
-        var video = Inactive("Video");
+        var video = Fresh.Inactive("Video");
         VideoPlayer player = video.AddComponent<VideoPlayer>();
         var platform = video.AddComponent<Platform.VideoPlayerPlatform>();
         platform.moviePath = "ending.mp4";
@@ -129,7 +102,7 @@ public class PlatformTests
         Fresh.Start();
         bool KeptOn(PlatformSpecific.Platforms platform, Specific.Action action)
         {
-            var specific = Inactive(platform.ToString()).AddComponent<PlatformSpecific>();
+            var specific = Fresh.Inactive(platform.ToString()).AddComponent<PlatformSpecific>();
             specific.platform = platform;
             specific.action = action;
             specific.gameObject.SetActive(true);
@@ -143,7 +116,7 @@ public class PlatformTests
 
         bool KeptAt(ResolutionSpecific.ResolutionConditions condition, float value)
         {
-            var specific = Inactive(condition.ToString()).AddComponent<ResolutionSpecific>();
+            var specific = Fresh.Inactive(condition.ToString()).AddComponent<ResolutionSpecific>();
             specific.condition = condition;
             specific.value = value;
             specific.gameObject.SetActive(true);
@@ -156,7 +129,7 @@ public class PlatformTests
         Assert.True(KeptAt(ResolutionSpecific.ResolutionConditions.AspectRatioExact, 2));
 
         Screen.SetSize(2436, 1125);
-        var notch = Inactive("Menu Button");
+        var notch = Fresh.Inactive("Menu Button");
         notch.transform.localPosition = new Vector3(1, 1, 0);
         notch.AddComponent<RepositionOniPhoneX>().repositionVector = new Vector3(5, 0, 0);
         notch.SetActive(true);
@@ -165,7 +138,7 @@ public class PlatformTests
         right.gameObject.AddComponent<PushUIToiPhoneXSafeArea>();
         var left = new GameObject("Left Panel").AddComponent<RectTransform>();
         left.gameObject.AddComponent<PushUIToiPhoneXSafeArea>();
-        var wide = Inactive("Wide");
+        var wide = Fresh.Inactive("Wide");
         wide.AddComponent<AdjustPositionToAspectRatio>();
         wide.SetActive(true);
         Fresh.Frames(1);
@@ -179,14 +152,14 @@ public class PlatformTests
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
         camera.transform.position = new Vector3(0, 0, -10);
-        var usual = Inactive("Usual");
+        var usual = Fresh.Inactive("Usual");
         usual.transform.position = new Vector3(0, 0, 5);
         usual.AddComponent<AdjustPositionToAspectRatio>().positionMode = AdjustPositionToAspectRatio.PositionMode.Screen;
         usual.SetActive(true);
         Vector3 onScreen = Camera.main.WorldToScreenPoint(usual.transform.position);
         Assert.Equal(940f, onScreen.x, 2);
         Assert.Equal(540f, onScreen.y, 2);
-        var narrow = Inactive("Narrow");
+        var narrow = Fresh.Inactive("Narrow");
         narrow.AddComponent<RepositionOniPhoneX>().repositionVector = new Vector3(5, 0, 0);
         narrow.AddComponent<AdjustPositionToAspectRatio>();
         Screen.SetSize(1600, 1200);
@@ -242,20 +215,20 @@ public class PlatformTests
         Assert.Equal(1f, Time.timeScale);
 
         bool music = GameState.MusicEnabled;
-        Press(KeyCode.M);
+        Fresh.PressKey(KeyCode.M);
         Assert.Equal(!music, GameState.MusicEnabled);
 
-        Press(KeyCode.Alpha4);
+        Fresh.PressKey(KeyCode.Alpha4);
         Fresh.Frames(100);
         Assert.Equal("02 Meadow", SceneManager.GetActiveScene().name);
         Input.SetKey(KeyCode.L, true);
-        Press(KeyCode.Alpha4);
+        Fresh.PressKey(KeyCode.Alpha4);
         Input.SetKey(KeyCode.L, false);
         Fresh.Frames(300);
         Assert.Equal("04 Lanterns", SceneManager.GetActiveScene().name);
 
         // An open feedback form keeps the keys for its text fields.
-        var form = Inactive("Feedback");
+        var form = Fresh.Inactive("Feedback");
         new GameObject("InputField").transform.SetParent(form.transform);
         new GameObject("Cancel").transform.SetParent(form.transform);
         form.AddComponent<FeedbackForm>();
@@ -282,7 +255,7 @@ public class PlatformTests
         Fresh.Frames(1);
         GameObject Menu(int levelButtons, int checkpointButtons)
         {
-            var menu = Inactive("Level Selection");
+            var menu = Fresh.Inactive("Level Selection");
             foreach (var (group, count) in new[] { ("Levels", levelButtons), ("Checkpoints", checkpointButtons) })
             {
                 var parent = new GameObject(group);
@@ -328,11 +301,11 @@ public class PlatformTests
     public void DebugBehavioursShowTextsLogAndCleanUp()
     {
         Fresh.Start();
-        var fps = Inactive("FPS");
+        var fps = Fresh.Inactive("FPS");
         fps.AddComponent<Text>().text = "{0} fps";
         fps.AddComponent<FPSDisplay>();
         fps.SetActive(true);
-        var version = Inactive("Version");
+        var version = Fresh.Inactive("Version");
         version.AddComponent<Text>();
         version.AddComponent<BuildVersion>();
         version.SetActive(true);
@@ -342,7 +315,7 @@ public class PlatformTests
         var body = new GameObject("Raft").AddComponent<Rigidbody>();
         body.useGravity = false;
         var velocity = body.gameObject.AddComponent<Velocity>();
-        var speed = Inactive("Speed").AddComponent<DebugPropertyFloat>();
+        var speed = Fresh.Inactive("Speed").AddComponent<DebugPropertyFloat>();
         speed.property.Initialize(velocity, "Speed");
         speed.gameObject.SetActive(true);
         DebugObject.Sphere(new Vector3(1, 2, 3), 2f, 0.5f);
@@ -363,7 +336,7 @@ public class PlatformTests
         Fresh.Frames(1);
         Assert.False(DebugObject.ObjectsExist());
 
-        var stats = Inactive("Stats").AddComponent<FPSDisplay>();
+        var stats = Fresh.Inactive("Stats").AddComponent<FPSDisplay>();
         stats.enabled = false;
         stats.gameObject.AddComponent<DisableInEditor>().componentToDisable = stats;
         stats.gameObject.SetActive(true);

@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -11,32 +10,11 @@ using Xunit;
 /// </summary>
 public class ScriptingTests
 {
-    // A serialized field as the level holds it.
-    static void SetField(object target, string name, object value)
-    {
-        for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-        }
-    }
-
     // A subscription as the level holds it: the object and the name of its event.
     static void Wire(Property subscription, Object source, string member)
     {
-        SetField(subscription, "subscribed", source);
-        SetField(subscription, "fieldName", member);
-    }
-
-    static GameObject Inactive(string name)
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        return go;
+        Fresh.SetField(subscription, "subscribed", source);
+        Fresh.SetField(subscription, "fieldName", member);
     }
 
     static Rigidbody Body(string name, Vector3 position, Vector3 velocity)
@@ -65,7 +43,7 @@ public class ScriptingTests
         trigger.onTriggerExit.AddListener(c => exits++);
         var door = new GameObject("Door").AddComponent<Activator>();
         door.deactivateOnStart = true;
-        var delay = Inactive("Delay").AddComponent<Delay>();
+        var delay = Fresh.Inactive("Delay").AddComponent<Delay>();
         delay.duration = 1f;
         Wire(delay.startDelayOn, trigger, "onTriggerEnter");
         delay.delayFinished.AddPersistentListener(door, "Activate");
@@ -92,13 +70,13 @@ public class ScriptingTests
         var speed = body.gameObject.AddComponent<PropertyEventFloat>();
         Wire(speed.property, velocity, "Speed");
         speed.syncOnUpdate = true;
-        var wheel = Inactive("Wheel").AddComponent<RotateOnEvent>();
+        var wheel = Fresh.Inactive("Wheel").AddComponent<RotateOnEvent>();
         Wire(wheel.updateEvent, speed, "syncEvent");
-        var sender = Inactive("Sender").AddComponent<EventSender>();
+        var sender = Fresh.Inactive("Sender").AddComponent<EventSender>();
         Wire(sender.onEvent, velocity, "stoppedMoving");
         int sent = 0;
         sender.myEvent.AddListener(() => sent++);
-        var tagged = Inactive("Sign").AddComponent<SetTag>();
+        var tagged = Fresh.Inactive("Sign").AddComponent<SetTag>();
         tagged.newTag = "Road";
         Wire(tagged.setOnEvent, velocity, "startedMoving");
         Wire(tagged.resetOnEvent, velocity, "stoppedMoving");
@@ -135,24 +113,24 @@ public class ScriptingTests
         string limits = "";
         gear.atLimit.AddListener(() => limits += "A");
         gear.leavingLimit.AddListener(() => limits += "L");
-        var door = Inactive("Door").AddComponent<PositionThroughGear>();
-        var wheel = Inactive("Wheel").AddComponent<RotateThroughGear>();
-        var lift = Inactive("Lift").AddComponent<ScaleThroughGear>();
+        var door = Fresh.Inactive("Door").AddComponent<PositionThroughGear>();
+        var wheel = Fresh.Inactive("Wheel").AddComponent<RotateThroughGear>();
+        var lift = Fresh.Inactive("Lift").AddComponent<ScaleThroughGear>();
         door.affectedAxes = lift.affectedAxes = new Vector3(0, 1, 0);
         door.factor = 4;
         wheel.affectedAxes = new Vector3(0, 0, 1);
         wheel.factor = 90;
         foreach (TransformThroughGear follower in new TransformThroughGear[] { door, wheel, lift })
         {
-            SetField(follower, "gear", gear);
+            Fresh.SetField(follower, "gear", gear);
             follower.gameObject.SetActive(true);
         }
         var spline = new GameObject("Track").AddComponent<Spline>();
         spline.AddSplineNode().transform.position = Vector3.zero;
         spline.AddSplineNode().transform.position = new Vector3(10, 0, 0);
         spline.UpdateSpline();
-        var cart = Inactive("Cart").AddComponent<SplineAligned>();
-        SetField(cart, "spline", spline);
+        var cart = Fresh.Inactive("Cart").AddComponent<SplineAligned>();
+        Fresh.SetField(cart, "spline", spline);
         cart.gameObject.SetActive(true);
         var onTrack = new GameObject("Cart Drive").AddComponent<PositionOnSplineThroughGear>();
         onTrack.splineAligned = cart;
@@ -299,7 +277,7 @@ public class ScriptingTests
         spline.UpdateSpline();
         character.SetActive(false);
         var mover = character.AddComponent<MoveOnSpline>();
-        SetField(mover, "spline", spline);
+        Fresh.SetField(mover, "spline", spline);
         mover.updateTransform = false;
         character.SetActive(true);
         mover.Parameter = 0.5f;
@@ -319,9 +297,9 @@ public class ScriptingTests
         animator.AddParameter("count", AnimatorControllerParameterType.Int);
         animator.AddParameter("open", AnimatorControllerParameterType.Bool);
         var source = new GameObject("Lever").AddComponent<ObjectStateEvent>();
-        var controller = Inactive("Controller").AddComponent<AnimatorParameterController>();
-        SetField(controller.animatorParameter, "animator", animator);
-        SetField(controller.animatorParameter, "parameter", "count");
+        var controller = Fresh.Inactive("Controller").AddComponent<AnimatorParameterController>();
+        Fresh.SetField(controller.animatorParameter, "animator", animator);
+        Fresh.SetField(controller.animatorParameter, "parameter", "count");
         controller.animatorParameter.value = 7.9f;
         Wire(controller.onEvent, source, "onDisable");
         controller.gameObject.SetActive(true);
@@ -367,7 +345,7 @@ public class ScriptingTests
         speed.syncEvent.Invoke(3f);
         Assert.Equal(1, calls);
 
-        var pause = Inactive("Game").AddComponent<GameController>();
+        var pause = Fresh.Inactive("Game").AddComponent<GameController>();
         var wrongType = new GameObject("Switch").AddComponent<Activator>();
         Wire(wrongType.activateOnEvent, pause, "pauseChanged");
         var missing = new GameObject("Sign").AddComponent<EventSender>();
@@ -383,7 +361,7 @@ public class ScriptingTests
         Fresh.Start();
         var stone = EngineHost.CreatePrefab("Stone");
         var stick = EngineHost.CreatePrefab("Stick");
-        var spawner = Inactive("Fence").AddComponent<SpawnPrefabs>();
+        var spawner = Fresh.Inactive("Fence").AddComponent<SpawnPrefabs>();
         spawner.from = new GameObject("From").transform;
         spawner.to = new GameObject("To").transform;
         spawner.to.position = new Vector3(12, 0, 0);
@@ -475,11 +453,11 @@ public class ScriptingTests
         Assert.Equal(new[] { 5, 6 }, new System.Collections.Generic.SortedSet<int>(drawn));
         Assert.Equal(new[] { 5, 6 }, new System.Collections.Generic.SortedSet<int>(exclusive));
 
-        var pool = Inactive("Pool").AddComponent<SelectChild>();
+        var pool = Fresh.Inactive("Pool").AddComponent<SelectChild>();
         var a = new GameObject("A");
         var b = new GameObject("B");
         pool.selectPool = new[] { a, b };
-        SetField(pool, "selectedIndex", 1);
+        Fresh.SetField(pool, "selectedIndex", 1);
         pool.gameObject.SetActive(true);
         Assert.False(a.activeSelf);
         Assert.True(b.activeSelf);
@@ -487,7 +465,7 @@ public class ScriptingTests
         Assert.Equal(-1, pool.SelectedIndex);
         Assert.False(b.activeSelf);
 
-        var wait = Inactive("Wait").AddComponent<DelayRandom>();
+        var wait = Fresh.Inactive("Wait").AddComponent<DelayRandom>();
         wait.range = new Vector2(0.5f, 0.6f);
         wait.delayOnEnable = true;
         float firedAt = -1;
@@ -570,7 +548,7 @@ public class ScriptingTests
     public void FadesReachTheirTargetColoursAndReportTheEnd()
     {
         Fresh.Start();
-        var image = Inactive("Curtain").AddComponent<Image>();
+        var image = Fresh.Inactive("Curtain").AddComponent<Image>();
         image.color = new Color(1, 1, 1, 0);
         var fade = image.gameObject.AddComponent<FadeImageAlpha>();
         fade.image = image;

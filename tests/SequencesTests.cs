@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -20,39 +19,23 @@ public class SequencesTests
     /// <summary>Game controller with the level list, level stats, the main camera and the ground spline.</summary>
     void Level()
     {
-        var list = ScriptableObject.CreateInstance<LevelList>();
-        JsonUtility.FromJsonOverwrite("{\"list\":[\"" + string.Join("\",\"", Scenes.BuildScenes) + "\"]}", list);
+        var list = Fresh.LevelListOfTheBuildScenes();
         list.levelColors = new LevelList.LevelColors[Scenes.BuildScenes.Length];
         for (int i = 0; i < list.levelColors.Length; i++)
             list.levelColors[i] = new LevelList.LevelColors();
-        var controller = new GameObject("Game Controller");
+        var controller = Fresh.Inactive("Game Controller");
         controller.tag = "GameController";
-        controller.SetActive(false);
         gc = controller.AddComponent<GameController>();
-        typeof(GameController).GetField("levelList", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(gc, list);
+        Fresh.SetField(gc, "levelList", list);
         controller.SetActive(true);
         var stats = new GameObject("Stats");
         stats.AddComponent<StatsManager>();
         stats.AddComponent<AnalyticsManagerDummy>();
         stats.AddComponent<LevelStats>();
-        var camera = new GameObject("Main Camera");
-        camera.tag = "MainCamera";
-        camera.transform.position = new Vector3(0, 0, -20);
-        cam = camera.AddComponent<Camera>();
-        camera.AddComponent<MainCamera>();
-        camera.AddComponent<MoveCameraTo>();
-        camera.AddComponent<Follow>();
-        ground = new GameObject("Ground").AddComponent<Spline>();
-        ground.interpolationMode = Spline.InterpolationMode.Linear;
-        foreach (var x in new[] { -10f, 10f })
-        {
-            var node = new GameObject("Node").AddComponent<SplineNode>();
-            node.transform.SetParent(ground.transform);
-            node.transform.position = new Vector3(x, 0, 0);
-            node.spline = ground;
-            ground.splineNodesArray.Add(node);
-        }
-        ground.UpdateSpline();
+        cam = Fresh.MainCamera(new Vector3(0, 0, -20));
+        cam.gameObject.AddComponent<MoveCameraTo>();
+        cam.gameObject.AddComponent<Follow>();
+        ground = Fresh.StraightSpline("Ground", new Vector3(-10, 0, 0), new Vector3(10, 0, 0));
     }
 
     MoveOnSpline Walker(string name, float parameter)
@@ -75,37 +58,22 @@ public class SequencesTests
         return spot;
     }
 
-    static GameObject Child(GameObject parent, string name)
-    {
-        var child = new GameObject(name);
-        child.transform.SetParent(parent.transform);
-        return child;
-    }
-
-    static void Tap()
-    {
-        Input.SetMouseButton(0, true);
-        Fresh.Frames(1);
-        Input.SetMouseButton(0, false);
-        Fresh.Frames(1);
-    }
-
     [Fact]
     public void IntroHandsTheCameraFromTheIntroCameraToTheGameAndFreesInput()
     {
         Fresh.Start();
         Level();
         var root = new GameObject("Level");
-        var intro = Child(root, "Intro");
-        var introCamera = Child(intro, "Intro Camera");
+        var intro = Fresh.Child(root, "Intro");
+        var introCamera = Fresh.Child(intro, "Intro Camera");
         var introCam = intro.AddComponent<IntroCamera>();
         var controller = intro.AddComponent<IntroController>();
-        var start = Child(Child(root, "Camera Targets"), "01 Start Game").AddComponent<CameraTarget>();
+        var start = Fresh.Child(Fresh.Child(root, "Camera Targets"), "01 Start Game").AddComponent<CameraTarget>();
         start.transform.position = new Vector3(4, 1, -15);
         var actor = Walker("Old Man", 0.1f);
         var acting = actor.gameObject.AddComponent<IntroCharacterActing>();
-        acting.armWithPost = Child(actor.gameObject, "Arm With Post").AddComponent<MeshRenderer>();
-        acting.armWithoutPost = Child(actor.gameObject, "Arm").AddComponent<MeshRenderer>();
+        acting.armWithPost = Fresh.Child(actor.gameObject, "Arm With Post").AddComponent<MeshRenderer>();
+        acting.armWithoutPost = Fresh.Child(actor.gameObject, "Arm").AddComponent<MeshRenderer>();
         acting.teleportTarget = Spot(0.5f);
         acting.nextActor = new GameObject("Next Actor");
         acting.nextActor.SetActive(false);
@@ -153,8 +121,7 @@ public class SequencesTests
     public void EndingWalksToItsSpotPlaysStrikesAndOffersTheNextLevelOnATap()
     {
         Fresh.Start();
-        Scenes.Boot();
-        Fresh.Frames(300);
+        Fresh.BootIntoTheSavedLevel();
         Assert.Equal("02 Meadow", SceneManager.GetActiveScene().name);
         Level();
         var character = Walker("Character", 0.1f);
@@ -172,14 +139,14 @@ public class SequencesTests
         var controller = ending.AddComponent<EndTransitionController>();
         controller.animator = animator;
         ending.AddComponent<MoveOnSplineTo>().targets = new[] { Spot(0.8f) };
-        Child(Child(ending, "Waggon 1"), "Camera Position").transform.position = new Vector3(6, 0, -10);
-        var thunder = Child(ending, "Thunder And Lightning").AddComponent<ThunderAndLightning>();
+        Fresh.Child(Fresh.Child(ending, "Waggon 1"), "Camera Position").transform.position = new Vector3(6, 0, -10);
+        var thunder = Fresh.Child(ending, "Thunder And Lightning").AddComponent<ThunderAndLightning>();
         thunder.manualMode = true;
-        thunder.startPoint = Child(thunder.gameObject, "Start").transform;
-        thunder.endPoint = Child(thunder.gameObject, "End").transform;
+        thunder.startPoint = Fresh.Child(thunder.gameObject, "Start").transform;
+        thunder.endPoint = Fresh.Child(thunder.gameObject, "End").transform;
         thunder.endPoint.position = new Vector3(0, -10, 0);
-        thunder.LightningBoltScript = Child(thunder.gameObject, "Bolt").AddComponent<LightningBoltPrefabScript>();
-        var video = Child(ending, "Video");
+        thunder.LightningBoltScript = Fresh.Child(thunder.gameObject, "Bolt").AddComponent<LightningBoltPrefabScript>();
+        var video = Fresh.Child(ending, "Video");
         video.AddComponent<VideoPlayer>();
         controller.videoPlayer = video.AddComponent<Platform.VideoPlayerPlatform>();
         ending.SetActive(true);
@@ -228,12 +195,12 @@ public class SequencesTests
         Fresh.Frames(3);
         Assert.True(controller.videoPlayer.isPlaying);
         Fresh.Frames(60);
-        Tap();
+        Fresh.Tap();
         Assert.Equal("02 Meadow", SceneManager.GetActiveScene().name);
         controller.ReadyForNextLevel();
         Assert.True(winCanvas.enabled);
 
-        Tap();
+        Fresh.Tap();
         Fresh.Frames(300);
         Assert.Equal("03 River", SceneManager.GetActiveScene().name);
     }
@@ -254,8 +221,8 @@ public class SequencesTests
         var animator = hill.AddComponent<Animator>();
         var tutorial = hill.AddComponent<TutorialController>();
         tutorial.bounceEverySeconds = 1;
-        var canvas = Child(hill, "Drag Hint Canvas");
-        var icon = Child(canvas, "Drag Hint Icon").AddComponent<Image>();
+        var canvas = Fresh.Child(hill, "Drag Hint Canvas");
+        var icon = Fresh.Child(canvas, "Drag Hint Icon").AddComponent<Image>();
         hill.SetActive(true);
         Fresh.Frames(1);
         Assert.False(animator.enabled);
@@ -302,13 +269,13 @@ public class SequencesTests
     {
         Fresh.Start();
         var dragHint = new GameObject("Drag Hint").AddComponent<FadeOutUIOnDrag>();
-        var dragImage = Child(dragHint.gameObject, "Icon").AddComponent<Image>();
+        var dragImage = Fresh.Child(dragHint.gameObject, "Icon").AddComponent<Image>();
         var tapHint = new GameObject("Tap Hint").AddComponent<FadeOutUIOnTap>();
         var tapImage = tapHint.gameObject.AddComponent<Image>();
         Input.SetMousePosition(new Vector3(500, 500, 0));
         Fresh.Frames(1);
 
-        Tap();
+        Fresh.Tap();
         Fresh.Frames(40);
         Assert.True(dragImage.enabled);
         Assert.Equal(1f, dragImage.color.a);

@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using UnityEngine;
 using UnityEngine.Audio;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -14,19 +12,6 @@ public class SettingsTests
         go.AddComponent<RectTransform>().sizeDelta = new Vector2(400f, 40f);
         if (parent != null) go.transform.SetParent(parent);
         return go;
-    }
-
-    static void Click(GameObject button)
-    {
-        ExecuteEvents.Execute(button, new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left }, ExecuteEvents.pointerClickHandler);
-    }
-
-    static void Key(KeyCode key)
-    {
-        Input.SetKey(key, true);
-        EngineHost.Step();
-        Input.SetKey(key, false);
-        EngineHost.Step();
     }
 
     class Row
@@ -97,11 +82,6 @@ public class SettingsTests
         return new Menu { music = music, res = res, full = full, vsync = vsync, apply = apply, cancel = cancel, panel = panel };
     }
 
-    static GameState Saved(string folder)
-    {
-        return JsonUtility.FromJson<GameState>(File.ReadAllText(Path.Combine(folder, "GameState.omj")));
-    }
-
     [Fact]
     public void ScreenAndVolumeChosenWithButtonsAndKeysAreShownAndStored()
     {
@@ -115,29 +95,29 @@ public class SettingsTests
         Assert.Equal(new[] { 1f, 0.3f }, new[] { lines[8].color.a, lines[9].color.a });
         Assert.False(m.apply.activeSelf);
 
-        Click(m.res.right);
+        Fresh.Click(m.res.right);
         Assert.Equal("2560 x 1440", m.res.content.text);
         Assert.False(m.res.right.GetComponent<Button>().interactable);
         Assert.True(m.apply.activeSelf);
-        Click(m.full.left);
-        Click(m.vsync.right);
+        Fresh.Click(m.full.left);
+        Fresh.Click(m.vsync.right);
         Assert.Equal("Off", m.full.content.text);
-        Key(KeyCode.Return);
+        Fresh.PressKey(KeyCode.Return);
         Assert.False(m.apply.activeSelf);
         Assert.True(m.panel.activeSelf);
         Assert.EndsWith("Resetting in 15 seconds", m.panel.GetComponentInChildren<Text>().text);
-        Key(KeyCode.Return);
+        Fresh.PressKey(KeyCode.Return);
         Assert.False(m.panel.activeSelf);
-        var saved = Saved(folder).settings;
+        var saved = Fresh.SavedGameState(folder).settings;
         Assert.Equal(2560, saved.resolution.width);
         Assert.False(saved.fullScreen);
         Assert.False(saved.vSync);
 
-        Click(m.music.right);      // volumes take effect at once, without Apply
-        Click(m.music.right);
+        Fresh.Click(m.music.right);      // volumes take effect at once, without Apply
+        Fresh.Click(m.music.right);
         Assert.Equal(1f, lines[9].color.a);
         Assert.False(m.apply.activeSelf);
-        Assert.Equal(10, Saved(folder).settings.musicVolume);
+        Assert.Equal(10, Fresh.SavedGameState(folder).settings.musicVolume);
     }
 
     [Fact]
@@ -166,16 +146,16 @@ public class SettingsTests
         EngineHost.Step();
         Assert.False(sound.transform.Find("Off").gameObject.activeSelf);
 
-        Click(sound);
-        Click(haptic);
+        Fresh.Click(sound);
+        Fresh.Click(haptic);
         Assert.True(sound.transform.Find("Off").gameObject.activeSelf);
         float v;
         Assert.True(mixer.GetFloat("MasterVolume", out v));
         Assert.Equal(-80f, v);
-        var saved = Saved(folder);
+        var saved = Fresh.SavedGameState(folder);
         Assert.False(saved.audioEnabled);
         Assert.False(saved.hapticFeedback);
-        Click(sound);
+        Fresh.Click(sound);
         mixer.GetFloat("MasterVolume", out v);
         Assert.Equal(0f, v);
         Assert.True(GameState.AudioEnabled);
@@ -202,12 +182,12 @@ public class SettingsTests
         row.SetActive(true);
         EngineHost.Step();
         Assert.Equal("Resolution", name.text);
-        Click(right);
+        Fresh.Click(right);
         Assert.Equal("1366 x 768", content.text);
-        Click(left);
-        Click(left);
+        Fresh.Click(left);
+        Fresh.Click(left);
         Assert.Equal("1280 x 720", content.text);
-        for (int i = 0; i < 6; i++) Click(right);
+        for (int i = 0; i < 6; i++) Fresh.Click(right);
         Assert.Equal("2560 x 1440", content.text);
     }
 
@@ -283,12 +263,12 @@ public class SettingsTests
     {
         Fresh.Start();
         var m = OpenMenu();
-        Click(m.vsync.right);
+        Fresh.Click(m.vsync.right);
         Assert.True(m.cancel.activeSelf);
-        Click(m.vsync.right);          // back to the stored value: nothing to apply
+        Fresh.Click(m.vsync.right);          // back to the stored value: nothing to apply
         Assert.False(m.cancel.activeSelf);
-        Click(m.res.right);
-        Click(m.apply);
+        Fresh.Click(m.res.right);
+        Fresh.Click(m.apply);
         Assert.True(m.panel.activeSelf);
         Assert.Equal(2560, GameState.CurrentSettings().resolution.width);
         StepTo(14.5f);
@@ -299,18 +279,18 @@ public class SettingsTests
         Assert.Equal(1920, GameState.CurrentSettings().resolution.width);
         Assert.Equal("1920 x 1080", m.res.content.text);
 
-        Click(m.res.left);
-        Click(m.full.left);
-        Key(KeyCode.Escape);
+        Fresh.Click(m.res.left);
+        Fresh.Click(m.full.left);
+        Fresh.PressKey(KeyCode.Escape);
         Assert.False(m.cancel.activeSelf);
         Assert.Equal("1920 x 1080", m.res.content.text);
         Assert.Equal("On", m.full.content.text);
         Assert.True(GameState.CurrentSettings().fullScreen);
 
-        Click(m.music.right);
-        Click(m.music.right);
+        Fresh.Click(m.music.right);
+        Fresh.Click(m.music.right);
         Assert.False(m.music.right.GetComponent<Button>().interactable);
-        Click(m.music.right);      // refused past the top of the bar
+        Fresh.Click(m.music.right);      // refused past the top of the bar
         Assert.Equal(10, GameState.MusicVolume);
     }
 

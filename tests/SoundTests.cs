@@ -460,7 +460,7 @@ public class SoundTests
 
     static void SetEvent(object owner, string field, UnityEngine.Object target, string method)
     {
-        var e = (UnityEngine.Events.UnityEventBase)owner.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(owner);
+        var e = (UnityEngine.Events.UnityEventBase)Fresh.Field(owner, field).GetValue(owner);
         e.AddPersistentListener(target, method);
     }
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -20,29 +19,6 @@ public class SyncTests : IDisposable
         service.SetValue(null, null);
     }
 
-    static GameState Saved(string folder)
-    {
-        return JsonUtility.FromJson<GameState>(File.ReadAllText(Path.Combine(folder, "GameState.omj")));
-    }
-
-    static LevelList Boot()
-    {
-        Scenes.Boot();
-        Fresh.Frames(300);
-        var loader = UnityEngine.Object.FindObjectOfType<LevelLoader>();
-        return (LevelList)typeof(LevelLoader).GetField("levelList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(loader);
-    }
-
-    static GameController Controller(LevelList list)
-    {
-        var go = new GameObject("Game Controller");
-        go.SetActive(false);
-        var controller = go.AddComponent<GameController>();
-        typeof(GameController).GetField("levelList", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(controller, list);
-        go.SetActive(true);
-        return controller;
-    }
-
     static GameState.SyncedData Data(int progress, int current, long ticks = 0)
     {
         return new GameState.SyncedData { levelProgress = progress, currentLevel = current, ticks = ticks };
@@ -53,11 +29,11 @@ public class SyncTests : IDisposable
     {
         string folder = Fresh.Start();
 
-        Boot();
+        Fresh.BootIntoTheSavedLevel();
 
         Assert.Equal("02 Meadow", SceneManager.GetActiveScene().name);
         Assert.False(GameStateSyncManager.IsInitialized());
-        Assert.False(Saved(folder).autoSync);
+        Assert.False(Fresh.SavedGameState(folder).autoSync);
         Assert.Contains(EngineHost.Log, line => line.Contains("GameState initialization failed authentication failed"));
     }
 
@@ -72,11 +48,10 @@ public class SyncTests : IDisposable
             if (scene.name == LevelLoader.InstanceLevelName)
                 Scenes.CreateLevelLoaderScene();
         };
-        var list = ScriptableObject.CreateInstance<LevelList>();
-        JsonUtility.FromJsonOverwrite("{\"list\":[\"" + string.Join("\",\"", Scenes.BuildScenes) + "\"]}", list);
+        var list = Fresh.LevelListOfTheBuildScenes();
         LevelLoader.LoadLevel("02 Meadow");
         Fresh.Frames(10);
-        Controller(list);
+        Fresh.LevelGameController(list);
         service.SetValue(null, new DummyGameStateSyncService());
         Fresh.Frames(1);
 
@@ -134,8 +109,8 @@ public class SyncTests : IDisposable
     public void SignInButtonShowsTheStateAndRefusedSignInTurnsAutoSyncOff()
     {
         string folder = Fresh.Start();
-        var list = Boot();
-        var controller = Controller(list);
+        var list = Fresh.BootIntoTheSavedLevel();
+        var controller = Fresh.LevelGameController(list);
         var signIn = new GameObject("Sign In");
         var signOut = new GameObject("Sign Out");
         var buttonObject = new GameObject("Google Sign In");
@@ -155,7 +130,7 @@ public class SyncTests : IDisposable
         Assert.Contains(EngineHost.Log, line => line.Contains("AutoSync is disabled"));
         button.SignIn();
         Assert.False(GameStateSyncManager.IsInitialized());
-        Assert.False(Saved(folder).autoSync);
+        Assert.False(Fresh.SavedGameState(folder).autoSync);
         Assert.True(signIn.activeSelf);
 
         service.SetValue(null, new DummyGameStateSyncService());
@@ -171,6 +146,6 @@ public class SyncTests : IDisposable
         GameState.AutoSync = true;
         service.SetValue(null, new GooglePlayGameStateSyncService());
         button.SignOut();
-        Assert.False(Saved(folder).autoSync);
+        Assert.False(Fresh.SavedGameState(folder).autoSync);
     }
 }

@@ -86,7 +86,7 @@ public class VehiclesTests
             waggonObject.SetActive(false);
             waggonObject.transform.position = new Vector3(-7, 0, 0);
             waggon = waggonObject.AddComponent<Waggon>();
-            typeof(SplineAligned).GetField("spline", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(waggon, trackA);
+            Fresh.SetField(waggon, "spline", trackA);
             waggon.follow = train;
             waggon.bumper = coupling.transform;
             waggonObject.SetActive(true);

@@ -25,12 +25,7 @@ public class WalkingTests
         loaded = (scene, mode) =>
         {
             SceneManager.sceneLoaded -= loaded;
-            var camera = new GameObject("Main Camera");
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0, 0, -10);
-            camera.AddComponent<Camera>();
-            camera.AddComponent<MainCamera>();
-            camera.AddComponent<MoveTo>();
+            Fresh.MainCamera(new Vector3(0, 0, -10)).gameObject.AddComponent<MoveTo>();
             new GameObject("EventSystem").AddComponent<EventSystem>();
             new GameObject("Game Controller").AddComponent<GameController>();
             new GameObject("Input").AddComponent<InputManager>().thresholds = Thresholds;

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using DigitalRuby.ThunderAndLightning;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -7,41 +6,9 @@ using Xunit;
 
 public class WorldTests
 {
-    static Camera CreateCamera(Vector3 position)
-    {
-        var go = new GameObject("Main Camera");
-        go.tag = "MainCamera";
-        go.transform.position = position;
-        var camera = go.AddComponent<Camera>();
-        go.AddComponent<MainCamera>();
-        return camera;
-    }
-
-    static GameObject Child(Transform parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent);
-        return go;
-    }
-
     static Material Material() => new Material((Shader)null);
 
     static void Message(GameObject go, string message) => go.SendMessage(message, null, SendMessageOptions.RequireReceiver);
-
-    /// <summary>A serialized field as the level holds it.</summary>
-    static void Set(object target, string name, object value)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var field = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-            if (field != null)
-            {
-                field.SetValue(target, value);
-                return;
-            }
-        }
-        throw new System.MissingFieldException(name);
-    }
 
     static Rigidbody Body(GameObject go)
     {
@@ -52,7 +19,7 @@ public class WorldTests
 
     static Spline Line(string name, Transform parent, params Vector3[] points)
     {
-        var spline = Child(parent, name).AddComponent<Spline>();
+        var spline = Fresh.Child(parent, name).AddComponent<Spline>();
         spline.interpolationMode = Spline.InterpolationMode.Linear;
         foreach (var point in points)
             spline.AddSplineNode().transform.position = point;
@@ -63,11 +30,11 @@ public class WorldTests
     /// <summary>A sprite-atlas object as the editor tool leaves it: Render/50,100,150,200/frame, every frame hidden.</summary>
     static GameObject AtlasObject(Transform parent, string name, string[] frames, params string[] missingIn)
     {
-        var go = Child(parent, name);
+        var go = Fresh.Child(parent, name);
         foreach (Transform folder in FlatlasObjectMaker.CreateOrGetRender(go.transform))
             foreach (string frame in frames)
                 if (!missingIn.Contains(folder.name))
-                    Child(folder, frame).AddComponent<MeshRenderer>().enabled = false;
+                    Fresh.Child(folder, frame).AddComponent<MeshRenderer>().enabled = false;
         return go;
     }
 
@@ -78,7 +45,7 @@ public class WorldTests
     public void AtlasAnimationShowsOneFrameAtTheResolutionTheCameraDistanceAllows()
     {
         Fresh.Start();
-        var camera = CreateCamera(new Vector3(0, 0, -10));
+        var camera = Fresh.MainCamera(new Vector3(0, 0, -10));
         camera.gameObject.AddComponent<FlatlasCamera>();
         var animator = new GameObject("Character").AddComponent<FlatlasAnimator>();
         var body = AtlasObject(animator.transform, "Body", new[] { "Walk_12", "Walk_13" });
@@ -104,7 +71,7 @@ public class WorldTests
     {
         Fresh.Start();
         Screen.SetDpi(320);
-        var camera = CreateCamera(new Vector3(0, 0, -5));
+        var camera = Fresh.MainCamera(new Vector3(0, 0, -5));
         camera.gameObject.AddComponent<FlatlasCamera>();
         var animator = new GameObject("Scene").AddComponent<FlatlasAnimator>();
         var near = AtlasObject(animator.transform, "Near", new[] { "Idle_1" }, "200");
@@ -127,8 +94,8 @@ public class WorldTests
         Fresh.Start();
         var flag = new GameObject("Flag");
         flag.AddComponent<FlatlasStandaloneObject>();
-        var frame1 = Child(flag.transform, "Frame 1");
-        var frame2 = Child(flag.transform, "Frame 2");
+        var frame1 = Fresh.Child(flag.transform, "Frame 1");
+        var frame2 = Fresh.Child(flag.transform, "Frame 2");
         frame1.SetActive(false);
         frame2.SetActive(false);
         flag.SendMessage("EnableFrameObject", "Frame 2", SendMessageOptions.RequireReceiver);
@@ -148,14 +115,14 @@ public class WorldTests
     {
         Fresh.Start();
         Random.InitState(3);
-        var camera = CreateCamera(new Vector3(0, 0, -10));
+        var camera = Fresh.MainCamera(new Vector3(0, 0, -10));
         camera.gameObject.AddComponent<WindManager>().strengthCurve = AnimationCurve.Linear(0, 1, 1, 1);
         var tree = new GameObject("Tree");
-        var stem = Child(tree.transform, "Stem");
+        var stem = Fresh.Child(tree.transform, "Stem");
         var body = Body(stem);
         stem.AddComponent<ApplyForceController>().components = new[] { stem.AddComponent<ApplyForce>() };
         stem.AddComponent<WindListener>();
-        var leaves = Child(tree.transform, "Leaves");
+        var leaves = Fresh.Child(tree.transform, "Leaves");
         leaves.SetActive(false);
         var sprite = leaves.AddComponent<SpriteRenderer>();
         sprite.sprite = Sprite.Create(new Texture2D(64, 128), new Rect(0, 0, 64, 128), new Vector2(0.5f, 0), 64);
@@ -189,7 +156,7 @@ public class WorldTests
     public void EventsTriggersSwipesAndShapingMoveBodies()
     {
         Fresh.Start();
-        CreateCamera(new Vector3(0, 0, -10));
+        Fresh.MainCamera(new Vector3(0, 0, -10));
         new GameObject("Game Controller").AddComponent<GameController>();
 
         var sign = new GameObject("Sign");
@@ -199,8 +166,8 @@ public class WorldTests
         var doorBody = Body(door);
         var push = door.AddComponent<ApplyForceDuration>();
         push.duration = 0.5f;
-        Set(push, "direction", new Vector3(1, 0, 0));
-        Set(push, "strength", 2f);
+        Fresh.SetField(push, "direction", new Vector3(1, 0, 0));
+        Fresh.SetField(push, "strength", 2f);
         push.startEvent.Initialize(signVisible, "becameVisible");
         door.SetActive(true);
 
@@ -219,11 +186,11 @@ public class WorldTests
         hill.gameObject.AddComponent<SplineEvents>();
         var post = new GameObject("Post");
         post.AddComponent<StayOnSpline>().Spline = hill;
-        var lantern = Child(post.transform, "Lantern");
+        var lantern = Fresh.Child(post.transform, "Lantern");
         var lanternBody = Body(lantern);
         var torque = lantern.AddComponent<ApplyTorque>();
-        Set(torque, "direction", new Vector3(0, 0, 1));
-        Set(torque, "strength", 50f);
+        Fresh.SetField(torque, "direction", new Vector3(0, 0, 1));
+        Fresh.SetField(torque, "strength", 50f);
         lantern.AddComponent<ApplyTorqueController>().components = new[] { torque };
 
         var buoy = new GameObject("Buoy");
@@ -264,15 +231,15 @@ public class WorldTests
     public void WaterMeshesAreBuiltAndTheShadowWaveFollowsTheBoat()
     {
         Fresh.Start();
-        CreateCamera(new Vector3(0, 0, -10));
+        Fresh.MainCamera(new Vector3(0, 0, -10));
         var shadow = new GameObject("Boat Shadow");
-        var wave = Child(shadow.transform, "Wave");
+        var wave = Fresh.Child(shadow.transform, "Wave");
         wave.SetActive(false);
         wave.AddComponent<MeshFilter>();
         var waveRenderer = wave.AddComponent<MeshRenderer>();
         wave.AddComponent<Wave>();
         var boat = new GameObject("Boat");
-        Set(wave.AddComponent<ShadowMovementWaves>(), "target", boat.transform);
+        Fresh.SetField(wave.AddComponent<ShadowMovementWaves>(), "target", boat.transform);
         wave.SetActive(true);
 
         var radial = new GameObject("Pond");
@@ -312,16 +279,16 @@ public class WorldTests
     public void WaterfallMakesRoomForRocksAndFingers()
     {
         Fresh.Start();
-        CreateCamera(new Vector3(0, -5, -10));
+        Fresh.MainCamera(new Vector3(0, -5, -10));
         var controller = new GameObject("Game Controller");
         controller.AddComponent<GameController>();
         controller.AddComponent<InputManager>();
         var splash = EngineHost.CreatePrefab("Splash");
-        Child(splash.transform, "Left Edge");
-        Child(splash.transform, "Right Edge");
-        Child(splash.transform, "Cloud Particles").AddComponent<ParticleSystem>();
+        Fresh.Child(splash.transform, "Left Edge");
+        Fresh.Child(splash.transform, "Right Edge");
+        Fresh.Child(splash.transform, "Cloud Particles").AddComponent<ParticleSystem>();
 
-        var waterfall = Child(new GameObject("River").transform, "Waterfall");
+        var waterfall = Fresh.Child(new GameObject("River").transform, "Waterfall");
         waterfall.SetActive(false);
         waterfall.AddComponent<MeshFilter>();
         waterfall.AddComponent<MeshRenderer>().sharedMaterials = new[] { Material(), Material() };
@@ -330,9 +297,9 @@ public class WorldTests
         quad.uv = new[] { new Vector2(0, 1), new Vector2(1, 1), new Vector2(1, 0), new Vector2(0, 0) };
         quad.triangles = new[] { 0, 1, 3, 3, 1, 2 };
         waterfall.AddComponent<MeshCollider>().sharedMesh = quad;
-        Child(Child(waterfall.transform, "Collider Rocks").transform, "Rock").AddComponent<WaterfallCollider>();
-        Child(Child(waterfall.transform, "Visuals Main").transform, "Waves").AddComponent<ParticleSystemRenderer>();
-        var effects = Child(waterfall.transform, "Visuals Effects").transform;
+        Fresh.Child(Fresh.Child(waterfall.transform, "Collider Rocks").transform, "Rock").AddComponent<WaterfallCollider>();
+        Fresh.Child(Fresh.Child(waterfall.transform, "Visuals Main").transform, "Waves").AddComponent<ParticleSystemRenderer>();
+        var effects = Fresh.Child(waterfall.transform, "Visuals Effects").transform;
         waterfall.AddComponent<WaterfallGPUInteractable>().fingerParticlesPrefab = splash;
         waterfall.SetActive(true);
         Fresh.Frames(1);
@@ -370,7 +337,7 @@ public class WorldTests
         Line("Spline", ropeB.transform, new Vector3(10, 2, 0), new Vector3(20, 2, 0));
 
         var prefab = EngineHost.CreatePrefab("Bob");
-        var birdObject = Child(prefab.transform, "Bird");
+        var birdObject = Fresh.Child(prefab.transform, "Bird");
         var body = birdObject.AddComponent<Rigidbody>();
         body.isKinematic = true;
         body.useGravity = false;
@@ -380,7 +347,7 @@ public class WorldTests
         var path = Line("Path", prefab.transform, Vector3.zero, Vector3.zero, Vector3.zero);
         bird.nodes = path.splineNodesArray.Select(n => n.gameObject).ToArray();
         bird.nodes[2].AddComponent<StayOnSpline>();
-        bird.target = Child(prefab.transform, "Target");
+        bird.target = Fresh.Child(prefab.transform, "Target");
         var follow = bird.target.AddComponent<SplineAnimator>();
         follow.spline = path;
         follow.speed = 0.5f;
@@ -390,7 +357,7 @@ public class WorldTests
         var birds = flock.AddComponent<BirdController>();
         birds.ropes = new[] { ropeA, ropeB };
         birds.birdAmount = 1;
-        Set(birds, "birdPrefab", prefab);
+        Fresh.SetField(birds, "birdPrefab", prefab);
         birds.yThreshold = 0.5f;
         birds.flyEnableRate = 1;
         birds.velocity = 10;
@@ -417,14 +384,14 @@ public class WorldTests
         var element = EngineHost.CreatePrefab("Element");
         element.AddComponent<HingeJoint>();
         var bridge = new GameObject("Bridge").transform;
-        var start = Child(bridge, "Start");
+        var start = Fresh.Child(bridge, "Start");
         start.AddComponent<Rigidbody>().isKinematic = true;
-        var end = Child(bridge, "End");
+        var end = Fresh.Child(bridge, "End");
         end.transform.position = new Vector3(6, 0, 0);
         end.AddComponent<Rigidbody>().isKinematic = true;
-        var ropeObject = Child(bridge, "Rope");
+        var ropeObject = Fresh.Child(bridge, "Rope");
         ropeObject.SetActive(false);
-        var splineObject = Child(ropeObject.transform, "Spline");
+        var splineObject = Fresh.Child(ropeObject.transform, "Spline");
         splineObject.AddComponent<Spline>();
         splineObject.AddComponent<SplineMesh>();
         var rope = ropeObject.AddComponent<Rope>();
@@ -453,16 +420,16 @@ public class WorldTests
     {
         Fresh.Start();
         Random.InitState(5);
-        CreateCamera(new Vector3(0, 0, -10));
+        Fresh.MainCamera(new Vector3(0, 0, -10));
         var bolt = new GameObject("Bolt").AddComponent<LightningBoltPrefabScript>();
         bolt.TrunkWidthRange = new RangeOfFloats { Minimum = 1, Maximum = 2 };
         var storm = new GameObject("Storm");
         storm.SetActive(false);
         var weather = storm.AddComponent<ThunderAndLightning>();
         weather.LightningBoltScript = bolt;
-        weather.startPoint = Child(storm.transform, "Top").transform;
+        weather.startPoint = Fresh.Child(storm.transform, "Top").transform;
         weather.startPoint.position = new Vector3(0, 10, 20);
-        weather.endPoint = Child(storm.transform, "Ground").transform;
+        weather.endPoint = Fresh.Child(storm.transform, "Ground").transform;
         weather.endPoint.position = new Vector3(0, -10, 20);
         weather.ThunderSoundsNormal = weather.ThunderSoundsIntense = new[] { AudioClip.Create("Thunder", 88200, 1, 44100, false) };
         storm.SetActive(true);
@@ -519,7 +486,7 @@ public class WorldTests
     public void PartsAreStreamedInAheadOfTheCameraAndOutBehindIt()
     {
         Fresh.Start();
-        var camera = CreateCamera(new Vector3(0, 0, -10));
+        var camera = Fresh.MainCamera(new Vector3(0, 0, -10));
         var hills = new[] { StreamedHill(0), StreamedHill(150), StreamedHill(150), StreamedHill(300), StreamedHill(-300, true) };
         camera.gameObject.AddComponent<StreamManager>().streamables = hills;
         System.Func<string> modes = () => string.Join(",", hills.Select(h => h.GetComponent<SplineMeshHill>().updateMode == SplineMeshHill.UpdateMode.DontUpdate ? "off" : "on"));
@@ -539,14 +506,14 @@ public class WorldTests
     {
         Fresh.Start();
         Random.InitState(2);
-        var camera = CreateCamera(new Vector3(0, 0, -10));
+        var camera = Fresh.MainCamera(new Vector3(0, 0, -10));
         var parts = new RepeatPart[3];
         for (int i = 0; i < parts.Length; i++)
         {
             var go = new GameObject("Part " + i);
             go.transform.position = new Vector3(i * 20, 0, 0);
             parts[i] = go.AddComponent<RepeatPart>();
-            Set(parts[i], "width", 20f);
+            Fresh.SetField(parts[i], "width", 20f);
             parts[i].visualWidth = 20;
         }
         new GameObject("Repeat").AddComponent<RepeatManager>();
@@ -563,7 +530,7 @@ public class WorldTests
     public void ParallaxScalesDepthAroundTheCamera()
     {
         Fresh.Start();
-        var camera = CreateCamera(new Vector3(0, 0, -10));
+        var camera = Fresh.MainCamera(new Vector3(0, 0, -10));
         camera.orthographic = true;
         var mountains = new GameObject("Mountains");
         mountains.transform.position = new Vector3(10, 5, 75);
@@ -583,7 +550,7 @@ public class WorldTests
         var character = new GameObject("Character");
         character.tag = "Character";
         var animator = character.AddComponent<Animator>();
-        var visuals = Child(character.transform, "Visuals").AddComponent<MeshRenderer>();
+        var visuals = Fresh.Child(character.transform, "Visuals").AddComponent<MeshRenderer>();
         visuals.sharedMaterial = Material();
         visuals.sharedMaterial.SetFloat(ShaderProperyIDs._DrawnAnimationDisplaceDistance, 0.4f);
         var onEnter = ScriptableObject.CreateInstance<AdaptDisplaceDistance>();
@@ -599,7 +566,7 @@ public class WorldTests
     public void BoatEnteringTheWaterTakesTheLakeLine()
     {
         Fresh.Start();
-        CreateCamera(new Vector3(0, 0, -10)).gameObject.AddComponent<MoveTo>();
+        Fresh.MainCamera(new Vector3(0, 0, -10)).gameObject.AddComponent<MoveTo>();
         new GameObject("Game Controller").AddComponent<GameController>();
         var shore = Line("Shore", null, new Vector3(-20, 0, 0), new Vector3(-10, 0, 0));
         var character = new GameObject("Character");
@@ -609,8 +576,8 @@ public class WorldTests
         boat.SetActive(false);
         boat.transform.position = new Vector3(0, 3, 0);
         boat.AddComponent<ConfigurableJoint>();
-        Child(boat.transform, "Weight").AddComponent<FixedJoint>();
-        Child(boat.transform, "Hull").AddComponent<BoxCollider>();
+        Fresh.Child(boat.transform, "Weight").AddComponent<FixedJoint>();
+        Fresh.Child(boat.transform, "Hull").AddComponent<BoxCollider>();
         boat.AddComponent<DraggableEvents>();
         var deck = Line("Deck", boat.transform, new Vector3(-1, 3, 0), new Vector3(1, 3, 0)).gameObject;
         deck.AddComponent<SplineEvents>();
