@@ -26,9 +26,5 @@ namespace UnityEngine.Audio
 
     public class AudioMixerGroup : Object
     {
-        // Host-facing: groups are parts of mixer assets in the engine; here the host makes them.
-        public AudioMixerGroup()
-        {
-        }
     }
 }

@@ -7,12 +7,7 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-        Switch = 32
+        Android = 11
     }
 
     public enum OperatingSystemFamily

@@ -1,4 +1,4 @@
-// Stand-in for the engine's LayerMask (UnityEngine): bit mask of layers, with the project's layer names at fixed indices.
+// Stand-in for the engine's LayerMask (UnityEngine): layer indices and bit masks, with the project's layer names at fixed indices.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -13,13 +13,6 @@ namespace UnityEngine
             { "Dynamic", 13 }, { "Static", 14 }, { "Sheep", 15 }, { "Interactive", 16 }, { "Interaction Block", 17 },
             { "Draggable", 18 }, { "Boat", 19 }
         };
-
-        private int m_Mask;
-
-        public int value { get => m_Mask; set => m_Mask = value; }
-
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
-        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
         public static int NameToLayer(string layerName) => layerName != null && layers.TryGetValue(layerName, out int layer) ? layer : -1;
 

@@ -6,8 +6,6 @@ namespace UnityEngine
 {
     public struct Quaternion : IEquatable<Quaternion>
     {
-        public const float kEpsilon = 0.000001f;
-
         public float x;
         public float y;
         public float z;
@@ -127,20 +125,6 @@ namespace UnityEngine
             return (float)degrees;
         }
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
-        {
-            double mag = Math.Sqrt((double)axis.x * axis.x + (double)axis.y * axis.y + (double)axis.z * axis.z);
-            if (mag < Vector3.kEpsilon)
-            {
-                return identity;
-            }
-            double half = angle * Math.PI / 360.0;
-            double s = Math.Sin(half) / mag;
-            return new Quaternion((float)(axis.x * s), (float)(axis.y * s), (float)(axis.z * s), (float)Math.Cos(half));
-        }
-
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
             Vector3 f = Vector3.Normalize(forward);
@@ -251,9 +235,6 @@ namespace UnityEngine
                 (xy + wz) * point.x + (1f - (xx + zz)) * point.y + (yz - wx) * point.z,
                 (xz - wy) * point.x + (yz + wx) * point.y + (1f - (xx + yy)) * point.z);
         }
-
-        public static bool operator ==(Quaternion lhs, Quaternion rhs) => Dot(lhs, rhs) > 1f - kEpsilon;
-        public static bool operator !=(Quaternion lhs, Quaternion rhs) => !(lhs == rhs);
 
         public bool Equals(Quaternion other) => x == other.x && y == other.y && z == other.z && w == other.w;
         public override bool Equals(object other) => other is Quaternion q && Equals(q);

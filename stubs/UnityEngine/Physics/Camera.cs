@@ -4,9 +4,7 @@ namespace UnityEngine
     public enum TransparencySortMode
     {
         Default = 0,
-        Perspective = 1,
-        Orthographic = 2,
-        CustomAxis = 3
+        Orthographic = 2
     }
 
     // Looks along its transform's forward (+Z); position and rotation only, scale is ignored.

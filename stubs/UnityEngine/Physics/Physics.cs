@@ -234,8 +234,6 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider => m_Collider;
-        public Transform transform => m_Collider == null ? null : m_Collider.transform;
-        public Rigidbody rigidbody => m_Collider == null ? null : m_Collider.attachedRigidbody;
         public Vector2 textureCoord => m_UV;
     }
 

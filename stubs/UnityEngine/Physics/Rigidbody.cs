@@ -21,9 +21,7 @@ namespace UnityEngine
         FreezeRotationX = 16,
         FreezeRotationY = 32,
         FreezeRotationZ = 64,
-        FreezePosition = 14,
-        FreezeRotation = 112,
-        FreezeAll = 126
+        FreezeRotation = 112
     }
 
     // Torque acts on a unit inertia per unit mass (no inertia tensor); the centre of mass is the
@@ -132,12 +130,6 @@ namespace UnityEngine
             return sleeping;
         }
 
-        public void Sleep()
-        {
-            sleeping = true;
-            m_Velocity = Vector3.zero;
-            m_AngularVelocity = Vector3.zero;
-        }
 
         public void WakeUp()
         {

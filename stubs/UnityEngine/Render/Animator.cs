@@ -165,9 +165,7 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) { Set(StringToHash(name), AnimatorControllerParameterType.Bool, value ? 1f : 0f); }
         public void SetBool(int id, bool value) { Set(id, AnimatorControllerParameterType.Bool, value ? 1f : 0f); }
-        public void SetFloat(string name, float value) { Set(StringToHash(name), AnimatorControllerParameterType.Float, value); }
         public void SetFloat(int id, float value) { Set(id, AnimatorControllerParameterType.Float, value); }
-        public void SetInteger(string name, int value) { Set(StringToHash(name), AnimatorControllerParameterType.Int, value); }
         public void SetInteger(int id, int value) { Set(id, AnimatorControllerParameterType.Int, value); }
         public void SetTrigger(string name) { Set(StringToHash(name), AnimatorControllerParameterType.Trigger, 1f); }
         public void SetTrigger(int id) { Set(id, AnimatorControllerParameterType.Trigger, 1f); }

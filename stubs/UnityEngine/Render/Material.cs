@@ -81,16 +81,12 @@ namespace UnityEngine
         public void SetFloat(int nameID, float value) { props[nameID] = value; }
         public float GetFloat(int nameID) { object v; return props.TryGetValue(nameID, out v) && v is float f ? f : 0f; }
         public void SetColor(int nameID, Color value) { props[nameID] = value; }
-        public Color GetColor(int nameID) { object v; return props.TryGetValue(nameID, out v) && v is Color c ? c : default(Color); }
-        public void SetVector(int nameID, Vector4 value) { props[nameID] = value; }
-        public Vector4 GetVector(int nameID) { object v; return props.TryGetValue(nameID, out v) && v is Vector4 c ? c : default(Vector4); }
         public void SetTexture(int nameID, Texture value) { props[nameID] = value; }
         public void SetTexture(string name, Texture value) { props[Shader.PropertyToID(name)] = value; }
         public Texture GetTexture(int nameID) { object v; return props.TryGetValue(nameID, out v) ? v as Texture : null; }
         public void SetVectorArray(int nameID, Vector4[] values) { props[nameID] = (Vector4[])values.Clone(); }
         public void EnableKeyword(string keyword) { keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
         public bool SetPass(int pass) { return true; }
     }
 
@@ -101,10 +97,7 @@ namespace UnityEngine
         public void SetFloat(int nameID, float value) { props[nameID] = value; }
         public float GetFloat(int nameID) { object v; return props.TryGetValue(nameID, out v) && v is float f ? f : 0f; }
         public void SetColor(int nameID, Color value) { props[nameID] = value; }
-        public Color GetColor(int nameID) { object v; return props.TryGetValue(nameID, out v) && v is Color c ? c : default(Color); }
         public void SetVector(int nameID, Vector4 value) { props[nameID] = value; }
-        public Vector4 GetVector(int nameID) { object v; return props.TryGetValue(nameID, out v) && v is Vector4 c ? c : default(Vector4); }
         public void SetTexture(int nameID, Texture value) { props[nameID] = value; }
-        public Texture GetTexture(int nameID) { object v; return props.TryGetValue(nameID, out v) ? v as Texture : null; }
     }
 }

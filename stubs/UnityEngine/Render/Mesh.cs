@@ -6,11 +6,7 @@ namespace UnityEngine
 {
     public enum MeshTopology
     {
-        Triangles = 0,
-        Quads = 2,
-        Lines = 3,
-        LineStrip = 4,
-        Points = 5
+        Triangles = 0
     }
 
     public sealed class Mesh : Object
@@ -52,8 +48,6 @@ namespace UnityEngine
         }
 
         public Vector2[] uv { get { return GetUV(0); } set { SetUV(0, value); } }
-        public Vector2[] uv2 { get { return GetUV(1); } set { SetUV(1, value); } }
-        public Vector2[] uv3 { get { return GetUV(2); } set { SetUV(2, value); } }
 
         // All triangle indices of every submesh; setting makes a single submesh.
         public int[] triangles
@@ -123,9 +117,6 @@ namespace UnityEngine
             RecalculateBounds();
         }
 
-        public int[] GetIndices(int submesh) { return (int[])subIndices[submesh].Clone(); }
-        public int[] GetTriangles(int submesh) { return subTopology[submesh] == MeshTopology.Triangles ? GetIndices(submesh) : new int[0]; }
-        public MeshTopology GetTopology(int submesh) { return subTopology[submesh]; }
 
         public void RecalculateBounds()
         {

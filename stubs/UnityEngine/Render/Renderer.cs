@@ -7,25 +7,19 @@ namespace UnityEngine.Rendering
     public enum ShadowCastingMode
     {
         Off = 0,
-        On = 1,
-        TwoSided = 2,
-        ShadowsOnly = 3
+        On = 1
     }
 
     public enum LightProbeUsage
     {
         Off = 0,
-        BlendProbes = 1,
-        UseProxyVolume = 2,
-        CustomProvided = 4
+        BlendProbes = 1
     }
 
     public enum ReflectionProbeUsage
     {
         Off = 0,
-        BlendProbes = 1,
-        BlendProbesAndSkybox = 2,
-        Simple = 3
+        BlendProbes = 1
     }
 }
 
@@ -33,9 +27,7 @@ namespace UnityEngine
 {
     public enum MotionVectorGenerationMode
     {
-        Camera = 0,
-        Object = 1,
-        ForceNoMotion = 2
+        Object = 1
     }
 
     public class Renderer : Component

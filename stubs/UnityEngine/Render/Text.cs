@@ -20,8 +20,6 @@ namespace UnityEngine
         public Font font;
         public Color color;
         public int fontSize;
-        public float lineSpacing;
-        public bool richText;
         public float scaleFactor;
         public Vector2 generationExtents;
         public Vector2 pivot;
@@ -30,10 +28,6 @@ namespace UnityEngine
     public sealed class TextGenerator
     {
         UICharInfo[] chars = new UICharInfo[0];
-
-        public TextGenerator()
-        {
-        }
 
         public TextGenerator(int initialCapacity)
         {

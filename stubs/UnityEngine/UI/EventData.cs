@@ -6,22 +6,13 @@ namespace UnityEngine.EventSystems
         public BaseEventData(EventSystem eventSystem)
         {
         }
-
-        public bool used { get; private set; }
-
-        public void Use()
-        {
-            used = true;
-        }
     }
 
     public class PointerEventData : BaseEventData
     {
         public enum InputButton
         {
-            Left = 0,
-            Right = 1,
-            Middle = 2
+            Left = 0
         }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
@@ -35,7 +26,6 @@ namespace UnityEngine.EventSystems
         public InputButton button { get; set; }
         public bool dragging { get; set; }
         public bool eligibleForClick { get; set; }
-        public int clickCount { get; set; }
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
@@ -49,13 +39,7 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public float distance;
         public Vector3 worldPosition;
         public Vector2 screenPosition;
-
-        public bool isValid
-        {
-            get { return gameObject != null; }
-        }
     }
 }

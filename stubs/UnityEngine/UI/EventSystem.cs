@@ -63,11 +63,6 @@ namespace UnityEngine.EventSystems
             return HostPointerOverGameObject;
         }
 
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return HostPointerOverGameObject;
-        }
-
         protected override void OnEnable()
         {
             base.OnEnable();

@@ -42,11 +42,6 @@ namespace UnityEngine.Events
             return m_PersistentCalls[index].methodName;
         }
 
-        public void RemoveAllListeners()
-        {
-            m_RuntimeCalls.Clear();
-        }
-
         // Host-facing: wires a persistent call as the inspector would. The public method is found by name on the
         // target; it gets the event's argument if it takes one (dynamic), otherwise no argument.
         public void AddPersistentListener(Object target, string methodName)
