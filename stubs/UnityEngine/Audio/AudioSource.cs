@@ -69,15 +69,22 @@ namespace UnityEngine
             get { return looping; }
             set
             {
-                double pos;
-                if (Active(out pos) && AudioSettings.dspTime >= startDsp)
-                {
-                    startPos = pos;
-                    startDsp = AudioSettings.dspTime;
-                }
+                KeepPosition();
                 looping = value;
             }
         }
+
+        // Restarts the position count from where playback is now, so a changed setting applies from here on.
+        void KeepPosition()
+        {
+            double pos;
+            if (Active(out pos) && AudioSettings.dspTime >= startDsp)
+            {
+                startPos = pos;
+                startDsp = AudioSettings.dspTime;
+            }
+        }
+
         public float volume { get; set; } = 1f;
         public float spatialBlend { get; set; }
         public float panStereo { get; set; }
@@ -106,12 +113,7 @@ namespace UnityEngine
             get { return currentPitch; }
             set
             {
-                double pos;
-                if (Active(out pos) && AudioSettings.dspTime >= startDsp)
-                {
-                    startPos = pos;
-                    startDsp = AudioSettings.dspTime;
-                }
+                KeepPosition();
                 currentPitch = value;
             }
         }
