@@ -135,18 +135,20 @@ public class Intersector : PoolActive<Intersector>
             if (neighbour != null)
                 neighbour.neighbours.Remove(this);
         }
+        neighbours.Clear();
         ResetIntersections();
     }
 
     /// <summary>
     /// Makes the neighbourhood mutual, so that an update of either side finds the pair's
-    /// crossings, and updates the data.
+    /// crossings, and updates the data. Neighbours that have not started yet gather their own
+    /// when they do, so their lists are left empty until then.
     /// </summary>
     public virtual void Initialize()
     {
         foreach (Intersector neighbour in neighbours)
         {
-            if (neighbour != null && !neighbour.neighbours.Contains(this))
+            if (neighbour != null && neighbour.started && !neighbour.neighbours.Contains(this))
                 neighbour.neighbours.Add(this);
         }
 

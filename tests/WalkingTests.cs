@@ -204,6 +204,29 @@ public class WalkingTests
     }
 
     [Fact]
+    public void EveryPairOfCrossingHillsIsJoinedWhateverOrderTheyStartIn()
+    {
+        Character character = null;
+        Spline meadow = null, ridge = null, summit = null;
+        Load(() =>
+        {
+            meadow = Hill("Meadow", new Vector3(-10, 0, 0), new Vector3(10, 0, 0));
+            ridge = Hill("Ridge", new Vector3(-2, -4, 3), new Vector3(8, 4, 3));
+            summit = Hill("Summit", new Vector3(2, 3.6f, 6), new Vector3(14, 3.6f, 6));
+            character = Walker<Character>("Character", meadow, -6);
+            character.gameObject.SetActive(true);
+        });
+        Intersection onSummit = Assert.Single(summit.GetComponent<Intersector>().intersections.Values);
+        Assert.Same(ridge, onSummit.other.Spline);
+
+        Tap(new Vector3(12, 3.6f, 6));
+        Assert.True(character.moving);
+        Assert.True(Until(() => !character.moving));
+        Assert.Same(summit, character.Spline);
+        AssertNear(new Vector3(12, 3.6f, 6), character.transform.position, 0.1f);
+    }
+
+    [Fact]
     public void OnlyShortStillTapsOnFreeGroundSendTheCharacter()
     {
         Character character = null;
