@@ -226,6 +226,8 @@ public class GameState
 		set
 		{
 			gameState.settings.musicVolume = value;
+			if (mainMix)
+				mainMix.SetFloat( "MusicVolume", CalculateLogarithmicVolume( value ) );
 			GameState.SaveGameState ();
 		}
 	}
@@ -236,6 +238,8 @@ public class GameState
 		set
 		{
 			gameState.settings.sfxVolume = value;
+			if (mainMix)
+				mainMix.SetFloat( "SFXVolume", CalculateLogarithmicVolume( value ) );
 			GameState.SaveGameState ();
 		}
 	}
@@ -427,6 +431,8 @@ public class GameState
 		{
 			Debug.Log("Applying Settings: res: " + resolution.width + " x " + resolution.height + " @ " + resolution.refreshRate
 				+ " fullscreen: " + fullScreen + " vSync: " + vSync + " antialiaing: " + AntiAliasing);
+			Screen.SetResolution(resolution.width, resolution.height, fullScreen, resolution.refreshRate);
+			QualitySettings.vSyncCount = vSync ? 1 : 0;
 			QualitySettings.antiAliasing = AntiAliasing;
 			GameState.MusicVolume = musicVolume;
 			GameState.SFXVolume = sfxVolume;

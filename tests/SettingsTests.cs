@@ -47,6 +47,7 @@ public class SettingsTests
     {
         public Row music, res, full, vsync;
         public GameObject apply, cancel, panel;
+        public AudioMixer mixer;
     }
 
     static Menu OpenMenu()
@@ -62,6 +63,7 @@ public class SettingsTests
         line.AddComponent<Text>();
         var menu = Ui("Settings");
         var music = AddRow(menu.transform, PCSettings.Type.Music, line);
+        AddRow(menu.transform, PCSettings.Type.SoundEffects, line);
         var res = AddRow(menu.transform, PCSettings.Type.Resolution, line);
         var full = AddRow(menu.transform, PCSettings.Type.Fullscreen, line);
         var vsync = AddRow(menu.transform, PCSettings.Type.VSync, line);
@@ -79,11 +81,11 @@ public class SettingsTests
         applier.resetScreenPanel = panel;
         menu.SetActive(true);
         EngineHost.Step(2);
-        return new Menu { music = music, res = res, full = full, vsync = vsync, apply = apply, cancel = cancel, panel = panel };
+        return new Menu { music = music, res = res, full = full, vsync = vsync, apply = apply, cancel = cancel, panel = panel, mixer = mixer };
     }
 
     [Fact]
-    public void ScreenAndVolumeChosenWithButtonsAndKeysAreShownAndStored()
+    public void ScreenAndVolumeChosenWithButtonsAndKeysAreShownStoredAndApplied()
     {
         string folder = Fresh.Start();
         var m = OpenMenu();
@@ -112,12 +114,26 @@ public class SettingsTests
         Assert.Equal(2560, saved.resolution.width);
         Assert.False(saved.fullScreen);
         Assert.False(saved.vSync);
+        Assert.Equal((2560, 1440, false, 0), (Screen.width, Screen.height, Screen.fullScreen, QualitySettings.vSyncCount));
+        float volume;
+        Assert.True(m.mixer.GetFloat("SFXVolume", out volume));
+        Assert.Equal(0.31f, volume, 2);      // 8 of 10: log10(8.2) of the -60..6 dB range
 
         Fresh.Click(m.music.right);      // volumes take effect at once, without Apply
         Fresh.Click(m.music.right);
         Assert.Equal(1f, lines[9].color.a);
         Assert.False(m.apply.activeSelf);
         Assert.Equal(10, Fresh.SavedGameState(folder).settings.musicVolume);
+        Assert.True(m.mixer.GetFloat("MusicVolume", out volume));
+        Assert.Equal(6f, volume, 4);
+
+        Fresh.Click(m.res.left);         // a change nobody confirms is reverted when the countdown runs out
+        Fresh.Click(m.full.right);
+        Fresh.PressKey(KeyCode.Return);
+        Assert.Equal((1920, true), (Screen.width, Screen.fullScreen));
+        Fresh.Frames(16 * 60);
+        Assert.False(m.panel.activeSelf);
+        Assert.Equal((2560, 1440, false), (Screen.width, Screen.height, Screen.fullScreen));
     }
 
     [Fact]

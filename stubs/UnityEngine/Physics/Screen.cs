@@ -1,4 +1,4 @@
-// Stand-in for the engine's Screen and QualitySettings (UnityEngine): screen size and density set by the host, display modes and quality values kept as data.
+// Stand-in for the engine's Screen and QualitySettings (UnityEngine): screen size and density set by the host or SetResolution, display modes and quality values kept as data.
 namespace UnityEngine
 {
     public sealed class Screen
@@ -23,6 +23,12 @@ namespace UnityEngine
         static Resolution Mode(int width, int height)
         {
             return new Resolution { width = width, height = height, refreshRate = 60 };
+        }
+
+        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
+        {
+            SetSize(width, height);
+            fullScreen = fullscreen;
         }
 
         // ---- Host-facing part: the window size and density the game sees. ----
