@@ -20,8 +20,12 @@ public static class Fresh
         string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
         EngineHost.PersistentDataPath = folder;
+        GooglePlayGames.PlayGamesPlatform.SavedGamesFolder = folder + "-saved-games";
         SetStatic(typeof(GameState), "_gameState", null);
         SetStatic(typeof(LevelLoader), "currentVariantSceneName", null);
+        SetStatic(typeof(GameStateSyncManager), "syncService", null);
+        SetStatic(typeof(GooglePlayGameStateSyncService), "authenticated", false);
+        SetStatic(typeof(GooglePlayGameStateSyncService), "initialized", false);
         return folder;
     }
 

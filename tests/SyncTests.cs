@@ -1,33 +1,50 @@
-using System;
+using System.IO;
 using System.Reflection;
+using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class SyncTests : IDisposable
+public class SyncTests
 {
     static readonly FieldInfo service = typeof(GameStateSyncManager).GetField("syncService", BindingFlags.Static | BindingFlags.NonPublic);
-
-    // The manager's service is static: each test starts and ends without one, as a new run of the program does.
-    public SyncTests()
-    {
-        service.SetValue(null, null);
-    }
-
-    public void Dispose()
-    {
-        service.SetValue(null, null);
-    }
 
     static GameState.SyncedData Data(int progress, int current, long ticks = 0)
     {
         return new GameState.SyncedData { levelProgress = progress, currentLevel = current, ticks = ticks };
     }
 
+    /// <summary>The saved game every device of the player reads and writes.</summary>
+    static string CloudSave()
+    {
+        Directory.CreateDirectory(PlayGamesPlatform.SavedGamesFolder);
+        return Path.Combine(PlayGamesPlatform.SavedGamesFolder, "omj-save");
+    }
+
+    [Fact]
+    public void BootMergesAFurtherDevicesSaveUploadsItAndLoadsItsLevel()
+    {
+        string folder = Fresh.Start();
+        File.WriteAllText(Path.Combine(folder, "GameState.omj"), "{\"levelProgress\":3,\"currentLevel\":3}");
+        File.WriteAllText(CloudSave(), JsonUtility.ToJson(Data(4, 4, 100)));
+
+        Fresh.BootIntoTheSavedLevel();
+
+        Assert.Equal("04 Lanterns", SceneManager.GetActiveScene().name);
+        Assert.True(GameStateSyncManager.IsInitialized());
+        var saved = Fresh.SavedGameState(folder);
+        Assert.Equal((4, 4, true), (saved.levelProgress, saved.currentLevel, saved.autoSync));
+        // The level start syncs again: the local copy is now the later one and goes up.
+        var uploaded = JsonUtility.FromJson<GameState.SyncedData>(File.ReadAllText(CloudSave()));
+        Assert.Equal((4, 4), (uploaded.levelProgress, uploaded.currentLevel));
+        Assert.True(uploaded.ticks > 100);
+    }
+
     [Fact]
     public void BootWithRefusedSignInTurnsAutoSyncOffAndStillLoadsTheLevel()
     {
         string folder = Fresh.Start();
+        PlayGamesPlatform.RefuseSignIn = true;
 
         Fresh.BootIntoTheSavedLevel();
 
@@ -35,6 +52,7 @@ public class SyncTests : IDisposable
         Assert.False(GameStateSyncManager.IsInitialized());
         Assert.False(Fresh.SavedGameState(folder).autoSync);
         Assert.Contains(EngineHost.Log, line => line.Contains("GameState initialization failed authentication failed"));
+        Assert.False(File.Exists(CloudSave()));
     }
 
     [Fact]
@@ -52,15 +70,15 @@ public class SyncTests : IDisposable
         LevelLoader.LoadLevel("02 Meadow");
         Fresh.Frames(10);
         Fresh.LevelGameController(list);
-        service.SetValue(null, new DummyGameStateSyncService());
+        GameStateSyncManager.Initialize(() => { }, error => { });
         Fresh.Frames(1);
 
         EngineHost.SetFocus(true);
         Fresh.Frames(100);
         Assert.Equal("02 Meadow", SceneManager.GetActiveScene().name);
 
-        // The state another device left (applied by an earlier sync) names a further level.
-        GameState.ApplySyncedData(Data(4, 4));
+        // Another device uploads a further level meanwhile.
+        File.WriteAllText(CloudSave(), JsonUtility.ToJson(Data(4, 4, 100)));
         EngineHost.SetFocus(true);
         Fresh.Frames(20);
         Assert.Equal("02 Meadow", SceneManager.GetActiveScene().name);
@@ -106,7 +124,7 @@ public class SyncTests : IDisposable
     }
 
     [Fact]
-    public void SignInButtonShowsTheStateAndRefusedSignInTurnsAutoSyncOff()
+    public void SignInButtonSignsOutAndInAndShowsTheState()
     {
         string folder = Fresh.Start();
         var list = Fresh.BootIntoTheSavedLevel();
@@ -119,33 +137,24 @@ public class SyncTests : IDisposable
         button.signInObject = signIn;
         button.signOutObject = signOut;
         buttonObject.SetActive(true);
+        Assert.True(signOut.activeSelf);
+        Assert.False(signIn.activeSelf);
+
+        button.SignOut();
+        Assert.False(PlayGamesPlatform.Instance.IsAuthenticated());
+        Assert.False(Fresh.SavedGameState(folder).autoSync);
         Assert.True(signIn.activeSelf);
         Assert.False(signOut.activeSelf);
 
-        // A second start with AutoSync off does not try to sign in; the button's sign-in tries again and is refused.
+        // A second start with AutoSync off does not try to sign in; the button's sign-in does.
         EngineHost.Log.Clear();
         controller.StartCoroutine(GameStateSyncManager.InitializeAndLoad());
         Fresh.Frames(1);
-        Assert.Contains(EngineHost.Log, line => line.Contains("GameState post sync"));
         Assert.Contains(EngineHost.Log, line => line.Contains("AutoSync is disabled"));
         button.SignIn();
-        Assert.False(GameStateSyncManager.IsInitialized());
-        Assert.False(Fresh.SavedGameState(folder).autoSync);
-        Assert.True(signIn.activeSelf);
-
-        service.SetValue(null, new DummyGameStateSyncService());
-        button.SignIn();
+        Assert.True(GameStateSyncManager.IsInitialized());
+        Assert.True(Fresh.SavedGameState(folder).autoSync);
         Assert.True(signOut.activeSelf);
         Assert.False(signIn.activeSelf);
-        button.SignOut();
-        Assert.False(GameStateSyncManager.IsInitialized());
-        Assert.True(signIn.activeSelf);
-        Assert.Contains(EngineHost.Log, line => line.Contains("signing out of dummy sync service"));
-
-        // Signing out of the Google service turns AutoSync off and saves it.
-        GameState.AutoSync = true;
-        service.SetValue(null, new GooglePlayGameStateSyncService());
-        button.SignOut();
-        Assert.False(Fresh.SavedGameState(folder).autoSync);
     }
 }

@@ -1,5 +1,6 @@
-// Stand-in for the Google Play Games plug-in (sign-in and saved games): there is no account here, so nobody is signed in and saved-game calls report AuthenticationError.
+// Stand-in for the Google Play Games plug-in (sign-in and saved games): a plain local player is signed in when the game asks, unless the host refuses it; saved games are files in one folder under the system's temp folder.
 using System;
+using System.IO;
 
 namespace GooglePlayGames.BasicApi
 {
@@ -92,6 +93,12 @@ namespace GooglePlayGames
     {
         private static PlayGamesPlatform instance;
 
+        // ---- Host-facing part (not a plug-in API): refuse the sign-in; the folder of the saved games. ----
+        public static bool RefuseSignIn;
+        public static string SavedGamesFolder;
+
+        private bool authenticated;
+
         public static bool DebugLogEnabled { get; set; }
 
         public static PlayGamesPlatform Instance
@@ -108,43 +115,94 @@ namespace GooglePlayGames
 
         public PlayGamesClientConfiguration Configuration { get; private set; }
 
-        public ISavedGameClient SavedGame { get; } = new RefusingSavedGameClient();
+        public ISavedGameClient SavedGame { get; } = new FolderSavedGameClient();
 
         public static void InitializeInstance(PlayGamesClientConfiguration configuration)
         {
             Instance.Configuration = configuration;
         }
 
+        // Makes the plug-in's local player the one UnityEngine.Social signs in.
         public static PlayGamesPlatform Activate()
         {
+            UnityEngine.Social.active = new LocalPlayer();
             return Instance;
         }
 
         public bool IsAuthenticated()
         {
-            return false;
+            return authenticated;
         }
 
         public void SignOut()
         {
+            authenticated = false;
         }
 
-        // Every saved-game request fails: nobody is signed in.
-        private class RefusingSavedGameClient : ISavedGameClient
+        internal static void ResetInternal()
+        {
+            instance = null;
+            RefuseSignIn = false;
+            SavedGamesFolder = null;
+        }
+
+        private class LocalPlayer : UnityEngine.SocialPlatforms.ILocalUser
+        {
+            public bool authenticated { get { return Instance.authenticated; } }
+
+            public void Authenticate(Action<bool> callback)
+            {
+                Authenticate((success, message) => callback?.Invoke(success));
+            }
+
+            public void Authenticate(Action<bool, string> callback)
+            {
+                Instance.authenticated = !RefuseSignIn;
+                callback?.Invoke(Instance.authenticated, RefuseSignIn ? "The sign-in was refused." : null);
+            }
+        }
+
+        private class SavedGameFile : ISavedGameMetadata
+        {
+            public string Path;
+        }
+
+        // A saved game is the file of its name in the folder; nobody signed in gets AuthenticationError.
+        private class FolderSavedGameClient : ISavedGameClient
         {
             public void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
             {
-                callback(SavedGameRequestStatus.AuthenticationError, null);
+                if (!Instance.authenticated)
+                {
+                    callback(SavedGameRequestStatus.AuthenticationError, null);
+                    return;
+                }
+                string folder = SavedGamesFolder ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-standin-saved-games");
+                Directory.CreateDirectory(folder);
+                callback(SavedGameRequestStatus.Success, new SavedGameFile { Path = System.IO.Path.Combine(folder, filename) });
             }
 
             public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback)
             {
-                completedCallback(SavedGameRequestStatus.AuthenticationError, new byte[0]);
+                SavedGameFile game = metadata as SavedGameFile;
+                if (game == null || !Instance.authenticated)
+                {
+                    completedCallback(SavedGameRequestStatus.AuthenticationError, new byte[0]);
+                    return;
+                }
+                completedCallback(SavedGameRequestStatus.Success, File.Exists(game.Path) ? File.ReadAllBytes(game.Path) : new byte[0]);
             }
 
             public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
             {
-                callback(SavedGameRequestStatus.AuthenticationError, null);
+                SavedGameFile game = metadata as SavedGameFile;
+                if (game == null || !Instance.authenticated)
+                {
+                    callback(SavedGameRequestStatus.AuthenticationError, null);
+                    return;
+                }
+                File.WriteAllBytes(game.Path, updatedBinaryData);
+                callback(SavedGameRequestStatus.Success, game);
             }
         }
     }

@@ -21,7 +21,7 @@ namespace UnityEngine
         // Set by Application.Quit; the frame in which it is set ends with OnApplicationQuit.
         public static bool QuitRequested { get; internal set; }
 
-        // Destroys every object (DontDestroyOnLoad ones and prefabs too) and clears scenes, time, input, quit flag and logs.
+        // Destroys every object (DontDestroyOnLoad ones and prefabs too) and clears scenes, time, input, quit flag, logs and the sign-in.
         public static void Reset()
         {
             Engine.Reset();
@@ -39,6 +39,8 @@ namespace UnityEngine
             Log.Clear();
             OpenedUrls.Clear();
             EventSystems.EventSystem.HostPointerOverGameObject = false;
+            Social.active = null;
+            GooglePlayGames.PlayGamesPlatform.ResetInternal();
         }
 
         // The build-settings scene list; the first one is the active scene the host fills before stepping.

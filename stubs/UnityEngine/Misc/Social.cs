@@ -1,4 +1,4 @@
-// Stand-in for the engine's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms): no account here, so sign-in is refused.
+// Stand-in for the engine's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms): the active platform's local user (a plug-in's Activate sets it); with none, sign-in is refused.
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -18,7 +18,10 @@ namespace UnityEngine
     {
         static readonly ILocalUser refusing = new RefusingLocalUser();
 
-        public static ILocalUser localUser { get { return refusing; } }
+        // The local user of the platform a plug-in activated; null until then.
+        internal static ILocalUser active;
+
+        public static ILocalUser localUser { get { return active ?? refusing; } }
 
         sealed class RefusingLocalUser : ILocalUser
         {
