@@ -11,7 +11,7 @@ public static class Scenes
 {
     public static readonly string[] BuildScenes =
     {
-        LevelLoader.InstanceLevelName, "Variant Loader", "02 Meadow", "03 River", "04 Lanterns", "05 Ending",
+        LevelLoader.InstanceLevelName, "Variant Loader", "01 Meadow", "02 River", "03 Lanterns", "04 Ending",
     };
 
     /// <summary>Sets the scene list and creates the first scene's boot object, as the engine does on start.</summary>

@@ -7,7 +7,7 @@ using Xunit;
 
 public class AnalyticsTests
 {
-    const string Level = "02 Meadow";
+    const string Level = "01 Meadow";
 
     /// <summary>A fresh run in the level scene, half-second frames so the timings are exact.</summary>
     static void Start()
@@ -74,17 +74,17 @@ public class AnalyticsTests
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameAnalytics>());
         Assert.Equal(new[]
         {
-            "progression:Start:Level:02 Meadow:Progression",
-            "design:Level:Time:Completed:02 Meadow:3.5",
-            "design:Level:Hills Shaped:Completed:02 Meadow:0",
-            "design:Level:Memory Time:Completed:02 Meadow:0.5",
-            "progression:Complete:Level:02 Meadow:Progression:4",
-            "design:Camera Target:Time:Completed:02 Meadow:Overview:2",
-            "design:Camera Target:Time:Completed:02 Meadow:Bridge:1",
-            "design:Camera Target:Activations:02 Meadow:Overview:1",
-            "design:Camera Target:Activations:02 Meadow:Bridge:1",
-            "design:Hill:Terraform Shaped:Completed:02 Meadow:Hills.Hill A:2",
-            "design:Hill:Terraform Shaped:Completed:02 Meadow:Hills.Hill B:0",
+            "progression:Start:Level:01 Meadow:Progression",
+            "design:Level:Time:Completed:01 Meadow:3.5",
+            "design:Level:Hills Shaped:Completed:01 Meadow:0",
+            "design:Level:Memory Time:Completed:01 Meadow:0.5",
+            "progression:Complete:Level:01 Meadow:Progression:4",
+            "design:Camera Target:Time:Completed:01 Meadow:Overview:2",
+            "design:Camera Target:Time:Completed:01 Meadow:Bridge:1",
+            "design:Camera Target:Activations:01 Meadow:Overview:1",
+            "design:Camera Target:Activations:01 Meadow:Bridge:1",
+            "design:Hill:Terraform Shaped:Completed:01 Meadow:Hills.Hill A:2",
+            "design:Hill:Terraform Shaped:Completed:01 Meadow:Hills.Hill B:0",
         }, GameAnalytics.RecordedEvents);
         Assert.Equal(1, LevelStats.numLevels);
     }
@@ -112,10 +112,10 @@ public class AnalyticsTests
         Application.Quit();
         EngineHost.Step();
         string recorded = Recorded();
-        Assert.Contains("design:Level:Time:Aborted:02 Meadow:2.5", recorded);
-        Assert.Contains("design:Camera Target:Abort Screen:02 Meadow:Bridge\n", recorded);
-        Assert.Contains("progression:Fail:Level:02 Meadow:Progression:2", recorded);
-        Assert.Contains("design:Camera Target:Time:Aborted:02 Meadow:Bridge:1.5", recorded);
+        Assert.Contains("design:Level:Time:Aborted:01 Meadow:2.5", recorded);
+        Assert.Contains("design:Camera Target:Abort Screen:01 Meadow:Bridge\n", recorded);
+        Assert.Contains("progression:Fail:Level:01 Meadow:Progression:2", recorded);
+        Assert.Contains("design:Camera Target:Time:Aborted:01 Meadow:Bridge:1.5", recorded);
         Assert.EndsWith("design:Session:Time:1.5\ndesign:Session:Levels:0", recorded);
     }
 
@@ -185,8 +185,8 @@ public class AnalyticsTests
             AnalyticsManager.LoggingEnabled = false;
         }
 
-        Assert.Contains(EngineHost.Log, line => line.Contains("Analytics Event 'Camera Target':") && line.Contains("'Abort Screen:02 Meadow:none'"));
-        Assert.Contains(EngineHost.Log, line => line.Contains("Analytics Event 'Level:02 Meadow:Progression':") && line.Contains("'Abort'") && line.Contains(": 1"));
+        Assert.Contains(EngineHost.Log, line => line.Contains("Analytics Event 'Camera Target':") && line.Contains("'Abort Screen:01 Meadow:none'"));
+        Assert.Contains(EngineHost.Log, line => line.Contains("Analytics Event 'Level:01 Meadow:Progression':") && line.Contains("'Abort'") && line.Contains(": 1"));
         Assert.Empty(GameAnalytics.RecordedEvents);
     }
 

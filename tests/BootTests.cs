@@ -14,8 +14,8 @@ public class BootTests
         Scenes.Boot();
         Fresh.Frames(300);
 
-        Assert.Equal("03 River", SceneManager.GetActiveScene().name);
-        Assert.Contains(EngineHost.Log, line => line.Contains("Finished loading scene '03 River'"));
+        Assert.Equal("03 Lanterns", SceneManager.GetActiveScene().name);
+        Assert.Contains(EngineHost.Log, line => line.Contains("Finished loading scene '03 Lanterns'"));
         var saved = JsonUtility.FromJson<GameState>(File.ReadAllText(Path.Combine(folder, "GameState.omj")));
         Assert.Equal(3, saved.currentLevel);
         Assert.False(EngineHost.QuitRequested);
@@ -29,7 +29,7 @@ public class BootTests
         Scenes.Boot();
         Fresh.Frames(300);
 
-        Assert.Equal("02 Meadow", SceneManager.GetActiveScene().name);
-        Assert.Equal(2, GameState.CurrentLevel);
+        Assert.Equal("01 Meadow", SceneManager.GetActiveScene().name);
+        Assert.Equal(1, GameState.CurrentLevel);
     }
 }

@@ -25,9 +25,9 @@ public class LevelsTests
         Fresh.Frames(300);
 
         Assert.Equal(1, finished);
-        Assert.Equal("03 River", SceneManager.GetActiveScene().name);
-        Assert.Equal(2, Fresh.SavedGameState(folder).levelProgress);
-        Assert.Equal(3, Fresh.SavedGameState(folder).currentLevel);
+        Assert.Equal("02 River", SceneManager.GetActiveScene().name);
+        Assert.Equal(1, Fresh.SavedGameState(folder).levelProgress);
+        Assert.Equal(2, Fresh.SavedGameState(folder).currentLevel);
     }
 
     [Fact]
@@ -44,23 +44,23 @@ public class LevelsTests
 
         Fresh.Tap();
         Fresh.Frames(300);
-        Assert.Equal("02 Meadow", SceneManager.GetActiveScene().name);
+        Assert.Equal("01 Meadow", SceneManager.GetActiveScene().name);
 
         canvas.enabled = true;
         Fresh.Tap();
         Fresh.Frames(300);
-        Assert.Equal("03 River", SceneManager.GetActiveScene().name);
+        Assert.Equal("02 River", SceneManager.GetActiveScene().name);
 
         // From the last scene in the build list, the next level wraps to the start level.
-        list.LoadLevel("05 Ending");
+        list.LoadLevel("04 Ending");
         Fresh.Frames(300);
         Fresh.LevelGameController(list);
         new GameObject("Tap").AddComponent<LoadNextLevelOnTap>();
         Fresh.Frames(1);
         Fresh.Tap();
         Fresh.Frames(300);
-        Assert.Equal("02 Meadow", SceneManager.GetActiveScene().name);
-        Assert.Equal(2, GameState.CurrentLevel);
+        Assert.Equal("01 Meadow", SceneManager.GetActiveScene().name);
+        Assert.Equal(1, GameState.CurrentLevel);
     }
 
     [Fact]
@@ -68,9 +68,9 @@ public class LevelsTests
     {
         Fresh.Start();
         var list = Fresh.BootIntoTheSavedLevel();
-        list.levelColors[2].colorIn = Color.red;
-        list.levelColors[2].colorOut = Color.blue;
-        list.levelColors[3].colorIn = Color.green;
+        list.levelColors[1].colorIn = Color.red;
+        list.levelColors[1].colorOut = Color.blue;
+        list.levelColors[2].colorIn = Color.green;
         Fresh.LevelGameController(list);
         var fadeIn = new GameObject("Fade In").AddComponent<Image>();
         fadeIn.gameObject.AddComponent<PickLevelColor>().inOrOut = PickLevelColor.LevelColorMode.colorIn;
@@ -104,8 +104,8 @@ public class LevelsTests
         string folder = Fresh.Start();
         File.WriteAllText(Path.Combine(folder, "GameState.omj"), "{\"levelProgress\":3,\"currentLevel\":4}");
         var list = Fresh.BootIntoTheSavedLevel();
-        Assert.Equal("04 Lanterns", SceneManager.GetActiveScene().name);
-        Assert.Equal("04 Lanterns", list.FirstUnfinishedLevel());
+        Assert.Equal("04 Ending", SceneManager.GetActiveScene().name);
+        Assert.Equal("04 Ending", list.FirstUnfinishedLevel());
         var controller = Fresh.LevelGameController(list);
         int aborted = 0;
         controller.levelAborted.AddListener(() => aborted++);
@@ -116,7 +116,7 @@ public class LevelsTests
         list.LoadPreviousLevel();
         Fresh.Frames(300);
         Assert.Equal(1, aborted);
-        Assert.Equal("03 River", SceneManager.GetActiveScene().name);
+        Assert.Equal("03 Lanterns", SceneManager.GetActiveScene().name);
         Assert.Equal(3, Fresh.SavedGameState(folder).currentLevel);
 
         // Finishing an earlier level keeps the progress; reloading directly restarts the same scene.
@@ -124,15 +124,15 @@ public class LevelsTests
         Assert.Equal(4, GameState.LevelProgress);
         list.ReloadLevel(true);
         Fresh.Frames(100);
-        Assert.Equal("03 River", SceneManager.GetActiveScene().name);
+        Assert.Equal("03 Lanterns", SceneManager.GetActiveScene().name);
         Assert.Null(Object.FindObjectOfType<GameController>());
 
         // With every level finished the last entry is offered; an unknown current level falls back to the start level.
         GameState.UnlockAllLevels();
-        Assert.Equal("05 Ending", list.FirstUnfinishedLevel());
+        Assert.Equal("04 Ending", list.FirstUnfinishedLevel());
         GameState.LevelStarted(9);
         Assert.Null(list.GetLevelName(9));
-        Assert.Equal("02 Meadow", list.CurrentLevel());
+        Assert.Equal("01 Meadow", list.CurrentLevel());
     }
 
     // ---- Job 4: main menu ----
@@ -170,11 +170,11 @@ public class LevelsTests
     public void MenuUnlocksByProgressSelectsOnFirstTapAndLoadsOnTheSecond()
     {
         string folder = Fresh.Start();
-        File.WriteAllText(Path.Combine(folder, "GameState.omj"), "{\"levelProgress\":3,\"currentLevel\":3}");
+        File.WriteAllText(Path.Combine(folder, "GameState.omj"), "{\"levelProgress\":2,\"currentLevel\":2}");
         var list = Fresh.BootIntoTheSavedLevel();
-        var menu = Menu(list, 5, out var buttons);
+        var menu = Menu(list, 4, out var buttons);
 
-        Assert.Equal(new[] { true, true, true, true, false }, System.Array.ConvertAll(buttons, b => b.interactable));
+        Assert.Equal(new[] { true, true, true, false }, System.Array.ConvertAll(buttons, b => b.interactable));
 
         menu.SetLevelButtonSelected(buttons[1]);
         menu.SetLevelButtonSelected(buttons[2]);
@@ -182,12 +182,12 @@ public class LevelsTests
         Assert.True(buttons[2].GetComponent<Animator>().GetBool("Selected"));
         menu.SetLevelButtonSelected(buttons[2]);
         Fresh.Frames(100);
-        Assert.Equal("03 River", SceneManager.GetActiveScene().name);
+        Assert.Equal("02 River", SceneManager.GetActiveScene().name);
 
         menu.SetLevelButtonSelected(buttons[2]);
         Fresh.Frames(300);
-        Assert.Equal("04 Lanterns", SceneManager.GetActiveScene().name);
-        Assert.Equal(4, Fresh.SavedGameState(folder).currentLevel);
+        Assert.Equal("03 Lanterns", SceneManager.GetActiveScene().name);
+        Assert.Equal(3, Fresh.SavedGameState(folder).currentLevel);
     }
 
     [Fact]

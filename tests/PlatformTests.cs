@@ -220,12 +220,12 @@ public class PlatformTests
 
         Fresh.PressKey(KeyCode.Alpha4);
         Fresh.Frames(100);
-        Assert.Equal("02 Meadow", SceneManager.GetActiveScene().name);
+        Assert.Equal("01 Meadow", SceneManager.GetActiveScene().name);
         Input.SetKey(KeyCode.L, true);
         Fresh.PressKey(KeyCode.Alpha4);
         Input.SetKey(KeyCode.L, false);
         Fresh.Frames(300);
-        Assert.Equal("04 Lanterns", SceneManager.GetActiveScene().name);
+        Assert.Equal("04 Ending", SceneManager.GetActiveScene().name);
 
         // An open feedback form keeps the keys for its text fields.
         var form = Fresh.Inactive("Feedback");
@@ -279,9 +279,9 @@ public class PlatformTests
         GameObject selection = Menu(5, 3);
         Transform levels = selection.transform.Find("Levels");
         Transform checkpoints = selection.transform.Find("Checkpoints");
-        Assert.Equal("02 Meadow", Label(levels.GetChild(0)).text);
+        Assert.Equal("01 Meadow", Label(levels.GetChild(0)).text);
         Assert.Equal(Color.green, levels.GetChild(0).GetComponent<Image>().color);
-        Assert.Equal("05 Ending", Label(levels.GetChild(3)).text);
+        Assert.Equal("04 Ending", Label(levels.GetChild(3)).text);
         Assert.Equal(Color.white, levels.GetChild(3).GetComponent<Image>().color);
         Assert.False(levels.GetChild(4).gameObject.activeSelf);
         Assert.Equal("2", Label(checkpoints.GetChild(1)).text);
@@ -294,7 +294,7 @@ public class PlatformTests
 
         Menu(2, 0).transform.Find("Levels").GetChild(1).GetComponent<Button>().onClick.Invoke();
         Fresh.Frames(300);
-        Assert.Equal("03 River", SceneManager.GetActiveScene().name);
+        Assert.Equal("02 River", SceneManager.GetActiveScene().name);
     }
 
     [Fact]

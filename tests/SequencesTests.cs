@@ -122,7 +122,7 @@ public class SequencesTests
     {
         Fresh.Start();
         Fresh.BootIntoTheSavedLevel();
-        Assert.Equal("02 Meadow", SceneManager.GetActiveScene().name);
+        Assert.Equal("01 Meadow", SceneManager.GetActiveScene().name);
         Level();
         var character = Walker("Character", 0.1f);
         var zoom = cam.gameObject.AddComponent<SpeedZoom>();
@@ -196,13 +196,13 @@ public class SequencesTests
         Assert.True(controller.videoPlayer.isPlaying);
         Fresh.Frames(60);
         Fresh.Tap();
-        Assert.Equal("02 Meadow", SceneManager.GetActiveScene().name);
+        Assert.Equal("01 Meadow", SceneManager.GetActiveScene().name);
         controller.ReadyForNextLevel();
         Assert.True(winCanvas.enabled);
 
         Fresh.Tap();
         Fresh.Frames(300);
-        Assert.Equal("03 River", SceneManager.GetActiveScene().name);
+        Assert.Equal("02 River", SceneManager.GetActiveScene().name);
     }
 
     [Fact]

@@ -30,7 +30,7 @@ public class SyncTests
 
         Fresh.BootIntoTheSavedLevel();
 
-        Assert.Equal("04 Lanterns", SceneManager.GetActiveScene().name);
+        Assert.Equal("04 Ending", SceneManager.GetActiveScene().name);
         Assert.True(GameStateSyncManager.IsInitialized());
         var saved = Fresh.SavedGameState(folder);
         Assert.Equal((4, 4, true), (saved.levelProgress, saved.currentLevel, saved.autoSync));
@@ -48,7 +48,7 @@ public class SyncTests
 
         Fresh.BootIntoTheSavedLevel();
 
-        Assert.Equal("02 Meadow", SceneManager.GetActiveScene().name);
+        Assert.Equal("01 Meadow", SceneManager.GetActiveScene().name);
         Assert.False(GameStateSyncManager.IsInitialized());
         Assert.False(Fresh.SavedGameState(folder).autoSync);
         Assert.Contains(EngineHost.Log, line => line.Contains("GameState initialization failed authentication failed"));
@@ -67,7 +67,7 @@ public class SyncTests
                 Scenes.CreateLevelLoaderScene();
         };
         var list = Fresh.LevelListOfTheBuildScenes();
-        LevelLoader.LoadLevel("02 Meadow");
+        LevelLoader.LoadLevel("01 Meadow");
         Fresh.Frames(10);
         Fresh.LevelGameController(list);
         GameStateSyncManager.Initialize(() => { }, error => { });
@@ -75,15 +75,15 @@ public class SyncTests
 
         EngineHost.SetFocus(true);
         Fresh.Frames(100);
-        Assert.Equal("02 Meadow", SceneManager.GetActiveScene().name);
+        Assert.Equal("01 Meadow", SceneManager.GetActiveScene().name);
 
         // Another device uploads a further level meanwhile.
         File.WriteAllText(CloudSave(), JsonUtility.ToJson(Data(4, 4, 100)));
         EngineHost.SetFocus(true);
         Fresh.Frames(20);
-        Assert.Equal("02 Meadow", SceneManager.GetActiveScene().name);
+        Assert.Equal("01 Meadow", SceneManager.GetActiveScene().name);
         Fresh.Frames(300);
-        Assert.Equal("04 Lanterns", SceneManager.GetActiveScene().name);
+        Assert.Equal("04 Ending", SceneManager.GetActiveScene().name);
         Assert.Equal(4, GameState.CurrentLevel);
     }
 
