@@ -41,6 +41,12 @@ public class LookAtOtherSide : MonoBehaviour {
     }
     
     public void StartTransition(Twosided to) {
+        currentRoad = to;
+        IsTransitioning = true;
+        MoveCameraTo camScript = camera.GetComponent<MoveCameraTo>();
+        camScript.finishEvent.AddListener(CameraMoved);
+        camScript.StartMove(((CameraTargetTwoSided)LevelStats.Instance.CameraTarget).other);
+        StartRotation();
     }
 
     private void StartRotation() {
@@ -111,7 +117,9 @@ public class LookAtOtherSide : MonoBehaviour {
         float t = spline.GetClosestPointParam(pos, 3);
 
         // Mirrors the sideways offset for the opposite side.
-        characterMovement.offset.z *= -1;
+        Vector3 offset = characterMovement.CurrentOffset;
+        offset.z *= -1;
+        characterMovement.CurrentOffset = offset;
 
         characterMovement.Set(spline, t);
     }

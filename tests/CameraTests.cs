@@ -121,6 +121,46 @@ public class CameraTests
     }
 
     [Fact]
+    public void TwosidedTriggerReachedTurnsTheCameraAndTheCharacterToTheOtherSide()
+    {
+        Fresh.Start();
+        Level(new Vector3(0, 0, -10));
+        var look = cam.gameObject.AddComponent<LookAtOtherSide>();
+        var front = ground.gameObject.AddComponent<Twosided>();
+        var backRoad = Fresh.StraightSpline("Back Road", new Vector3(-10, 0, 0), new Vector3(30, 0, 0));
+        backRoad.transform.position = new Vector3(0, 0, 10);
+        backRoad.UpdateSpline();
+        var back = backRoad.gameObject.AddComponent<Twosided>();
+        back.front = false;
+        front.tag = back.tag = "Road";
+        var frontTarget = Place<CameraTargetTwoSided>("Front", new Vector3(0, 0, -10));
+        var backTarget = Place<CameraTargetTwoSided>("Back", new Vector3(10, 0, 20));
+        backTarget.transform.rotation = Quaternion.Euler(0, 180, 0);
+        frontTarget.other = backTarget;
+        backTarget.other = frontTarget;
+        var area = Place<BoxCollider>("Twosided Trigger", new Vector3(10, 0, 0));
+        area.isTrigger = true;
+        area.transform.SetParent(ground.transform);
+        area.gameObject.AddComponent<TwosidedTrigger>().other = back;
+        character.offset.z = 1;
+        Fresh.Frames(2);
+        Assert.False(back.enabled);
+
+        character.MoveTo(new SplinePosition(ground, 0.5f));
+        Assert.True(WalkingTests.Until(() => look.IsTransitioning));
+        Assert.False(gc.AllowMovement);
+        Assert.True(back.enabled);
+        Assert.False(front.enabled);
+        Assert.True(WalkingTests.Until(() => !look.IsTransitioning));
+        Assert.Equal(backTarget.transform.position, cam.transform.position);
+        Assert.Same(backTarget, LevelStats.Instance.CameraTarget);
+        Assert.Same(backRoad, character.Spline);
+        Assert.Equal(new Vector3(10, 0, 9), character.transform.position);
+        Assert.Equal(-1f, character.CurrentOffset.z);
+        Assert.True(gc.AllowMovement);
+    }
+
+    [Fact]
     public void CameraTurnsToTheTargetItMovesToAndSetsAtOnce()
     {
         Fresh.Start();
