@@ -37,6 +37,11 @@ public class AnimatedCursor : SingletonBehavior<AnimatedCursor>
 
     void Start()
     {
+        mouseDistances = new float[distancesBufferSize];
+        image = GetComponent<UnityEngine.UI.Image>();
+        fadeInColor = fadeOutColor = image.color;
+        fadeOutColor.a = 0f;
+
         // Deactivated at start, so Update only runs after something reactivates the object.
         gameObject.SetActive(false);
     }

@@ -33,6 +33,7 @@ public class EventPassthrough : MonoBehaviour, IPointerEnterHandler, IPointerExi
 	/// Pointer events bind here rather than to the base overload because this one is more specific.
 	/// </summary>
 	private void PassOn(EventTypes eventType, PointerEventData eventData) {
+		if ((events & eventType) == 0) return;
 		foreach (GameObject receiver in receivers) {
 			// With CheckOverlap on, a receiver without a collider or renderer still gets the
 			// event.

@@ -35,6 +35,19 @@ public class GeneralTapEvent : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        if (MainCamera.Behaviour != null)
+        {
+            MainCamera.Behaviour.onResolutionChange -= CalculateValidSpace;
+        }
+        if (InputManager.Instance != null)
+        {
+            InputManager.Instance.OnPointerDown -= OnPointerEvent;
+            InputManager.Instance.OnPointerUp -= OnPointerEvent;
+        }
+    }
+
     void CalculateValidSpace(int camWidth, int camHeight)
     {
         validPixelSpace = new Rect(validScreenSpace.xMin * camWidth, 
@@ -50,8 +63,8 @@ public class GeneralTapEvent : MonoBehaviour
 
     void OnPointerEvent(PointerData pointerData)
     {
-        // Subscriptions stay in place, so without checkActive the event still fires while the
-        // GameObject is inactive, as long as the component is enabled.
+        // Subscriptions stay in place until destroy, so without checkActive the event still fires
+        // while the GameObject is inactive, as long as the component is enabled.
         if ((checkActive && isActiveAndEnabled)
             || (!checkActive && enabled))
         {

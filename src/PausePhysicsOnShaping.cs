@@ -21,6 +21,14 @@ public class PausePhysicsOnShaping : MonoBehaviour
         SingletonBehavior<GameController>.Instance.shapingDone.AddListener(OnShapingFinished);
 	}
 
+	void OnDestroy ()
+	{
+		if (SingletonBehavior<GameController>.Instance != null) {
+			SingletonBehavior<GameController>.Instance.shapingStarted.RemoveListener(OnShapingStarted);
+			SingletonBehavior<GameController>.Instance.shapingDone.RemoveListener(OnShapingFinished);
+		}
+	}
+
 	void OnShapingStarted ()
 	{
 		// The guard stops a second start from saving the already kinematic state as the one to

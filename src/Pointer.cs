@@ -72,7 +72,7 @@ public class Pointer : MonoBehaviour
 
 			if(statusImage != null)
 			{
-				statusImage.enabled = statusImage.sprite != null;
+				statusImage.enabled = statusImage.sprite != null && _state != State.None;
 			}
 		}
 	}
@@ -106,6 +106,11 @@ public class Pointer : MonoBehaviour
 		{
 			statusImage.material = pointerMaterial;
 		}
+    }
+
+    void OnDestroy()
+    {
+        Destroy(pointerMaterial);
     }
 
     public bool FlipX

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.EventSystems;
 
-public class RotateByDragging : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerDownHandler
+public class RotateByDragging : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerDownHandler, IPointerUpHandler
 {
 	[Tooltip("turn this on if this crank should work while camera moves")]
 	public bool updateScreencenter = false;
@@ -70,13 +70,18 @@ public class RotateByDragging : MonoBehaviour, IBeginDragHandler, IDragHandler, 
 		// the object to the pointer.
 		initialAngle = AngleToUpVector(eventData.position) - transform.rotation.eulerAngles.z;
 
-		// The body's own settings are saved here and restored in OnEndDrag.
+		// The body's own settings are saved here and restored when the pointer is let go.
 		if(body != null) {
 			initialAngularDrag = body.angularDrag;
 			initialMaxAngularVelocity = body.maxAngularVelocity;
 			body.maxAngularVelocity = maxAngularVelocity;
 			body.angularDrag = angularDrag;
 		}
+	}
+
+	public void OnPointerUp(PointerEventData eventData)
+	{
+		OnEndDrag(eventData);
 	}
 
 	public void OnBeginDrag(PointerEventData eventData)

@@ -387,6 +387,7 @@ public class TerraformPoint : Terraform {
 			return;
 		}
 		outlineShown = true;
+		CancelInvoke("ResetOutlineColor");
 		StartCoroutine(FadeOutline(0, 1));
 	}
 

@@ -33,6 +33,9 @@ public class ToggleOutline : MonoBehaviour {
     public void HideOutline() {
         if (isActiveAndEnabled) {
             // if we hide right away, the outline line can be dragged off the object, which looks ugly
+            if (disableRendererRoutine != null) {
+                StopCoroutine(disableRendererRoutine);
+            }
             disableRendererRoutine = StartCoroutine(DisableRenderer());
         } else {
             outlineRenderer.enabled = false;

@@ -236,6 +236,13 @@ public class InputTests
         Touches((0, 1500, 500, TouchPhase.Ended));
         Assert.Equal(2, rightTaps);
         Assert.Equal(1, touchTaps);
+
+        // Once destroyed it hears no more taps, and the others still do.
+        Object.Destroy(right.gameObject);
+        Touches((0, 1500, 500, TouchPhase.Began));
+        Touches((0, 1500, 500, TouchPhase.Ended));
+        Assert.Equal((2, 2), (rightTaps, touchTaps));
+        Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("[Error]"));
     }
 
     [Fact]
@@ -251,6 +258,7 @@ public class InputTests
         var farTappable = far.AddComponent<Tappable>();
         var passthrough = new GameObject("Overlay").AddComponent<EventPassthrough>();
         passthrough.receivers = new[] { near, far };
+        passthrough.events = EventPassthrough.EventTypes.PointerDown | EventPassthrough.EventTypes.PointerClick;
         int nearTaps = 0, farTaps = 0;
         nearTappable.tapEvent.AddListener(t => nearTaps++);
         farTappable.tapEvent.AddListener(t => farTaps++);
@@ -261,6 +269,12 @@ public class InputTests
         Assert.Equal((1, 1), (nearTaps, farTaps));
 
         passthrough.CheckOverlap = true;
+        ExecuteEvents.Execute(passthrough.gameObject, Event(0, 960, 540), ExecuteEvents.pointerDownHandler);
+        ExecuteEvents.Execute(passthrough.gameObject, Event(0, 960, 540), ExecuteEvents.pointerClickHandler);
+        Assert.Equal((2, 1), (nearTaps, farTaps));
+
+        // Clicks left out of its events are not passed on.
+        passthrough.events = EventPassthrough.EventTypes.PointerDown;
         ExecuteEvents.Execute(passthrough.gameObject, Event(0, 960, 540), ExecuteEvents.pointerDownHandler);
         ExecuteEvents.Execute(passthrough.gameObject, Event(0, 960, 540), ExecuteEvents.pointerClickHandler);
         Assert.Equal((2, 1), (nearTaps, farTaps));
@@ -368,5 +382,14 @@ public class InputTests
 
         // The sprite cursor hides itself on this platform.
         Assert.False(cursor.activeSelf);
+
+        // Shown again, it fades out once the mouse rests, and Escape shows it at once.
+        cursor.SetActive(true);
+        for (int x = 0; x <= 600; x += 60)
+            Mouse(x, 0, false);
+        Fresh.Frames(150);
+        Assert.Equal(new Color(1f, 1f, 1f, 0f), cursor.GetComponent<Image>().color);
+        Fresh.PressKey(KeyCode.Escape);
+        Assert.Equal(Color.white, cursor.GetComponent<Image>().color);
     }
 }

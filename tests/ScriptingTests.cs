@@ -178,6 +178,17 @@ public class ScriptingTests
         Assert.Equal(0.25f, gear.transmission, 3);
         Assert.Equal(1f, door.transform.position.y, 3);
         Assert.Equal("ALAL", limits);
+
+        // A press let go without a drag frees the crank for the next pointer.
+        ExecuteEvents.Execute(crank, pointer, ExecuteEvents.pointerDownHandler);
+        ExecuteEvents.Execute(crank, pointer, ExecuteEvents.pointerUpHandler);
+        pointer = new PointerEventData(null) { pointerId = 1, position = pointer.position };
+        ExecuteEvents.Execute(crank, pointer, ExecuteEvents.pointerDownHandler);
+        ExecuteEvents.Execute(crank, pointer, ExecuteEvents.beginDragHandler);
+        for (int step = 31; step <= 80; step++)
+            DragTo(step);
+        Fresh.Frames(10);
+        Assert.Equal(0.5f, gear.transmission, 3);
     }
 
     [Fact]

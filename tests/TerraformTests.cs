@@ -353,6 +353,13 @@ public class TerraformTests
         Assert.Equal(1, innerRevoked);
         Assert.Equal(1f, inner.GetComponent<MeshRenderer>().sharedMaterials[0].GetFloat(ShaderProperyIDs._OutlineSwitch));
         Assert.False(loop.isPlaying);
+
+        // Without its pause component the crate is left alone by the next shaping.
+        Object.Destroy(crate.GetComponent<PausePhysicsOnShaping>());
+        Pointer(Screen(3f, 3f), false);
+        Drag(0f, 1.5f, new Vector2(0f, 0.5f));
+        Assert.Equal(2, started);
+        Assert.False(crate.isKinematic);
     }
 
     [Fact]

@@ -15,10 +15,10 @@ namespace Platform {
 
         /// <summary>
         /// Re-applies inspector edits at play time. Before the first scene load, input is still
-        /// null.
+        /// null and the load applies them.
         /// </summary>
         void OnValidate() {
-            if (Application.isPlaying) {
+            if (Application.isPlaying && input != null) {
                 input.Apply();
             }
         }

@@ -189,6 +189,12 @@ namespace UnityEngine
         {
             Engine.Invokes.Add(new Engine.Invocation(this, methodName, Time.s_Time + time));
         }
+
+        // Drops this behaviour's pending Invoke calls of the named method.
+        public void CancelInvoke(string methodName)
+        {
+            Engine.Invokes.RemoveAll(call => call.Target == this && call.Method == methodName);
+        }
     }
 
     public class ScriptableObject : Object
