@@ -30,7 +30,7 @@ public class BuildVersion : MonoBehaviour
 
 	public static string BuildString {
 		get {
-			return "v" + Version.Substring(0, 3) + " (built: " + Time + " UTC)" ;
+			return "v" + Version.Substring(0, Version.IndexOf('.', Version.IndexOf('.') + 1)) + " (built: " + Time + " UTC)" ;
 		}
 	}
 

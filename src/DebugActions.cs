@@ -94,8 +94,10 @@ public class DebugActions : MonoBehaviour
 	/// </summary>
 	[System.Diagnostics.Conditional("DEBUG"), System.Diagnostics.Conditional("DEVELOPMENT_BUILD")]
 	private void OnTap(Vector2 position) {
-		// The timeout is recorded in unscaled time so slow motion does not change it; clickCount
-		// is never reset here.
+		// The timeout is recorded in unscaled time so slow motion does not change it; a tap after
+		// it starts a new count.
+		if (Time.unscaledTime > clickCountTimeout)
+			clickCount = 0;
 		clickCountTimeout = Time.unscaledTime + CLICK_TIMEOUT;
 		clickCount++;
 

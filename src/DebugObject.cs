@@ -46,9 +46,9 @@ public class DebugObject : MonoBehaviour
         Transform transform = sphere.transform;
         //set transform of object
         transform.position = position;
-        // The primitive sphere has diameter 1, so this scale makes the diameter equal to radius,
-        // e.g. radius 2 gives diameter 2.
-        transform.localScale = new Vector3(radius, radius, radius);
+        // The primitive sphere has diameter 1, so this scale makes the diameter twice the radius,
+        // e.g. radius 2 gives diameter 4.
+        transform.localScale = new Vector3(radius, radius, radius) * 2;
         //automatically destroyed
         DebugObject debugObject = sphere.AddComponent<DebugObject>();
         debugObject.Timeout = lifeTime;

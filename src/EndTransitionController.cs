@@ -241,11 +241,11 @@ public class EndTransitionController : MonoBehaviour
 
     /// <summary>
     /// Waits until the animator is actually paused before resuming. This way a continue that
-    /// arrives before its pause is not lost.
+    /// arrives before its pause is not lost. With pauses skipped there is nothing to wait for.
     /// </summary>
     IEnumerator ContinueRoutine()
     {
-        while (animator.speed > 0f)
+        while (!skipPauses && animator.speed > 0f)
         {
             Debugger.Log("wanting to conintue but the animator wasn't paused. checking again next frame. t: " + Time.time);
             yield return null;

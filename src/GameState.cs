@@ -333,11 +333,12 @@ public class GameState
 		}
 		
 		// Null when the state is loaded before Initialize supplies a mixer. In that case the
-		// master volume is not set here.
+		// master and music volumes are not set here.
 		if (mainMix != null)
 		{
 			float newvolume = gameState.audioEnabled ? 0 : -80;
 			mainMix.SetFloat("MasterVolume", newvolume);
+			mainMix.SetFloat("MusicMasterVolume", gameState.musicEnabled ? 0 : -80);
 		}
 	}
 	

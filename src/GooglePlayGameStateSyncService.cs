@@ -83,6 +83,10 @@ public class GooglePlayGameStateSyncService : IGameStateSyncService
 		}
 
 		GetSavedGame((status, game) => {
+			if(status != SavedGameRequestStatus.Success) {
+				onError( "Error opening game: " + status );
+				return;
+			}
 			PlayGamesPlatform.Instance.SavedGame.ReadBinaryData(game, (loadedStatus, loadedBytes ) => {
 				if(loadedStatus == SavedGameRequestStatus.Success) {
 					if( loadedBytes.Length > 0 )
@@ -135,7 +139,10 @@ public class GooglePlayGameStateSyncService : IGameStateSyncService
 		
 		
 		GetSavedGame(( status, game ) => {
-			
+			if(status != SavedGameRequestStatus.Success) {
+				onError( "Error opening game: " + status );
+				return;
+			}
 			PlayGamesPlatform.Instance.SavedGame.CommitUpdate( game, updatedMetadata, savedData, (updateStatus, updateGame) => {
 				if(updateStatus == SavedGameRequestStatus.Success) {
 					onComplete();
@@ -144,8 +151,6 @@ public class GooglePlayGameStateSyncService : IGameStateSyncService
 				}
 			});
 		});
-		
-		onComplete();
 	}
 	
 	private void GetSavedGame( Action<SavedGameRequestStatus, ISavedGameMetadata> onLoaded )

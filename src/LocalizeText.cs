@@ -22,7 +22,7 @@ public class LocalizeText : MonoBehaviour
 
 	public String text {			
 		get { 
-			// Cached on first read; later reads never relocalize.
+			// Cached by Awake or the first read; later reads never relocalize.
 			if (_text == null) 
 				return _text = Localize();
 			return _text;
@@ -31,7 +31,7 @@ public class LocalizeText : MonoBehaviour
 
 	void Awake()
 	{
-		Localize();
+		_text = Localize();
 	}
 
 	public string Localize()

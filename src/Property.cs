@@ -166,6 +166,7 @@ public class Property<T> : Property
 	/// </summary>
 	public void Call()
 	{
+		CheckDirty();
 		// Only zero-parameter methods get Call.
 		if(!canCall)
 		{

@@ -242,6 +242,7 @@ public class LevelsTests
         Assert.False(GameState.HapticFeedback);
         Assert.Equal(3, GameState.CurrentLevel);
         Assert.True(nextMix.GetFloat("MasterVolume", out master) && master == -80f);
+        Assert.True(nextMix.GetFloat("MusicMasterVolume", out music) && music == -80f);
         Assert.Equal(8, GameState.CurrentSettings().musicVolume);
         Assert.True(File.Exists(Path.Combine(folder, "GameState.omj")));
         Fresh.LevelGameController(null);

@@ -198,7 +198,7 @@ public class PlatformTests
     {
         Fresh.Start();
         BootIntoTheFirstLevel();
-        new GameObject("Debug").AddComponent<DebugActions>();
+        var debug = new GameObject("Debug").AddComponent<DebugActions>();
         Fresh.Frames(2);
 
         Input.SetKey(KeyCode.LeftControl, true);
@@ -217,6 +217,16 @@ public class PlatformTests
         bool music = GameState.MusicEnabled;
         Fresh.PressKey(KeyCode.M);
         Assert.Equal(!music, GameState.MusicEnabled);
+
+        // Two slow taps, then a double tap in the top right corner opens the scene selection.
+        debug.sceneSelectionPrefab = EngineHost.CreatePrefab("Scene Selection");
+        var corner = new Vector2(Screen.width, Screen.height);
+        foreach (var tap in new[] { Vector2.zero, Vector2.zero, corner, corner })
+        {
+            debug.gameObject.SendMessage("OnTap", tap, SendMessageOptions.RequireReceiver);
+            Fresh.Frames(tap == corner ? 1 : 30);
+        }
+        Assert.NotNull(Fresh.Field(debug, "sceneSelection").GetValue(debug));
 
         Fresh.PressKey(KeyCode.Alpha4);
         Fresh.Frames(100);

@@ -96,6 +96,12 @@ public class ScriptingTests
         Assert.Equal(turned, wheel.transform.eulerAngles.z, 3);
         Assert.Equal("Untagged", tagged.tag);
         Assert.Equal(1, sent);
+
+        // A method wired by name, as the level loads it, is called on the first use.
+        var setTag = new Property<bool>();
+        Wire(setTag, tagged, "SetNewTag");
+        setTag.Call();
+        Assert.Equal("Road", tagged.tag);
     }
 
     [Fact]

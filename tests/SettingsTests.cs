@@ -238,6 +238,8 @@ public class SettingsTests
         Assert.Equal("Spielen", label.text);
         Assert.Same(font, label.font);
         Assert.Equal(16, label.fontSize);
+        Assert.Equal("Spielen", label.GetComponent<LocalizeText>().text);
+        Assert.Equal(16, label.fontSize);
         Assert.Equal("Quit", Label(loc, "Quit").text);
 
         EngineHost.SystemLanguage = SystemLanguage.Unknown;     // not mapped: American English

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using GooglePlayGames;
@@ -121,6 +122,25 @@ public class SyncTests
         args = new object[] { Data(5, 3, 0), Data(5, 4, 200), null };
         Assert.Equal(3, ((GameState.SyncedData)merge.Invoke(null, args)).currentLevel);
         Assert.True((bool)args[2]);
+    }
+
+    [Fact]
+    public void AnUploadCompletesOnceAndAFailedOpenReachesOnError()
+    {
+        Fresh.Start();
+        var sync = new GooglePlayGameStateSyncService();
+        sync.Initialize(() => { }, e => { });
+        int completed = 0;
+        var errors = new List<string>();
+        sync.UploadData(Data(2, 2), () => completed++, errors.Add);
+        Assert.Equal((1, 0), (completed, errors.Count));
+
+        // A file stands where the saved games' folder should be: the open fails, as with no network.
+        PlayGamesPlatform.SavedGamesFolder = CloudSave();
+        sync.UploadData(Data(3, 3), () => completed++, errors.Add);
+        sync.LoadRemoteData(data => completed++, errors.Add);
+        Assert.Equal(1, completed);
+        Assert.Equal(2, errors.Count);
     }
 
     [Fact]

@@ -39,19 +39,21 @@ namespace Platform.Native {
         }
 
         /// <summary>
-        /// Failures are only logged, so the caller cannot tell whether the save succeeded.
+        /// Failures are only logged, so the caller cannot tell whether the save succeeded; a failed
+        /// write leaves the last complete file in place.
         /// </summary>
         public static void WriteFile(string path, string content) {
             FileStream outStream = null;
             try {
-                // Create truncates an existing file, so a failed write can leave an empty or
-                // partial save.
-                outStream = System.IO.File.Create(path);
+                // The text goes to a temporary file that replaces the save only once it is
+                // complete, so a failed write cannot leave an empty or partial save.
+                outStream = System.IO.File.Create(path + ".tmp");
                 StreamWriter streamWriter = new StreamWriter(outStream);
                 streamWriter.Write(content);
                 // Closing the writer flushes the buffered text; without it the content may never
                 // reach disk.
                 streamWriter.Close();
+                System.IO.File.Move(path + ".tmp", path, true);
             }
             catch(Exception exception) {
                 Debugger.LogWarning("Save Game: " + exception.Message);

@@ -1,4 +1,4 @@
-// Stand-in for the Google Play Games plug-in (sign-in and saved games): a plain local player is signed in when the game asks, unless the host refuses it; saved games are files in one folder under the system's temp folder.
+// Stand-in for the Google Play Games plug-in (sign-in and saved games): a plain local player is signed in when the game asks, unless the host refuses it; saved games are files in one folder under the system's temp folder (a folder that cannot be made fails the open, as a network error would).
 using System;
 using System.IO;
 
@@ -41,6 +41,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
     public enum SavedGameRequestStatus
     {
         Success,
+        InternalError,
         AuthenticationError
     }
 
@@ -167,7 +168,7 @@ namespace GooglePlayGames
             public string Path;
         }
 
-        // A saved game is the file of its name in the folder; nobody signed in gets AuthenticationError.
+        // A saved game is the file of its name in the folder; nobody signed in gets AuthenticationError; no saved game (null) throws, as in the plug-in.
         private class FolderSavedGameClient : ISavedGameClient
         {
             public void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
@@ -178,12 +179,14 @@ namespace GooglePlayGames
                     return;
                 }
                 string folder = SavedGamesFolder ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-standin-saved-games");
-                Directory.CreateDirectory(folder);
+                try { Directory.CreateDirectory(folder); }
+                catch (IOException) { callback(SavedGameRequestStatus.InternalError, null); return; }
                 callback(SavedGameRequestStatus.Success, new SavedGameFile { Path = System.IO.Path.Combine(folder, filename) });
             }
 
             public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback)
             {
+                if (metadata == null) throw new ArgumentNullException(nameof(metadata));
                 SavedGameFile game = metadata as SavedGameFile;
                 if (game == null || !Instance.authenticated)
                 {
@@ -195,6 +198,7 @@ namespace GooglePlayGames
 
             public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
             {
+                if (metadata == null) throw new ArgumentNullException(nameof(metadata));
                 SavedGameFile game = metadata as SavedGameFile;
                 if (game == null || !Instance.authenticated)
                 {
