@@ -168,7 +168,7 @@ namespace GooglePlayGames
             public string Path;
         }
 
-        // A saved game is the file of its name in the folder; nobody signed in gets AuthenticationError; no saved game (null) throws, as in the plug-in.
+        // A saved game is the file of its name in the folder; nobody signed in gets AuthenticationError; no saved game (null) is refused with an exception.
         private class FolderSavedGameClient : ISavedGameClient
         {
             public void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
