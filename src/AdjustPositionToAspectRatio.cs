@@ -19,6 +19,7 @@ public class AdjustPositionToAspectRatio : MonoBehaviour {
     public ButtonCallback adjust18_9;
 
     private Vector3 offset = Vector3.zero;
+    private Vector3 appliedOffset = Vector3.zero;
 
     void OnEnable() {
         CalculateOffset();
@@ -57,9 +58,10 @@ public class AdjustPositionToAspectRatio : MonoBehaviour {
                 break;
         }
 
-        // Each call adds the offset again, so repeated enables or button presses move the object
-        // further every time.
-        newPosition += offset;
+        // Only the change from the offset applied last is added, so repeated enables or button
+        // presses do not move the object further.
+        newPosition += offset - appliedOffset;
+        appliedOffset = offset;
 
         switch (positionMode) {
             case PositionMode.Screen:

@@ -15,6 +15,7 @@ public class BoatController : MonoBehaviour
 		}
 		set
 		{
+			lakeLine = value;
 			// centre the boat around the lake line
 			Vector3 lakePosition = (value.Left + value.Right) / 2;
 
@@ -373,8 +374,12 @@ public class BoatController : MonoBehaviour
 		body.useGravity = false;
 		transform.rotation = Quaternion.identity;
 
-		// recreate horizontal anchor
+		// recreate horizontal anchor and apply the lake line to it again
 		CreateHorizontalAxis();
+		if (lakeLine != null)
+		{
+			LakeLine = lakeLine;
+		}
 
 		Collider collider = gameObject.GetComponent<Collider>();
 		if (collider != null)

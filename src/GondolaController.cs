@@ -73,8 +73,10 @@ public class GondolaController : MonoBehaviour {
 		// Pushes the nearest rope element at the hook toward the cabin, harder the further apart
 		// they are.
 		Vector3 forceTowardsControlPoint = cabin.position - hook.position;
-		// Inside FixedUpdate, Time.deltaTime returns the fixed step.
-		closestRopeBody.AddForceAtPosition(forceTowardsControlPoint * weight * Time.deltaTime, hook.position);
+		// Inside FixedUpdate, Time.deltaTime returns the fixed step. Without rope elements there is
+		// no body to push.
+		if (closestRopeBody != null)
+			closestRopeBody.AddForceAtPosition(forceTowardsControlPoint * weight * Time.deltaTime, hook.position);
 	}
 
 	IEnumerator FindClosestRopeElement() {

@@ -63,6 +63,8 @@ public class InterpolateCameraAlongMoveTo : MonoBehaviour {
 
 	public void OnFinished()
 	{
+		// A camera move that ended the interpolation keeps the camera where it put it.
+		if (!started) return;
 		started = false;
 
 		// Snaps the camera to the target because the squared alpha may never reach exactly 1.

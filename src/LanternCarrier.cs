@@ -71,6 +71,7 @@ public class LanternCarrier : MonoBehaviour
 
 	public void OnDisable()
 	{
+		if (mover == null) return;
 		mover.targetReached.RemoveListener(OnTargetReached);
 		mover.stoppedMoving.RemoveListener(OnTargetCancelled);
 	}

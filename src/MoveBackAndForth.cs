@@ -57,12 +57,12 @@ public class MoveBackAndForth : MoveOnSpline {
     }
 
 
-    private void NewTarget(float parameter) {
+    private void NewTarget(float parameter, bool turned = false) {
         // At either end of the spline, within 0.0001, the direction flips and the search runs
         // again from the clamped parameter.
         if (direction < 0 && parameter <= 0.0001f || direction > 0 && parameter >= 1f - 0.0001f) {
             direction *= -1;
-            NewTarget(Mathf.Clamp01(parameter));
+            NewTarget(Mathf.Clamp01(parameter), turned);
             return;
         }
 
@@ -74,11 +74,11 @@ public class MoveBackAndForth : MoveOnSpline {
         if (numberOfIntersections == 0) { // no more intersections => simply move to the end
             float destinationParameter = direction < 0 ? 0f : 1f;
             bool routeAvailable = MoveTo(new SplinePosition(Spline, destinationParameter));
-            if (!routeAvailable) {
-                // If the end is unreachable, the search retries with the direction flipped. If
-                // neither way works this recursion never stops.
+            if (!routeAvailable && !turned) {
+                // If the end is unreachable, the search retries once with the direction flipped.
+                // If neither way works the object stays where it is.
                 direction *= -1;
-                NewTarget(parameter);
+                NewTarget(parameter, true);
             }
         }
         else {// are intersections => choose correct one and travel there
@@ -93,15 +93,15 @@ public class MoveBackAndForth : MoveOnSpline {
                 else {
                     // Nudges past the current intersection by 0.0001 along the direction so the
                     // next search finds the one after it.
-                    NewTarget(parameter + 0.0001f * direction);
+                    NewTarget(parameter + 0.0001f * direction, turned);
                     return;
                 }
             }
 
             bool routeAvailable = MoveTo(intersection);
-            if (!routeAvailable) {
+            if (!routeAvailable && !turned) {
                 direction *= -1;
-                NewTarget(parameter);
+                NewTarget(parameter, true);
             }
         }
     }

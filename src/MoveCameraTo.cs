@@ -128,14 +128,14 @@ public class MoveCameraTo : MoveTo {
     public void MoveTo(CameraTarget cameraTarget) {
         if (cameraTarget == null) return;
         SplineAligned splineAligned = cameraTarget.GetComponent<SplineAligned>();
-        // Needs moveOnSpline when the target has a SplineAligned, otherwise this throws.
-        if (cameraTarget != null && splineAligned != null && moveOnSpline.startMoving(splineAligned)) {
+        // Without moveOnSpline, or when the spline move does not start, the camera moves straight.
+        if (cameraTarget != null && splineAligned != null && moveOnSpline != null && moveOnSpline.startMoving(splineAligned)) {
             isMoving = true;
         }
-
-        // The base transform move always runs after a spline start and overwrites isMoving with
-        // its own result.
-        isMoving = base.StartMove(cameraTarget.transform);
+        else {
+            // The base transform move runs only when no spline move started.
+            isMoving = base.StartMove(cameraTarget.transform);
+        }
     }
 
     /// <summary>

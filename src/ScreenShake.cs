@@ -10,6 +10,7 @@ public class ScreenShake : MonoBehaviour {
 
     Camera cam;
     GoTweenChain chain;
+    Vector3 start;
 
 
     void Start() {
@@ -23,12 +24,12 @@ public class ScreenShake : MonoBehaviour {
     void StartShake() {
         if (!enabled) return;
 
+        // save original position, unless a shake still running has moved the camera from it
+        if (chain == null || chain.state == GoTweenState.Complete) start = cam.transform.position;
+
         // Only one shake runs at a time; a new trigger drops the previous chain so two chains
         // never drive the camera together.
         if (chain != null) chain.destroy();
-
-        // save original position
-        Vector3 start = cam.transform.position;
 
         int bounceDirection = 1;
         float current = magnitude;
@@ -40,7 +41,7 @@ public class ScreenShake : MonoBehaviour {
         chain = new GoTweenChain();
 
         GoEaseType easeType = GoEaseType.Linear;
-        // Targets are absolute and built from the camera position now, so every bounce is measured
+        // Targets are absolute and built from the saved start, so every bounce is measured
         // from the same point. With magnitude 1 and 6 bounces the offsets are +1, -5/6, +4/6 and
         // so on. Durations grow from the first range value toward the second but never reach it.
         for (int i = 0; i < bounces; i++) {
@@ -51,7 +52,7 @@ public class ScreenShake : MonoBehaviour {
 
             // move in one direction
             chain.append(Go.to(cam.transform, duration, new GoTweenConfig()
-                .position(cam.transform.position + direction * current * bounceDirection, false)
+                .position(start + direction * current * bounceDirection, false)
                 .setEaseType(easeType)));
 
             // change direction

@@ -151,9 +151,9 @@ public class Train : MoveOnSpline {
 
         // smooth spline switching
         var dt = Time.time - offsetStartTime;
-        // The offset from the old spline fades to zero over smoothOffsetDuration. The -100 start
-        // time keeps this inactive until the first switch.
-        if(dt <= smoothOffsetDuration) {
+        // The offset from the old spline fades to zero over smoothOffsetDuration; the first frame
+        // past it sets zero. The -100 start time keeps this inactive until the first switch.
+        if(dt <= smoothOffsetDuration + Time.deltaTime) {
             currentOffsetToOld = Vector3.Lerp(offsetToOld, Vector3.zero, dt / smoothOffsetDuration);
         }
 
@@ -236,13 +236,13 @@ public class Train : MoveOnSpline {
     }
 
     void OnStartDecelerate() {
-        SplinePosition oldPos = nextStop;
+        SplinePosition oldPos = new SplinePosition(nextStop);
 
         if (nextHillSnapped) {
             CheckIntersectionsAndEndDragging();
         }
 
-        if(oldPos == nextStop) {
+        if(oldPos.Compare(nextStop)) {
             brake.Invoke();
         }
     }

@@ -23,9 +23,9 @@ public class Waggon : SplineAligned
 
 	protected override void Start () 
 	{
-		// Runs at most once per frame, because a trailing Waggon calls its leader first so a chain
-		// initialises front to back.
-		if (updateFrame == Time.frameCount)
+		// Runs once: a trailing Waggon calls its leader first so a chain initialises front to back,
+		// and the leader's own Start, or a later cart's call, then finds updateFrame already set.
+		if (updateFrame != -1)
 		{
 			return;
 		}

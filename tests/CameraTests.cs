@@ -202,6 +202,36 @@ public class CameraTests
     }
 
     [Fact]
+    public void CameraTakesItsSplineToASplineAlignedTargetOrGoesStraightWithoutOne()
+    {
+        Fresh.Start();
+        Level(Vector3.zero);
+        var rail = Fresh.StraightSpline("Rail", new Vector3(0, 0, -10), new Vector3(40, 0, -10));
+        var railCamera = Fresh.Inactive("Rail Camera");
+        railCamera.AddComponent<Camera>();
+        var onRail = railCamera.AddComponent<MoveOnSpline>();
+        onRail.speed = 5;
+        onRail.Set(rail, 0);
+        var railMover = railCamera.AddComponent<MoveCameraTo>();
+        railCamera.SetActive(true);
+        var target = Place<CameraTarget>("Station", new Vector3(20, 0, -10));
+        target.gameObject.AddComponent<SplineAligned>().Set(rail, 0.5f);
+        Fresh.Frames(2);
+
+        mover.MoveTo(target);
+        Fresh.Frames(70);
+        Assert.Equal(target.transform.position, cam.transform.position);
+
+        railMover.MoveTo(target);
+        Fresh.Frames(120);
+        Assert.True(railMover.isMoving);
+        Assert.False(gc.AllowMovement);
+        Assert.True(WalkingTests.Until(() => !railMover.isMoving, 300));
+        Assert.Equal(20f, railCamera.transform.position.x, 1);
+        Assert.True(gc.AllowMovement);
+    }
+
+    [Fact]
     public void CameraTargetJumpSetsTheCameraAndPutsTheCharacterThere()
     {
         Fresh.Start();
@@ -366,6 +396,12 @@ public class CameraTests
         }
         Assert.InRange(furthest, 0.5f, 1.0001f);
         Fresh.Frames(30);
+        Assert.Equal(new Vector3(3, 2, -10), cam.transform.position);
+
+        gc.AnnounceShowOutlines();
+        Fresh.Frames(3);
+        gc.AnnounceShowOutlines();
+        Fresh.Frames(60);
         Assert.Equal(new Vector3(3, 2, -10), cam.transform.position);
     }
 

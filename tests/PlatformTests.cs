@@ -146,6 +146,9 @@ public class PlatformTests
         Assert.Equal(-320f, right.localPosition.x);
         Assert.Equal(320f, left.localPosition.x);
         Assert.Equal(new Vector3(-30, 0, 0), wide.transform.position);
+        wide.SetActive(false);
+        wide.SetActive(true);
+        Assert.Equal(new Vector3(-30, 0, 0), wide.transform.position);
 
         Screen.SetSize(1920, 1080);
         var camera = new GameObject("Main Camera");

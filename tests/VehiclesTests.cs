@@ -100,6 +100,13 @@ public class VehiclesTests
         Fresh.Frames(30);
         Assert.Equal(4f, train.MoveSpeed, 3);
         Assert.Equal(train.transform.position.x - 1f, waggon.transform.position.x, 1);
+        var last = Fresh.Inactive("Last Waggon").AddComponent<Waggon>();
+        Fresh.SetField(last, "spline", trackA);
+        last.follow = waggon;
+        last.bumper = Fresh.Child(waggon.transform, "Back Coupling").transform;
+        last.gameObject.SetActive(true);
+        Fresh.Frames(1);
+        Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("[Error]"));
         Assert.True(train.IsBlocking(trackA));
         Assert.False(train.IsBlocking(trackB));
 

@@ -496,14 +496,18 @@ public class WalkingTests
     [Fact]
     public void MoveBackAndForthTurnsAtTheEndsOfItsHill()
     {
-        MoveBackAndForth sheep = null;
+        MoveBackAndForth sheep = null, penned = null;
         Load(() =>
         {
             Hills();
             Walker<Character>("Character", a, -6).gameObject.SetActive(true);
             sheep = Walker<MoveBackAndForth>("Sheep", a, 5);
             sheep.gameObject.SetActive(true);
+            penned = Walker<MoveBackAndForth>("Penned Sheep", Hill("Pen", new Vector3(-8, 6, 4), new Vector3(8, 6, 4)), 0);
+            penned.Spline.GetComponent<SplineIntersector>().direction = Intersector.Direction.Block;
+            penned.gameObject.SetActive(true);
         });
+        Assert.False(penned.moving);
 
         Assert.True(sheep.moving);
         Assert.Equal(1, sheep.direction);

@@ -596,6 +596,11 @@ public class WorldTests
 
         Assert.False(gate.activeSelf);
         Assert.Equal(-1f, boat.transform.position.y, 1);
+        var controller = boat.GetComponent<BoatController>();
+        controller.LeaveWater();
+        Fresh.Frames(3);
+        controller.EnterWater();
+        Assert.Equal(new Vector3(0, -1, 0), boat.GetComponent<ConfigurableJoint>().connectedBody.GetComponent<ConfigurableJoint>().connectedAnchor);
         Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("[Error]"));
     }
 }
