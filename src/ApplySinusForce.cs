@@ -15,7 +15,7 @@ public class ApplySinusForce : MonoBehaviour
 		body = GetComponent<Rigidbody>();
 	}
 
-	void Update ()
+	void FixedUpdate ()
 	{
 		// The sine is remapped from -1..1 to 0..1, so the force only ever pushes along direction,
 		// never against it.

@@ -39,6 +39,7 @@ public class BlendAmplifyColor : MonoBehaviour
 		// from where the first one left it.
 		startValue = colorEffect.BlendAmount;
 
+		StopAllCoroutines();
 		StartCoroutine(Blend());
 	}	
 

@@ -132,9 +132,9 @@ public class BreakOnCollision : MonoBehaviour
 			// move it around
 			newPosition.x += UnityEngine.Random.Range(-debrisStartPositionVariation.x, debrisStartPositionVariation.x);
 			newPosition.y += UnityEngine.Random.Range(-debrisStartPositionVariation.y, debrisStartPositionVariation.y);
-			// A fixed z offset replaces the running one when it is positive. Otherwise each piece
-			// is stepped back by the running z offset times its index.
-			newPosition.z -= (debrisStartPositionZOffset> 0 ? debrisStartPositionZOffset : zOffset)*i;
+			// A fixed z offset times the index replaces the running one when it is positive.
+			// Otherwise each piece is stepped back by the running z offset, the depth of those before it.
+			newPosition.z -= debrisStartPositionZOffset> 0 ? debrisStartPositionZOffset*i : zOffset;
 
 			GameObject debris = Instantiate(debrisPrefab, newPosition,Quaternion.identity) as GameObject;
 

@@ -102,6 +102,8 @@ public class CollisionEvents : MonoBehaviour
         {
             if(noCollisionDuration > 0f)
             {
+                // A later exit replaces a pending one, so one exit follows the last contact.
+                if (waitForExitRoutine != null) StopCoroutine(waitForExitRoutine);
                 waitForExitRoutine = StartCoroutine(WaitForExit(collisionData));
             } else
             {

@@ -27,11 +27,10 @@ public class FlatlasAnimator : MonoBehaviour
 		Transform object_transform = transform.Find(evt.ObjectPath);
 
 		if (object_transform != null) {
-			FlatlasObject flatlasObject = object_transform.GetComponent<FlatlasObject>();
-
 			// Ensures the Render hierarchy exists; on first use this also adds the FlatlasObject
 			// component to the child.
 			Transform render = FlatlasObjectMaker.CreateOrGetRender(object_transform);
+			FlatlasObject flatlasObject = object_transform.GetComponent<FlatlasObject>();
 
 
 			if (flatlasObject != null) {

@@ -12,9 +12,10 @@ public class FlatlasObject : MonoBehaviour
 	private FlatlasResolutionMode resolution = FlatlasResolutionMode.RESOLUTION_MD;
 
 
-	void OnAwake()
+	void Awake()
 	{
-		if (currentObject == null) {
+		// CreateOrGetRender adds this component before it makes the Render folders.
+		if (currentObject == null && transform.Find(RENDER_NAME) != null) {
 			Transform renderObject = transform.Find(RENDER_NAME);
 			foreach (Transform resolutionMode in renderObject) {
 
@@ -31,7 +32,9 @@ public class FlatlasObject : MonoBehaviour
 
 				}
 
-
+				// The folder holding the shown frame keeps its resolution.
+				if (currentObject != null)
+					break;
 			}
 		}
 	}

@@ -7,7 +7,7 @@ public class JointBreakNotifier : MonoBehaviour
 
 	void OnJointBreak(float breakForce)
 	{
-		// Throws when no handler is subscribed, since the event is invoked without a null check.
-		onJointBreak();
+		if (onJointBreak != null)
+			onJointBreak();
 	}
 }

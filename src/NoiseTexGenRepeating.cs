@@ -43,13 +43,13 @@ public class NoiseTexGenRepeating : MonoBehaviour {
 		if (noiseShader == null) {
 			noiseShader = Shader.Find("Custom/NoiseTexGenRepeating");
 		}
+		Shader shader = noiseShader;
 		if (OverrideShader != null) {
-			// An override is written into the static field, so instances started later also use
-			// it, even ones with no OverrideShader set.
-			noiseShader = OverrideShader;
+			// An override is this instance's own; the static field keeps the default shader.
+			shader = OverrideShader;
 		}
-		if (noiseShader != null) {
-			mat = new Material(noiseShader);
+		if (shader != null) {
+			mat = new Material(shader);
 		} else {
 			Debug.Log("NoiseTexGen: Couldn't find shader NoiseTexGen");
 		}

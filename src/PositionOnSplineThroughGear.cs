@@ -46,7 +46,7 @@ public class PositionOnSplineThroughGear : MonoBehaviour
         {
             // Captured on the first moving frame, so the spline continues from where it is instead
             // of jumping.
-            parameterOffset = splineAligned.Parameter - (initialParameter + gear.transmission);
+            parameterOffset = splineAligned.Parameter - (initialParameter + gear.transmission * factor);
         }
 
         // Stored before the moving check so a stop is seen and the next start re-captures the

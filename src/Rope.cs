@@ -60,9 +60,9 @@ public class Rope : MonoBehaviour
 		    // 5.5.
 		    initialOverlength = initialDistance + initialDistance * overLength;
 
-		    // This path only looks for the spline under the parent. Create tries its own child
-		    // first.
-		    spline = transform.parent.Find("Spline").GetComponent<Spline>();
+		    // As in Create, the spline is looked for under the rope first, then under the parent.
+		    Transform splineTransform = transform.Find("Spline");
+		    spline = (splineTransform != null ? splineTransform : transform.parent.Find("Spline")).GetComponent<Spline>();
 		    splineMesh = spline.GetComponent<SplineMesh>();
 
 		    Transform elementContainer = oldContainer.GetChild(0);

@@ -29,7 +29,7 @@ public class SpawnPrefabs : MonoBehaviour
 
     public void Spawn()
     {
-        if (this.prefabs == null)
+        if (this.prefabs == null || this.prefabs.Length == 0)
         {
             Debugger.LogWarning("Please set prefab property of SpawnPrefabs " + this.gameObject.GetPath() + ", otherwise I don't know what to spawn.");
             return;

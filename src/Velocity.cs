@@ -73,7 +73,7 @@ public class Velocity : MonoBehaviour
 		{
 			// On stopping, listeners get a final speed of 0 before stoppedMoving fires.
 			Speed = 0f;
-			UpdateSpeed(Speed);
+			UpdateSpeed(0f);
 			StoppedMoving();
 			moving = false;
 		}

@@ -161,8 +161,8 @@ public class VelocityFromPosition : Velocity
     {
         Vector3 currentValue = CurrentValue;
         // Each call moves lastValue, so GetVelocity must run once per step or the displacement
-        // shrinks.
-        Vector3 velocity = currentValue - lastValue;
+        // shrinks. Angles are taken the short way round and in radians, as Rigidbody.angularVelocity.
+        Vector3 velocity = trackType == Type.Angular ? new Vector3(Mathf.DeltaAngle(lastValue.x, currentValue.x), Mathf.DeltaAngle(lastValue.y, currentValue.y), Mathf.DeltaAngle(lastValue.z, currentValue.z)) * Mathf.Deg2Rad : currentValue - lastValue;
         lastValue = currentValue;
 
         // A zero step time yields zero velocity instead of a division by zero.

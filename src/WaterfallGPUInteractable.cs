@@ -205,13 +205,25 @@ public class WaterfallGPUInteractable : MonoBehaviour, IPointerDownHandler, IPoi
 
     public void OnDisable()
     {
+        // Held pointers are let go, so no input callback reaches a disabled waterfall.
+        if (pointerToColliderIds != null && SingletonBehavior<InputManager>.Instance != null)
+        {
+            SingletonBehavior<InputManager>.Instance.OnPointerUp -= StopInteracting;
+            foreach (int pointerId in new List<int>(pointerToColliderIds.Keys))
+            {
+                StopInteracting(pointerId);
+            }
+        }
+
         if (colliderParticles != null)
         {
             for (int i = 0; i < colliderParticles.Length; ++i)
             {
                 if (colliderParticles[i] != null)
                 {
-                    Destroy(colliderParticles[i]);
+                    // Stopped, not destroyed: Initialize makes them only once, and they go with
+                    // the waterfall's hierarchy.
+                    StopColliderParticles(i);
                 }
             }
         }
@@ -386,7 +398,7 @@ public class WaterfallGPUInteractable : MonoBehaviour, IPointerDownHandler, IPoi
         if (SingletonBehavior<InputManager>.Instance.IsPointerPressed(eventData.pointerId) && StartInteracting(eventData.pointerId, eventData.position))
         {
             // The release may happen off the waterfall, so the global pointer-up event is used to
-            // end it. That handler removes itself.
+            // end it. That handler removes itself once no pointer is held.
             SingletonBehavior<InputManager>.Instance.OnPointerUp += StopInteracting;
         }
     }
@@ -528,8 +540,12 @@ public class WaterfallGPUInteractable : MonoBehaviour, IPointerDownHandler, IPoi
 
     private void StopInteracting(PointerData pointerData)
     {
-        SingletonBehavior<InputManager>.Instance.OnPointerUp -= StopInteracting;
         StopInteracting(pointerData.id);
+        // Kept until no pointer is held, so another finger's release does not drop a dragged-in one.
+        if (NumPointers == 0)
+        {
+            SingletonBehavior<InputManager>.Instance.OnPointerUp -= StopInteracting;
+        }
     }
 
     private void StopInteracting(int pointerId)

@@ -145,9 +145,9 @@ public class Wave : MonoBehaviour {
     private MaterialPropertyBlock block;
 
 	private void OnEnable () {
-		Initialize ();
-
         block = new MaterialPropertyBlock ();
+
+		Initialize ();
 
         CreateWaveMesh ();
 		SetWavePropertiesInMaterials ();
@@ -224,7 +224,9 @@ public class Wave : MonoBehaviour {
 
         // The block is refilled from the renderer's current values before these are added.
         cachedRenderer.GetPropertyBlock(block);
-        block.SetTexture(ShaderProperyIDs._LineMainTex, lineSettings.Texture);
+        if (lineSettings.Texture != null) {
+            block.SetTexture(ShaderProperyIDs._LineMainTex, lineSettings.Texture);
+        }
         block.SetColor(ShaderProperyIDs._LineColor, lineSettings.Color);
 
         if (!OnlyGenerateLine) {
@@ -325,6 +327,7 @@ public class Wave : MonoBehaviour {
 
             tmpTangent.x = i / (float) resolution;
             tmpTangent.y = 1;
+            tmpTangent.w = Mathf.Abs (tmpTangent.x * 2 - 1);
 
             builder.Tangents.Add(tmpTangent);
 
@@ -333,7 +336,6 @@ public class Wave : MonoBehaviour {
 
             tmpTangent.y = 0;
             builder.Tangents.Add(tmpTangent);
-            tmpTangent.w = Mathf.Abs (tmpTangent.x * 2 - 1);
 
             if (i > 0) {
                 var index = builder.Vertices.Count - 1;

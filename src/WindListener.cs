@@ -14,6 +14,7 @@ public class WindListener : PooledDeactivatable
 	/// Subscribes on the change from 0 to 1 and unsubscribes at 0 or below.
 	/// </summary>
 	private int visibleCounter;
+	private VisibleEvent[] visibleEvents;
 	
 	void Start () 
 	{
@@ -22,7 +23,7 @@ public class WindListener : PooledDeactivatable
 		applyWindToShader = GetComponent<ApplyWindToShader>();
 		// Requires a parent; the search covers every VisibleEvent under it, including those on
 		// siblings.
-		VisibleEvent[] visibleEvents = transform.parent.GetComponentsInChildren<VisibleEvent>();
+		visibleEvents = transform.parent.GetComponentsInChildren<VisibleEvent>();
 		for (int i = 0; i < visibleEvents.Length; i++)
 		{
 			visibleEvents[i].becameVisible.AddListener(OnBecameVisible);
@@ -105,6 +106,12 @@ public class WindListener : PooledDeactivatable
 		{
 			// Unsubscribes so the manager's event does not keep calling a destroyed listener.
 			WindManager.Instance.applyWind -= ApplyForce;
+		}
+		// The VisibleEvents may outlive this listener, so they stop calling it too.
+		for (int i = 0; visibleEvents != null && i < visibleEvents.Length; i++)
+		{
+			visibleEvents[i].becameVisible.RemoveListener(OnBecameVisible);
+			visibleEvents[i].becameInvisible.RemoveListener(OnBecameInvisible);
 		}
 	}
 	

@@ -10,7 +10,7 @@ public class ResetTransform : PooledBypassable
 	/// Stores the local transform once so each disable can restore it for reuse from the pool;
 	/// bypass skips the restore.
 	/// </summary>
-	void Start()
+	void Awake()
 	{
 		initialPosiiton = transform.localPosition;
 		initialRotation = transform.localRotation;

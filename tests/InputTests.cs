@@ -56,7 +56,7 @@ public class InputTests
         return log;
     }
 
-    static void Touches(params (int id, float x, float y, TouchPhase phase)[] touches)
+    internal static void Touches(params (int id, float x, float y, TouchPhase phase)[] touches)
     {
         var list = new Touch[touches.Length];
         for (int i = 0; i < touches.Length; i++)

@@ -102,6 +102,25 @@ public class ScriptingTests
         Wire(setTag, tagged, "SetNewTag");
         setTag.Call();
         Assert.Equal("Road", tagged.tag);
+
+        // Tracked from its transform, a wheel turning past 0 degrees reports radians a second, and
+        // slowing to a crawl below the threshold ends with a speed of 0.
+        var spinner = new GameObject("Spinner");
+        spinner.transform.eulerAngles = new Vector3(0, 0, 340);
+        var turning = spinner.AddComponent<VelocityFromPosition>();
+        turning.trackType = Velocity.Type.Angular;
+        Fresh.SetField(turning, "useFixedUpdate", false);
+        var speeds = new System.Collections.Generic.List<float>();
+        turning.moveSpeed.AddListener(speeds.Add);
+        for (int i = 0; i < 20; i++)
+        {
+            spinner.transform.Rotate(0, 0, 2);
+            Fresh.Frames(1);
+        }
+        Assert.All(speeds, s => Assert.Equal(120f * Mathf.Deg2Rad, s, 2));
+        spinner.transform.Rotate(0, 0, 0.5f);
+        Fresh.Frames(1);
+        Assert.Equal(0f, speeds[speeds.Count - 1]);
     }
 
     [Fact]
@@ -141,8 +160,15 @@ public class ScriptingTests
         var onTrack = new GameObject("Cart Drive").AddComponent<PositionOnSplineThroughGear>();
         onTrack.splineAligned = cart;
         onTrack.gear = gear;
+        var fastCart = Fresh.Inactive("Fast Cart").AddComponent<SplineAligned>();
+        Fresh.SetField(fastCart, "spline", spline);
+        fastCart.gameObject.SetActive(true);
+        var fastDrive = new GameObject("Fast Cart Drive").AddComponent<PositionOnSplineThroughGear>();
+        fastDrive.splineAligned = fastCart;
+        fastDrive.gear = gear;
+        fastDrive.factor = 2;
         Fresh.Frames(2);
-        cart.Parameter = 0.2f;
+        cart.Parameter = fastCart.Parameter = 0.2f;
 
         // Grab the crank at its top and drag around it counter-clockwise, 3 degrees a frame.
         Vector2 center = Camera.main.WorldToScreenPoint(Vector3.zero);
@@ -167,6 +193,7 @@ public class ScriptingTests
         Assert.Equal(-0.125f, lift.transform.position.y, 3);
         // The cart goes on from where it stood when the gear began to move.
         Assert.Equal(0.2f + 0.25f - 3f / 360f, cart.Parameter, 3);
+        Assert.Equal(0.2f + 2 * (0.25f - 3f / 360f), fastCart.Parameter, 3);
         // It started at its lower limit and left it.
         Assert.Equal("AL", limits);
 
@@ -232,6 +259,10 @@ public class ScriptingTests
         Drop("Character", 2, 150);
         Assert.Equal("EC5XEXEX", log);
         Assert.Equal(0f, events.lastMagnitude);
+        // Two contacts that end together give one exit.
+        Body("Ball", new Vector3(0, 3, 0), new Vector3(0, -2, 0)).tag = "Character";
+        Drop("Character", 2, 150);
+        Assert.Equal("EC5XEXEXEEX", log);
     }
 
     [Fact]
@@ -559,6 +590,13 @@ public class ScriptingTests
         Fresh.Frames(10);
         Assert.True(drifter.velocity.x < 0);
         Assert.Equal(Vector3.zero, onScreen.velocity);
+
+        // Switched off before its first frame, a pooled part keeps its transform.
+        var branch = new GameObject("Branch");
+        branch.transform.localScale = new Vector3(2, 2, 2);
+        branch.AddComponent<ResetTransform>();
+        branch.SetActive(false);
+        Assert.Equal(new Vector3(2, 2, 2), branch.transform.localScale);
     }
 
     [Fact]

@@ -64,6 +64,17 @@ public class WorldTests
         Assert.Empty(Shown(body));
         animator.RotateX("Body*true");
         Assert.Equal(-1f, body.transform.Find("Render").localScale.x);
+
+        // A child that is no atlas object yet becomes one on its first frame.
+        var tail = Fresh.Child(animator.transform, "Tail");
+        animator.EnableFrameObject("Tail*Wag/1");
+        Assert.Equal("Wag_1", tail.GetComponent<FlatlasObject>().currentName);
+        // A copy loaded with a frame shown switches from that frame, in the folder holding it.
+        var head = AtlasObject(animator.transform, "Head", new[] { "Nod_1", "Nod_2" });
+        head.transform.Find("Render/100/Nod_1").GetComponent<MeshRenderer>().enabled = true;
+        var copy = Object.Instantiate(head, animator.transform);
+        animator.EnableFrameObject(copy.name + "*Nod/2");
+        Assert.Equal(new[] { "100/Nod_2" }, Shown(copy));
     }
 
     [Fact]
@@ -150,6 +161,14 @@ public class WorldTests
         Assert.Equal(0f, body.velocity.y);
         Assert.True(material.GetFloat(ShaderProperyIDs._OffsetDistance) > 0.1f);
         Assert.Equal(Mathf.Sign(body.velocity.x), Mathf.Sign(material.GetFloat(ShaderProperyIDs._BaseOffset)));
+
+        // The stem's listener goes while the leaves stay: their visibility no longer reaches it.
+        Object.Destroy(stem.GetComponent<WindListener>());
+        Fresh.Frames(1);
+        Message(leaves, "OnBecameInvisible");
+        Message(leaves, "OnBecameVisible");
+        Fresh.Frames(60 * 20);
+        Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("[Error]"));
     }
 
     [Fact]
@@ -196,6 +215,11 @@ public class WorldTests
         var buoy = new GameObject("Buoy");
         Body(buoy);
         buoy.AddComponent<WaveReceiver>().frequency = 2;
+        var swing = new GameObject("Swing");
+        var swingBody = Body(swing);
+        var sinus = swing.AddComponent<ApplySinusForce>();
+        sinus.direction = new Vector3(1, 0, 0);
+        sinus.applyAt = swing.transform;
         Fresh.Frames(1);
 
         Message(sign, "OnBecameVisible");
@@ -206,6 +230,8 @@ public class WorldTests
         Assert.True(leafBody.velocity.y > 1f);
         Assert.True(lanternBody.angularVelocity.z > 0f);
         Assert.NotEqual(0f, buoy.transform.eulerAngles.z);
+        // Pushed once a physics step, whatever the frame rate: (sin t + 1) / 2 over the 50 steps.
+        Assert.Equal(0.73f, swingBody.velocity.x, 2);
 
         var boat = new GameObject("Boat");
         var boatBody = Body(boat);
@@ -250,6 +276,12 @@ public class WorldTests
         var streamRenderer = stream.AddComponent<MeshRenderer>();
         streamRenderer.sharedMaterial = Material();
         stream.AddComponent<NoiseTexGen>();
+        var falls = new GameObject("Falls");
+        falls.AddComponent<MeshRenderer>().sharedMaterial = Material();
+        Fresh.SetField(falls.AddComponent<NoiseTexGenRepeating>(), "OverrideShader", Shader.Find("Custom/Falls"));
+        var brook = new GameObject("Brook");
+        brook.AddComponent<MeshRenderer>().sharedMaterial = Material();
+        var brookNoise = brook.AddComponent<NoiseTexGenRepeating>();
         Fresh.Frames(1);
 
         var waveMesh = wave.GetComponent<MeshFilter>().sharedMesh;
@@ -262,6 +294,8 @@ public class WorldTests
         Assert.Equal(8f, shadow.transform.position.x);
         Assert.Equal(16f, block.GetFloat(ShaderProperyIDs._WaveOffset));
         Assert.Equal(0.8163f, block.GetFloat(ShaderProperyIDs._FadeWave), 3);
+        // With no line texture the wave's shape still reaches its block.
+        Assert.Equal(0.8f, block.GetFloat(ShaderProperyIDs._GerstnerFreq));
 
         // Centre, an inner ring and an outer ring on the edge of the 40 x 20 box, on the inner ring's side.
         var vertices = radial.GetComponent<MeshFilter>().sharedMesh.vertices;
@@ -273,6 +307,8 @@ public class WorldTests
             Assert.True(Vector3.Dot(outer, vertices[i]) > 0f);
         }
         Assert.IsType<RenderTexture>(streamRenderer.material.GetTexture(Shader.PropertyToID("_OffsetMap")));
+        // One object's override shader is its own: the next one takes the default.
+        Assert.Equal("Custom/NoiseTexGenRepeating", ((Material)Fresh.Field(brookNoise, "mat").GetValue(brookNoise)).shader.name);
     }
 
     [Fact]
@@ -324,6 +360,30 @@ public class WorldTests
         ExecuteEvents.Execute(waterfall, new PointerEventData(null) { pointerId = -1 }, ExecuteEvents.pointerUpHandler);
         Fresh.Frames(1);
         Assert.False(finger.GetComponentInChildren<ParticleSystem>().isPlaying);
+
+        // A finger dragged onto the water is let go on its own release, not another finger's.
+        InputTests.Touches((0, 960, 540, TouchPhase.Began), (1, 100, 100, TouchPhase.Began));
+        ExecuteEvents.Execute(waterfall, new PointerEventData(null) { pointerId = 0, position = new Vector2(960, 540) }, ExecuteEvents.pointerEnterHandler);
+        InputTests.Touches((0, 960, 540, TouchPhase.Stationary), (1, 100, 100, TouchPhase.Ended));
+        Assert.True(finger.GetComponentInChildren<ParticleSystem>().isPlaying);
+        InputTests.Touches((0, 960, 540, TouchPhase.Ended));
+        InputTests.Touches();
+        Assert.False(finger.GetComponentInChildren<ParticleSystem>().isPlaying);
+
+        // Switched off under a held finger, it lets the finger go; switched on again, it splashes again.
+        var interactable = waterfall.GetComponent<WaterfallGPUInteractable>();
+        var press = new PointerEventData(null) { pointerId = -1, position = new Vector2(960, 540) };
+        Input.SetMouseButton(0, true);
+        ExecuteEvents.Execute(waterfall, press, ExecuteEvents.pointerDownHandler);
+        Fresh.Frames(1);
+        interactable.enabled = false;
+        Fresh.Frames(1);
+        Assert.False(finger.GetComponentInChildren<ParticleSystem>().isPlaying);
+        interactable.enabled = true;
+        ExecuteEvents.Execute(waterfall, press, ExecuteEvents.pointerDownHandler);
+        Fresh.Frames(1);
+        Assert.Equal(6, effects.childCount);
+        Assert.True(finger.GetComponentInChildren<ParticleSystem>().isPlaying);
     }
 
     [Fact]
@@ -413,6 +473,12 @@ public class WorldTests
         end.transform.position = new Vector3(9, 0, 0);
         Fresh.Frames(1);
         Assert.Equal(6.6f, end.transform.position.x - start.transform.position.x, 3);
+
+        // A copy finds the rope built inside it and keeps its own length.
+        var copy = Object.Instantiate(bridge.gameObject).transform;
+        copy.Find("End").position += new Vector3(3, 0, 0);
+        Fresh.Frames(1);
+        Assert.Equal(6.6f * 1.1f, copy.Find("End").position.x - copy.Find("Start").position.x, 3);
     }
 
     [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for the engine's Material, MaterialPropertyBlock and Shader (UnityEngine): property stores only, nothing is drawn.
+// Stand-in for the engine's Material, MaterialPropertyBlock and Shader (UnityEngine): property stores only (a block refuses a null texture, as the engine's does), nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -98,6 +98,6 @@ namespace UnityEngine
         public float GetFloat(int nameID) { object v; return props.TryGetValue(nameID, out v) && v is float f ? f : 0f; }
         public void SetColor(int nameID, Color value) { props[nameID] = value; }
         public void SetVector(int nameID, Vector4 value) { props[nameID] = value; }
-        public void SetTexture(int nameID, Texture value) { props[nameID] = value; }
+        public void SetTexture(int nameID, Texture value) { if (value == null) throw new System.ArgumentNullException("value"); props[nameID] = value; }
     }
 }
