@@ -416,20 +416,20 @@ public static class ExtensionMethods
     }
 
     public static float RotationX(this Quaternion q) {
-        double angle = Math.Sqrt(q[0] * q[0] + q[1] * q[1]);
-        double angle2 = 2 * Math.Acos(q[0] / angle);
+        double angle = Math.Sqrt(q[3] * q[3] + q[0] * q[0]);
+        double angle2 = 2 * Math.Acos(q[3] / angle);
         return (float) (angle2 * Mathf.Rad2Deg);
     }
 
     public static float RotationY(this Quaternion q) {
-        double angle = Math.Sqrt(q[0] * q[0] + q[2] * q[2]);
-        double angle2 = 2 * Math.Acos(q[0] / angle);
+        double angle = Math.Sqrt(q[3] * q[3] + q[1] * q[1]);
+        double angle2 = 2 * Math.Acos(q[3] / angle);
         return (float) (angle2 * Mathf.Rad2Deg);
     }
 
     public static float RotationZ(this Quaternion q) {
-        double angle = Math.Sqrt(q[0] * q[0] + q[3] * q[3]);
-        double angle2 = 2 * Math.Acos(q[0] / angle);
+        double angle = Math.Sqrt(q[3] * q[3] + q[2] * q[2]);
+        double angle2 = 2 * Math.Acos(q[3] / angle);
         return (float) (angle2 * Mathf.Rad2Deg);
     }
 

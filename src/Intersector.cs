@@ -419,7 +419,7 @@ public class Intersector : PoolActive<Intersector>
             return;
 
         while (list.ContainsKey(screenDistance))
-            screenDistance += 0.0001f;
+            screenDistance += Mathf.Max(0.0001f, screenDistance * 1.2e-7f);
         list.Add(screenDistance, position);
     }
 

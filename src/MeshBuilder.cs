@@ -115,8 +115,9 @@ public class MeshBuilder {
     /// <param name="mesh">Mesh that will be filed with data</param>
     /// <param name="topology">Topology of mesh (Triangles, Lines, Points)</param>
     public Mesh SetMesh(Mesh mesh, MeshTopology topology = MeshTopology.Triangles) {
-        // Vertices are assigned first, so every index set next must point inside the new vertex
-        // list.
+        // The old vertices and indices are cleared first, so fewer new vertices are not refused
+        // for old indices, and every index set next must point inside the new vertex list.
+        mesh.Clear();
         mesh.SetVertices(Vertices);
         if (topology == MeshTopology.Triangles) {
             if (numSubmeshes > 0) {
@@ -552,8 +553,10 @@ public class MeshBuilder {
         Clear();
         Vertices.Capacity = 0;
         Indices.Capacity = 0;
-        // Capacity can only drop to 0 because Clear left the submesh lists in place: the outer
-        // list is still counted as full, and lowering its capacity below the count throws.
+        // Clear left the submesh lists in place, so they are dropped before the capacity goes to 0
+        // (lower than the count throws), and the builder goes back to the single Indices list.
+        SubMeshIndices.Clear();
+        numSubmeshes = 0;
         SubMeshIndices.Capacity = 0;
         Normals.Capacity = 0;
         Tangents.Capacity = 0;

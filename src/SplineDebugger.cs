@@ -18,6 +18,9 @@ public class SplineDebugger : MonoBehaviour
 	
 	void OnDrawGizmos()
 	{
+		// The editor draws gizmos before Start has run, too.
+		if (spline == null)
+			spline = GetComponent<Spline>();
 		Gizmos.color = Color.cyan;
 		Gizmos.DrawCube(spline.GetPositionOnSpline(parameter), Vector3.one);
 	}

@@ -238,12 +238,13 @@ public class SplineIntersector : Intersector
                             float key = screenIntersection.x;
                             int count = 0;
                             // Keys are unique in a SortedList, so a duplicate x is nudged right by
-                            // 0.0001 up to 100 times; ordering by x is what lets adjacent entries
-                            // be tested for connection below.
+                            // 0.0001, or by at least one float step at a large x, up to 100 times;
+                            // ordering by x is what lets adjacent entries be tested for connection
+                            // below.
                             while (found.ContainsKey(key) && count++ < 100)
                             {
                                 // Adjust position
-                                key += 0.0001f;
+                                key += Mathf.Max(0.0001f, Mathf.Abs(key) * 1.2e-7f);
 
                                 Debugger.LogWarning("Had to adjust intersections position of intersector " + gameObject.GetPath() + ", because we already had an intersection at position.x " + screenIntersection.x + " adjusted position.x is " + key);
                             }

@@ -49,7 +49,7 @@ public class SplineLine : System.IComparable<SplineLine>
     // Main line sits offset along the negative normal. The secondary line sits offset + thickness
     // away, covering the free space plus the spline's thickness.
     start[0] = worldStart - startNormal * offset;
-    end[0] = worldEnd - startNormal * offset;
+    end[0] = worldEnd - endNormal * offset;
     start[1] = worldStart - startNormal * totalOffset;
     end[1] = worldEnd - endNormal * totalOffset;
 

@@ -443,13 +443,13 @@ public class SplineMeshHill : MonoBehaviour
         {
             int outStartIndex = 0;
             // This finds the segments from the one containing paramStart through the one
-            // containing paramEnd. The start index is clamped to the last segment.
+            // containing paramEnd. Both indices are clamped to the last segment.
             while (selectedSegments[outStartIndex].EndNode.Parameters [spline].PosInSpline <= paramStart && outStartIndex < selectedSegments.Length - 1)
             {
                 outStartIndex++;
             }
             int outEndIndex = outStartIndex; 
-			while (selectedSegments[outEndIndex].EndNode.Parameters [spline].PosInSpline < paramEnd)
+			while (selectedSegments[outEndIndex].EndNode.Parameters [spline].PosInSpline < paramEnd && outEndIndex < selectedSegments.Length - 1)
             {
                 outEndIndex++;
             }
@@ -582,6 +582,7 @@ public class SplineMeshHill : MonoBehaviour
                 for (int i = 0; i <= numSegments; i++)
                 {
                     meshBuilder.UVs.Add(uv);
+                    meshBuilder.Normals.Add(normals);
                     // An extra ridge row follows this layer's top edge, pushed ColliderTopWidth
                     // along z.
                     vertex.x = splineOffset[i].x;

@@ -333,4 +333,72 @@ public class HillsTests
         Assert.Same(low, SplineIntersector.FindClosest(point, new Intersector.Filter(1000f, "Companion", false, false, Vector2.one)).Spline);
         Assert.Null(SplineIntersector.FindClosest(point, new Intersector.Filter(10f, "", false, false, Vector2.one)));
     }
+
+    [Fact]
+    public void HillMeshesBuildWholeWithAColliderRowAtTheEndOrFromAReusedBuilder()
+    {
+        Fresh.Start();
+        Level();
+        Spline spline = Hill("Hill", new Vector3(-4f, 0f, 0f), new Vector3(4f, 0f, 0f));
+        var hill = spline.GetComponent<SplineMeshHill>();
+        Fresh.SetField(hill, "GenerateCollider", true);
+        Loaded(spline);
+        Fresh.Frames(1);
+        // Each layer's ridge row carries shader normals like its other vertices.
+        Mesh mesh = spline.GetComponent<MeshFilter>().sharedMesh;
+        Assert.Equal(66, mesh.vertexCount);
+        Assert.Equal(66, mesh.normals.Length);
+
+        // A linear hill split up to just past its last node ends at that node.
+        spline.interpolationMode = Spline.InterpolationMode.Linear;
+        spline.UpdateSpline();
+        hill.splitMode = SplineMeshHill.SplitMode.BySplineParameter;
+        hill.segmentEnd = 1.01f;
+        hill.UpdateMesh();
+        Vector3[] vertices = spline.GetComponent<MeshFilter>().sharedMesh.vertices;
+        Assert.Equal(4f, vertices[vertices.Length - 1].x, 3);
+
+        // A builder refills a mesh with fewer vertices, and lets go of its submeshes.
+        var builder = new MeshBuilder();
+        builder.SetSubmeshCount(1);
+        builder.Vertices.AddRange(new[] { Vector3.zero, Vector3.up, Vector3.right, Vector3.one });
+        builder.AddTriangle(0, 1, 3, 0);
+        builder.AddTriangle(0, 3, 2, 0);
+        mesh = builder.SetMesh(new Mesh());
+        builder.Clear();
+        builder.Vertices.AddRange(new[] { Vector3.zero, Vector3.up, Vector3.right });
+        builder.AddTriangle(0, 1, 2, 0);
+        builder.SetMesh(mesh);
+        Assert.Equal(3, mesh.vertexCount);
+        Assert.Equal(new[] { 0, 1, 2 }, mesh.triangles);
+        builder.Dispose();
+        Assert.Empty(builder.SubMeshIndices);
+    }
+
+    [Fact]
+    public void LinesRotationsAndCrossingsAtOneScreenX()
+    {
+        Fresh.Start();
+        Camera camera = Level();
+        // Each end of a line is nudged along its own node's normal.
+        var line = new SplineLine(Vector3.zero, new Vector3(4f, 0f, 0f), Vector3.up, Vector3.right, 0.1f, 0.2f);
+        Near(camera.WorldToScreenPoint(new Vector3(3.9f, 0f, 0f)), line.End);
+
+        Assert.Equal(30f, Quaternion.Euler(30f, 0f, 0f).RotationX(), 3);
+        Assert.Equal(40f, Quaternion.Euler(0f, 40f, 0f).RotationY(), 3);
+        Assert.Equal(50f, Quaternion.Euler(0f, 0f, 50f).RotationZ(), 3);
+
+        // A debug cube is drawn before Start has run, as the editor's scene view draws it.
+        Fresh.StraightSpline("Path", Vector3.zero, Vector3.one).gameObject.AddComponent<SplineDebugger>().gameObject.SendMessage("OnDrawGizmos", null, SendMessageOptions.RequireReceiver);
+        Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("[Error]"));
+
+        // On a wide screen a wall crosses a road's main and side line at one x beyond 2048 pixels.
+        Screen.SetSize(3840, 2160);
+        Spline wall = Loaded(Hill("Wall", new Vector3(2.5f, -3f, 0f), new Vector3(2.5f, 3f, 0f)));
+        Loaded(Hill("Road", new Vector3(-4f, 1.2f, 0f), new Vector3(4f, 1.2f, 0f)));
+        Fresh.Frames(1);
+        Assert.True(camera.WorldToScreenPoint(new Vector3(2.5f, 1f, 0f)).x > 2048f);
+        Assert.NotEmpty(wall.GetComponent<SplineIntersector>().intersections);
+        Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("[Error]"));
+    }
 }

@@ -194,9 +194,18 @@ namespace UnityEngine
             return false;
         }
 
-        // A new vertex count resizes the other vertex channels, as the engine does.
+        // A new vertex count resizes the other vertex channels, as the engine does; fewer vertices
+        // than the indices refer to are refused.
         void SetVertexArray(Vector3[] value)
         {
+            foreach (int[] indices in subIndices)
+            {
+                if (Array.Exists(indices, index => index >= value.Length))
+                {
+                    Debug.LogError("Mesh.vertices is too small. The supplied vertex array has less vertices than are referenced by the triangles array.");
+                    return;
+                }
+            }
             verts = (Vector3[])value.Clone();
             int n = verts.Length;
             if (norms.Length != 0 && norms.Length != n) Array.Resize(ref norms, n);
