@@ -33,6 +33,11 @@ public class SplineAligned : MonoBehaviour, ISplinePosition
 	/// </summary>
 	private float parameter = -1f;
 
+	/// <summary>
+	/// The child intersectors that Start found; their UpdateData follows the spline's shaping done.
+	/// </summary>
+	Intersector[] intersectors = new Intersector[0];
+
 	public virtual Vector3 CurrentOffset
 	{
 		set
@@ -179,7 +184,7 @@ public class SplineAligned : MonoBehaviour, ISplinePosition
 
 		if(spline != null)
 		{
-			var intersectors = GetComponentsInChildren<Intersector>();
+			intersectors = GetComponentsInChildren<Intersector>();
 
 			// This calls GetComponent on the spline with no null check, so it expects a
 			// SplineEvents component there.
@@ -235,6 +240,13 @@ public class SplineAligned : MonoBehaviour, ISplinePosition
 			splineEvents.RemoveShapeUpdated(SplineUpdated);
 	}
 
+	protected virtual void OnDestroy()
+	{
+		if(splineEvents != null)
+			foreach(var i in intersectors)
+				splineEvents.RemoveShapingDone(i.UpdateData);
+	}
+
 	protected virtual void SwitchSpline(Spline s, bool force = false)
 	{
 		// Only active, enabled splines or null may be assigned.
@@ -242,14 +254,21 @@ public class SplineAligned : MonoBehaviour, ISplinePosition
 		if(s == spline && !force)
 			return;
 
-		// The handler is removed from the old spline first so a swap never leaves it subscribed
-		// twice or to a stale spline.
+		// The handlers are removed from the old spline first so a swap never leaves them subscribed
+		// twice or to a stale spline; the child intersectors' updates move to the new one.
 		if(splineEvents != null)
+		{
 			splineEvents.RemoveShapeUpdated(SplineUpdated);
+			foreach(var i in intersectors)
+				splineEvents.RemoveShapingDone(i.UpdateData);
+		}
 
 		spline = s;
 		
 		SubscribeShapeUpdated();
+		if(splineEvents != null)
+			foreach(var i in intersectors)
+				splineEvents.AddShapingDone(i.UpdateData);
 	}
 
 	void SubscribeShapeUpdated()

@@ -401,4 +401,30 @@ public class HillsTests
         Assert.NotEmpty(wall.GetComponent<SplineIntersector>().intersections);
         Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("[Error]"));
     }
+
+    [Fact]
+    public void HillOnAnAlignedPlatformUpdatesWhenTheSplineItNowRidesIsShaped()
+    {
+        Fresh.Start();
+        Level();
+        Spline track = Loaded(Hill("Track", new Vector3(-4f, -3f, 0f), new Vector3(4f, -3f, 0f)));
+        Spline other = Loaded(Hill("Other", new Vector3(-4f, -6f, 0f), new Vector3(4f, -6f, 0f)));
+        Spline wall = Loaded(Hill("Wall", new Vector3(4f, -8f, 0f), new Vector3(4f, 2f, 0f)));
+        var platform = Fresh.Inactive("Platform");
+        var aligned = platform.AddComponent<SplineAligned>();
+        Fresh.SetField(aligned, "spline", track);
+        Spline ramp = Hill("Ramp", new Vector3(-1f, 0f, 0f), new Vector3(1f, 2f, 0f));
+        ramp.transform.SetParent(platform.transform, false);
+        Loaded(ramp);
+        platform.SetActive(true);
+        Fresh.Frames(1);
+        var crossings = ramp.GetComponent<SplineIntersector>().intersections;
+        Assert.DoesNotContain(crossings.Values, c => c.other.Spline == wall);
+
+        aligned.Spline = other;
+        aligned.Parameter = 1f;
+        Fresh.Frames(1);
+        other.GetComponent<SplineEvents>().ShapingDone();
+        Assert.Contains(crossings.Values, c => c.other.Spline == wall);
+    }
 }
