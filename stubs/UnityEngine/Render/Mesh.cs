@@ -1,4 +1,4 @@
-// Stand-in for the engine's Mesh and MeshFilter (UnityEngine): vertex/index arrays, submeshes and bounds as data.
+// Stand-in for the engine's Mesh and MeshFilter (UnityEngine): vertex/index arrays, submeshes and bounds as data (vertices fewer than the indices use are refused).
 using System;
 using System.Collections.Generic;
 
@@ -202,7 +202,7 @@ namespace UnityEngine
             {
                 if (Array.Exists(indices, index => index >= value.Length))
                 {
-                    Debug.LogError("Mesh.vertices is too small. The supplied vertex array has less vertices than are referenced by the triangles array.");
+                    Debug.LogError("Mesh: " + value.Length + " vertices are fewer than its indices use; the vertices are not set.");
                     return;
                 }
             }
