@@ -44,6 +44,15 @@ public class InterpolateCameraAlongMoveTo : MonoBehaviour {
 		}
 	}
 	
+	void OnDestroy()
+	{
+		// The camera outlives this scene object, so it stops calling it.
+		if(moveTo && Camera.main != null)
+		{
+			Camera.main.GetComponent<MoveTo>().finishEvent.RemoveListener(OnCameraMovedExternally);
+		}
+	}
+
 	public void OnStart()
 	{
 		started = true;

@@ -13,12 +13,17 @@ public class SpeedZoom : MonoBehaviour
     void OnEnable()
     {
         camera = GetComponent<Camera>();
-        // Stored once on enable; zoom always divides this base value, so it never compounds from
-        // frame to frame.
+        // Stored on enable and given back on disable; zoom always divides this base value, so it
+        // never compounds.
         originalFieldOfView = camera.fieldOfView;
         GameObject character = GameObject.FindWithTag("Character");
         velocity = character.GetComponent<Velocity>();
         moveOnSpline = character.GetComponent<MoveOnSpline>();
+    }
+
+    void OnDisable()
+    {
+        camera.fieldOfView = originalFieldOfView;
     }
 
     void Update()

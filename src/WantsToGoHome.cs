@@ -56,6 +56,9 @@ public class WantsToGoHome : MonoBehaviour
 				follow.enabled = false;
 				disabledFollow = true;
 			}
+			// Each check restarts the move, so the listeners of the last one are removed first.
+			mover.targetReached.RemoveListener(OnHomeReached);
+			mover.stoppedMoving.RemoveListener(OnHomeCancelled);
 			mover.MoveTo(Camera.main.WorldToScreenPoint(home.position), true);
 			mover.targetReached.AddListener(OnHomeReached);
 			mover.stoppedMoving.AddListener(OnHomeCancelled);
