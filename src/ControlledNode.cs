@@ -18,7 +18,7 @@ public class ControlledNode : MonoBehaviour {
 
     protected SplineSelector selector;
     private Vector3 startPosition;
-    private float a, b;
+    private float startHeight, targetHeight;
     private Vector3 initialMasterPosition;
     private Vector3 initialPosition;
     private FormableNode formableNode;
@@ -37,18 +37,18 @@ public class ControlledNode : MonoBehaviour {
 
         if (factor == 0) {
             if (lowerLimitIsTarget) {
-                a = master.limits.yMax;
-                b = master.limits.yMin;
+                startHeight = master.limits.yMax;
+                targetHeight = master.limits.yMin;
             }
             else {
-                a = master.limits.yMin;
-                b = master.limits.yMax;
+                startHeight = master.limits.yMin;
+                targetHeight = master.limits.yMax;
             }
             // Turns an offset into a local position; this runs once, in Start.
             if (relativeTarget)
                 targetPosition += transform.localPosition;
 
-            var normalizedStart = Mathf.InverseLerp(a, b, master.transform.position.y);
+            var normalizedStart = Mathf.InverseLerp(startHeight, targetHeight, master.transform.position.y);
             var start2End = targetPosition - transform.localPosition;
             // Stretches the line so the current position matches the master's current height. For
             // example, with 4 units left to the target and normalizedStart 0.5, t1end is 8 and the
@@ -70,7 +70,7 @@ public class ControlledNode : MonoBehaviour {
         }
         
         if (factor == 0)
-            transform.localPosition = Vector3.Lerp(startPosition, targetPosition, Mathf.InverseLerp(a, b, master.transform.position.y));
+            transform.localPosition = Vector3.Lerp(startPosition, targetPosition, Mathf.InverseLerp(startHeight, targetHeight, master.transform.position.y));
         else {
             Vector3 newPos = initialPosition;
             newPos += (master.transform.position - initialMasterPosition) * factor;

@@ -106,9 +106,9 @@ public static class ExtensionMethods
         source.dopplerLevel = otherSource.dopplerLevel;
         // If custum curve, copy every one of them:
         if (otherSource.rolloffMode == AudioRolloffMode.Custom) {
-            foreach (AudioSourceCurveType type2 in (AudioSourceCurveType[])Enum.GetValues(typeof(AudioSourceCurveType))) {
-                AnimationCurve curve = otherSource.GetCustomCurve(type2);
-                source.SetCustomCurve(type2, curve);
+            foreach (AudioSourceCurveType curveType in (AudioSourceCurveType[])Enum.GetValues(typeof(AudioSourceCurveType))) {
+                AnimationCurve curve = otherSource.GetCustomCurve(curveType);
+                source.SetCustomCurve(curveType, curve);
             }
         }
         return source;

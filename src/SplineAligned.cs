@@ -173,10 +173,10 @@ public class SplineAligned : MonoBehaviour, ISplinePosition
 
 		if(keepRotationOffset && spline != null)
 		{
-			var test = Rotation.eulerAngles;
+			var splineEuler = Rotation.eulerAngles;
 			// The euler axes are crossed on purpose to mirror CalculateRotation, so applying it at
 			// start reproduces the current rotation.
-			rotationOffset = new Vector3(transform.localEulerAngles.x - test.z, transform.localEulerAngles.y, transform.localEulerAngles.z + test.x);
+			rotationOffset = new Vector3(transform.localEulerAngles.x - splineEuler.z, transform.localEulerAngles.y, transform.localEulerAngles.z + splineEuler.x);
 		}
 
 		if(updateTransform)
@@ -188,8 +188,8 @@ public class SplineAligned : MonoBehaviour, ISplinePosition
 
 			// This calls GetComponent on the spline with no null check, so it expects a
 			// SplineEvents component there.
-			foreach(var i in intersectors)
-				Spline.GetComponent<SplineEvents>().AddShapingDone(i.UpdateData);
+			foreach(var intersector in intersectors)
+				Spline.GetComponent<SplineEvents>().AddShapingDone(intersector.UpdateData);
 		}
 	}
 
@@ -243,8 +243,8 @@ public class SplineAligned : MonoBehaviour, ISplinePosition
 	protected virtual void OnDestroy()
 	{
 		if(splineEvents != null)
-			foreach(var i in intersectors)
-				splineEvents.RemoveShapingDone(i.UpdateData);
+			foreach(var intersector in intersectors)
+				splineEvents.RemoveShapingDone(intersector.UpdateData);
 	}
 
 	protected virtual void SwitchSpline(Spline s, bool force = false)
@@ -259,16 +259,16 @@ public class SplineAligned : MonoBehaviour, ISplinePosition
 		if(splineEvents != null)
 		{
 			splineEvents.RemoveShapeUpdated(SplineUpdated);
-			foreach(var i in intersectors)
-				splineEvents.RemoveShapingDone(i.UpdateData);
+			foreach(var intersector in intersectors)
+				splineEvents.RemoveShapingDone(intersector.UpdateData);
 		}
 
 		spline = s;
 		
 		SubscribeShapeUpdated();
 		if(splineEvents != null)
-			foreach(var i in intersectors)
-				splineEvents.AddShapingDone(i.UpdateData);
+			foreach(var intersector in intersectors)
+				splineEvents.AddShapingDone(intersector.UpdateData);
 	}
 
 	void SubscribeShapeUpdated()
@@ -316,11 +316,11 @@ public class SplineAligned : MonoBehaviour, ISplinePosition
 
 	public Vector3 CalculateRotation(Quaternion quaternion)
 	{			
-		var test = quaternion.eulerAngles;
+		var splineEuler = quaternion.eulerAngles;
 
 		// The spline's x and z euler angles are swapped into z and x. The z value is clamped
 		// symmetrically using RotationLimit, which subclasses can narrow.
-		return new Vector3(rotationOffset.x + test.z, rotationOffset.y, (rotationOffset.z - test.x).ClampSymetric(360, RotationLimit));
+		return new Vector3(rotationOffset.x + splineEuler.z, rotationOffset.y, (rotationOffset.z - splineEuler.x).ClampSymetric(360, RotationLimit));
 	}
 	#endregion
 }

@@ -18,8 +18,8 @@ public class SplineIntersector : Intersector
         base.OnDrawGizmosSelected();
 
         Gizmos.color = new Color(0, 0, 1, 0.5f);
-        foreach (var item in polygon)
-            item.OnDrawGizmos();
+        foreach (var line in polygon)
+            line.OnDrawGizmos();
     }
 
     protected override void OnDrawIntersection(Intersection intersection)
@@ -144,24 +144,24 @@ public class SplineIntersector : Intersector
 
         // World bounds are the union of every line's bounds, projected at this transform's z; an
         // empty polygon yields default bounds.
-        Rect start = polygon[0].WorldBounds;
+        Rect bounds = polygon[0].WorldBounds;
         for (int i = 1; i < polygon.Count; i++)
-            start = start.Expand(polygon[i].WorldBounds);
+            bounds = bounds.Expand(polygon[i].WorldBounds);
 
-        worldBounds = start.ToBounds(transform.position.z);
+        worldBounds = bounds.ToBounds(transform.position.z);
     }
 
     protected override void FindIntersections()
     {
-        foreach (var item in neighbours)
+        foreach (var neighbour in neighbours)
         {
-            if (item == null)
+            if (neighbour == null)
             {
                 Debugger.LogWarning(this.GetPath() + " has a neighbour set to null. FIND OUT WHY! continuing for now...");
                 continue;
             }
 
-            FindIntersections(item);
+            FindIntersections(neighbour);
         }
     }
 

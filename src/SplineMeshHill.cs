@@ -543,12 +543,12 @@ public class SplineMeshHill : MonoBehaviour
         
         // Each layer adds a top and a bottom vertex per sample point. For example, 50 segments and
         // 3 layers give 51 * 2 * 3 = 306 vertices.
-        var meshSegments = (numSegments+1) * 2 * (splineOffsetProperties.Length);
+        var vertexCount = (numSegments+1) * 2 * (splineOffsetProperties.Length);
         
-        meshBuilder.SetCapacityVertices(meshSegments);
+        meshBuilder.SetCapacityVertices(vertexCount);
 
-        meshBuilder.SetCapacityUVs(meshSegments);
-        meshBuilder.SetCapacityNormals(meshSegments);
+        meshBuilder.SetCapacityUVs(vertexCount);
+        meshBuilder.SetCapacityNormals(vertexCount);
 
         if (meshBuilder.SubMeshIndices == null || meshBuilder.SubMeshIndices.Count != splineOffsetProperties.Length)
         {

@@ -31,10 +31,10 @@ public class SplineReference : MonoBehaviour
 			}
 			// This returns null when nothing was found. The first entry follows dictionary
 			// enumeration order, not necessarily the order of adding.
-			var spline = splines.GetEnumerator();
-			spline.MoveNext();
+			var enumerator = splines.GetEnumerator();
+			enumerator.MoveNext();
 
-			return spline.Current.Value;
+			return enumerator.Current.Value;
 		}
 	}
 

@@ -74,12 +74,12 @@ public class SwitchSplinesToFront : MonoBehaviour
 				float myClosestParameter = stayOnSpline.Spline.GetClosestPointParam(transform.position);
 				int direction = body.velocity.x < 0 ? -1 : 1;
 
-				foreach (Vector2 p in intersections.Keys)
+				foreach (Vector2 parameters in intersections.Keys)
 				{
-					Intersection i;
-					if(AtIntersection(direction, myClosestParameter, p) && intersections.TryGetValue(p, out i))
+					Intersection intersection;
+					if(AtIntersection(direction, myClosestParameter, parameters) && intersections.TryGetValue(parameters, out intersection))
 					{
-						SwitchSpline(myClosestParameter, i.other.Spline, i.other.Parameter);
+						SwitchSpline(myClosestParameter, intersection.other.Spline, intersection.other.Parameter);
 						break;
 					}
 				}

@@ -142,9 +142,9 @@ public class TerraformPoint : Terraform {
 		}
 		pickedNodes.Add (pointerId, minDistanceNode);
 		Select();
-		List<FormableNode> tmp = new List<FormableNode>();
-		tmp.Add (pickedNodes [pointerId]);
-		toTerraform.Add (pointerId, tmp);
+		List<FormableNode> nodes = new List<FormableNode>();
+		nodes.Add (pickedNodes [pointerId]);
+		toTerraform.Add (pointerId, nodes);
 		base.startTerraforming(pointerPosition, pointerId);
 	}
 
