@@ -50,16 +50,16 @@ public class Hoverable : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
 		if(!isHovered && enabled && enterEvent != null && cam) {
 			hoverPointerId = eventData.pointerId;
 
-			Vector3 v = eventData.position;
+			Vector3 point = eventData.position;
 			// For example, an object at z 0 and a camera at z -10 give a distance of 10 for
 			// ScreenToWorldPoint.
-			v.z = transform.position.z - cam.transform.position.z; //plane distance is the Z-coordinate
+			point.z = transform.position.z - cam.transform.position.z; //plane distance is the Z-coordinate
 			// Rumble only while the pointer is held, so a plain mouse hover gives none.
 			if(sendHapticFeedback && CanUse(eventData.pointerId)) {
 				Platform.Android.RumbleController.StartRumble(Platform.RumblePattern.Soft, eventData.pointerId);
 			}
 
-			enterEvent.Invoke(new TouchData(sendWorldPoint ? cam.ScreenToWorldPoint(v) : v, eventData.pointerId));
+			enterEvent.Invoke(new TouchData(sendWorldPoint ? cam.ScreenToWorldPoint(point) : point, eventData.pointerId));
 		}
 		// Set even when no event fired, so later enters are ignored until StopHover runs.
 		isHovered = true;
@@ -72,9 +72,9 @@ public class Hoverable : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
 	void StopHover(PointerEventData eventData) {
 		// Only the pointer that started the hover can fire the exit event.
 		if(isHovered && eventData.pointerId == hoverPointerId && enabled && exitEvent != null && cam) {
-            Vector3 v = eventData.position;
-			v.z = transform.position.z - cam.transform.position.z; //plane distance is the Z-coordinate
-			exitEvent.Invoke(new TouchData(sendWorldPoint ? cam.ScreenToWorldPoint(v) : v, eventData.pointerId));
+            Vector3 point = eventData.position;
+			point.z = transform.position.z - cam.transform.position.z; //plane distance is the Z-coordinate
+			exitEvent.Invoke(new TouchData(sendWorldPoint ? cam.ScreenToWorldPoint(point) : point, eventData.pointerId));
 		}
 		isHovered = false;
 	}
