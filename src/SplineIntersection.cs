@@ -34,10 +34,10 @@ public static class SplineToolExtensions
             case SplineLine.IntersectionType.Secondary:
                 // This relies on OtherMain and OtherSecondary sitting exactly 10 bits above Main
                 // and Secondary, so a shift moves between the pairs.
-                return (SplineLine.IntersectionType)((int)type << 10);
+                return (SplineLine.IntersectionType)((int)type << SplineLine.OTHER_OFFSET);
             case SplineLine.IntersectionType.OtherMain:
             case SplineLine.IntersectionType.OtherSecondary:
-                return (SplineLine.IntersectionType)((int)type >> 10);
+                return (SplineLine.IntersectionType)((int)type >> SplineLine.OTHER_OFFSET);
             default:
                 return type;
         }

@@ -145,9 +145,8 @@ public class SplineLine : System.IComparable<SplineLine>
         {
           intersection = intersect;
           intersection.z = Start.z; // All x,y values are correct, but we use the self z position for better depth representation
-          // 1024 << j equals 1 << (OTHER_OFFSET + j). Example: i = 1, j = 0 gives 2 | 1024 = 1026,
-          // FuzzySelf.
-          IntersectionType type = (IntersectionType)((1 << i) | (1024 << j));
+          // Example: i = 1, j = 0 gives 2 | 1024 = 1026, FuzzySelf.
+          IntersectionType type = (IntersectionType)((1 << i) | (1 << (OTHER_OFFSET + j)));
           return type;
         }
       }

@@ -447,7 +447,7 @@ public class TerraformPoint : Terraform {
 
 			if (intersection.IsVisible())
 			{
-				if(intersection.type == 1025)
+				if(intersection.type == (int)SplineLine.IntersectionType.Perfect)
 				{
 					if (intersection.other.Spline.isActiveAndEnabled)
 					{
