@@ -146,8 +146,7 @@ public class SplineLine : System.IComparable<SplineLine>
           intersection = intersect;
           intersection.z = Start.z; // All x,y values are correct, but we use the self z position for better depth representation
           // Example: i = 1, j = 0 gives 2 | 1024 = 1026, FuzzySelf.
-          IntersectionType type = (IntersectionType)((1 << i) | (1 << (OTHER_OFFSET + j)));
-          return type;
+          return (IntersectionType)((1 << i) | (1 << (OTHER_OFFSET + j)));
         }
       }
     }

@@ -655,7 +655,7 @@ public class SplineMeshHill : MonoBehaviour
                     uv.y = 1-splineOffsetProperties[s].NormalizeUvYInsetBottom;
                 
 				if(OverrideUVX)
-                    uv.x = Mathf.LerpUnclamped(OverrideUVMinX, OverrideUVMaxX, (float)i/(float)numSegments);
+                    uv.x = Mathf.LerpUnclamped(OverrideUVMinX, OverrideUVMaxX, (float)i/numSegments);
 				
 				if(FlipUVX) 
 				{
@@ -746,7 +746,7 @@ public class SplineMeshHill : MonoBehaviour
                     // The top vertex of column i is at zOffset + 1 + 2i and the bottom one is next
                     // to it. In the first layer, with zOffset -1 and i = 1, this gives the
                     // triangles (0,2,3) and (1,0,3).
-                    int offset = zOffset + i * ((2));
+                    int offset = zOffset + i * 2;
                     meshBuilder.AddTriangle(offset - 1, offset + 1, offset + 2, s);
                     meshBuilder.AddTriangle(offset, offset - 1, offset + 2, s);
                 }

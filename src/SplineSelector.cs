@@ -300,7 +300,7 @@ public class SplineSelector : SingletonBehavior<SplineSelector>
 
 						// Relative screen distance between touch and spline position
 						Vector2 touchToSpline = pointerData.startPosition - (Vector2)Camera.main.WorldToScreenPoint(candidate.Value.Position);
-						touchToSpline /= (float)Screen.height;
+						touchToSpline /= Screen.height;
 
 						// Check if there's hit box at the current intersection location
 						Intersector intersector = spline.GetComponent<Intersector>();

@@ -20,7 +20,7 @@ public class UpdateMeshOnEvent : MonoBehaviour {
         if (updateEvent != null)
         {
             // Replaces any Action already set on the subscription instead of adding to it.
-            updateEvent.Action = new UnityEngine.Events.UnityAction(UpdateMesh);
+            updateEvent.Action = UpdateMesh;
         }
     }
 
