@@ -1,6 +1,5 @@
 using UnityEngine;
 
-[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 1)]
 public struct PointerData
 {
     [System.Flags]
