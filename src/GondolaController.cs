@@ -83,12 +83,12 @@ public class GondolaController : MonoBehaviour {
 		while (true) {
 			// Holds the smallest distance found so far. With no rope elements the previous body is
 			// kept.
-			float maxDis = Mathf.Infinity;
+			float closestDistance = Mathf.Infinity;
 			foreach (GameObject element in ropeElements) {
 				Vector3 distanceVectorToElement = element.transform.position - hook.position;
-				if (distanceVectorToElement.magnitude < maxDis) {
+				if (distanceVectorToElement.magnitude < closestDistance) {
 					closestRopeBody = element.GetComponent<Rigidbody>();
-					maxDis = distanceVectorToElement.magnitude;
+					closestDistance = distanceVectorToElement.magnitude;
 				}
 			}
 			// At 0.066 s this searches about 15 times a second instead of every physics step.

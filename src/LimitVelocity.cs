@@ -36,7 +36,7 @@ public class LimitVelocity : MonoBehaviour {
 	}
 
 	void FixedUpdate(){
-		var debugCorrection = Vector3.zero;
+		var correction = Vector3.zero;
 
 		//Force the axis.
 
@@ -48,18 +48,18 @@ public class LimitVelocity : MonoBehaviour {
 			if(deviation > maxVelocity){
 				// Pushes back against the excess only. An x of -7 with max 5 and strength 1 gives
 				// a force of +2.
-				debugCorrection.x = -Mathf.Sign(body.velocity.x) * ( deviation - maxVelocity ) * strength;
+				correction.x = -Mathf.Sign(body.velocity.x) * ( deviation - maxVelocity ) * strength;
 			}
 		}
 		//Force the total velocity and continue.
 		else if(body.velocity.sqrMagnitude > maxVelocitySquared){
 			// The force opposes the direction of travel and is scaled by how far the speed exceeds
 			// the cap, times strength.
-			debugCorrection = -1 * body.velocity.normalized * ( body.velocity.magnitude - maxVelocity) * strength ;
+			correction = -1 * body.velocity.normalized * ( body.velocity.magnitude - maxVelocity) * strength ;
 		}
 
 		//Apply the resulting vector
-		body.AddForce(debugCorrection);
+		body.AddForce(correction);
 	}
 
 

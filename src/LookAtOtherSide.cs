@@ -28,13 +28,13 @@ public class LookAtOtherSide : MonoBehaviour {
         GameObject[] roadPieces = GameObject.FindGameObjectsWithTag("Road");
 
         foreach(GameObject piece in roadPieces) {
-            Twosided splineGenerator = piece.GetComponent<Twosided>();
-            if(splineGenerator == null)
+            Twosided twosided = piece.GetComponent<Twosided>();
+            if(twosided == null)
                 continue;
-            if(splineGenerator.front)
-                allFrontObjects.Add(splineGenerator.gameObject);
+            if(twosided.front)
+                allFrontObjects.Add(twosided.gameObject);
             else
-                allBackObjects.Add(splineGenerator.gameObject);
+                allBackObjects.Add(twosided.gameObject);
         }
         // Applies the starting state: the front side is shown and the back side is hidden.
         ToggleObjectsVisibility();
@@ -105,12 +105,12 @@ public class LookAtOtherSide : MonoBehaviour {
     }
 
     void PositionCar() {
-        Twosided player2s = characterMovement.Spline.GetComponent<Twosided>();
+        Twosided characterRoad = characterMovement.Spline.GetComponent<Twosided>();
 
 
         // Shifts the character by the z distance between the two roads. For example, with road z 5
         // and the character's road at z -5, it moves by +10.
-        float zDiff = currentRoad.transform.position.z - player2s.transform.position.z;
+        float zDiff = currentRoad.transform.position.z - characterRoad.transform.position.z;
         Vector3 pos = characterMovement.transform.position;
         pos.z += zDiff;
         Spline spline = currentRoad.GetComponent<Spline>();

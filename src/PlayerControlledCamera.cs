@@ -70,16 +70,16 @@ public class PlayerControlledCamera : MonoBehaviour
             Touch touchOne = Input.GetTouch(0);
             Touch touchTwo = Input.GetTouch(1);
 
-            // Despite the names, these two hold the current normalized positions; the prev... pair
+            // These two hold the current normalized positions; the prev... pair
             // subtracts this frame's delta.
-            Vector2 touchOnePrevPos = normalizeScreenPos(touchOne.position);
-            Vector2 touchTwoPrevPos = normalizeScreenPos(touchTwo.position);
-            Vector2 prevTouchOnePos = touchOnePrevPos - normalizeScreenPos(touchOne.deltaPosition);
-            Vector2 prevTouchTwoPos = touchTwoPrevPos - normalizeScreenPos(touchTwo.deltaPosition);
+            Vector2 touchOnePos = normalizeScreenPos(touchOne.position);
+            Vector2 touchTwoPos = normalizeScreenPos(touchTwo.position);
+            Vector2 prevTouchOnePos = touchOnePos - normalizeScreenPos(touchOne.deltaPosition);
+            Vector2 prevTouchTwoPos = touchTwoPos - normalizeScreenPos(touchTwo.deltaPosition);
 
 
             float prevTouchDeltaMag = (prevTouchOnePos - prevTouchTwoPos).magnitude;
-            float touchDeltaMag = (touchOnePrevPos - touchTwoPrevPos).magnitude;
+            float touchDeltaMag = (touchOnePos - touchTwoPos).magnitude;
 
             // Positive when the fingers move together. With zoomSpeed 0.5, a spacing going from
             // 0.4 to 0.3 raises targetZ by 0.05.

@@ -105,12 +105,12 @@ public class Train : MoveOnSpline {
         }
     }
 
-    IEnumerator CheckIntersectionsDelayed(float framesDelay = 0) {
+    IEnumerator CheckIntersectionsDelayed(float delaySeconds = 0) {
         willCheckIntersections = true;
-        // framesDelay is waited as seconds, and 0 waits a single frame. While waiting,
+        // A delaySeconds of 0 waits a single frame. While waiting,
         // willCheckIntersections keeps Update from decelerating.
-        if (framesDelay > 0) {
-            yield return new WaitForSeconds(framesDelay);
+        if (delaySeconds > 0) {
+            yield return new WaitForSeconds(delaySeconds);
         } else {
             yield return null;
         }
@@ -331,9 +331,9 @@ public class Train : MoveOnSpline {
         var firstTerraform = SplineSelector.Instance.GetFirstTerraform();
         // Looks for a child named "Track Spline" under the first terraform and returns null when
         // there is none.
-        var supTrack = firstTerraform == null ? null : firstTerraform.transform.Find("Track Spline");
-        if(supTrack != null) {
-            terraform = supTrack.GetComponent<Terraform>();
+        var trackSpline = firstTerraform == null ? null : firstTerraform.transform.Find("Track Spline");
+        if(trackSpline != null) {
+            terraform = trackSpline.GetComponent<Terraform>();
         }
 
         return terraform;
