@@ -26,12 +26,12 @@ public class MoveMultipleTo : MoveTo {
             return false;
         }
 
-        // i is a field, not a local, because the overridden StartMove(Vector3) uses it to pick the
-        // tween slot for the current object.
-        for (i = 0; i < objects.Length; i++) {
-            moveThisTransform = objects[i];
-            if (!StartMove(targets[i].position)) {
-                Debugger.LogWarning("couldn't move object " + i + " " + objects[i].GetPath() + " to its target " + targets[i].GetPath());
+        // objectIndex is a field, not a local, because the overridden StartMove(Vector3) uses it to
+        // pick the tween slot for the current object.
+        for (objectIndex = 0; objectIndex < objects.Length; objectIndex++) {
+            moveThisTransform = objects[objectIndex];
+            if (!StartMove(targets[objectIndex].position)) {
+                Debugger.LogWarning("couldn't move object " + objectIndex + " " + objects[objectIndex].GetPath() + " to its target " + targets[objectIndex].GetPath());
             }
         }
 
@@ -41,7 +41,7 @@ public class MoveMultipleTo : MoveTo {
         return true;
     }
 
-    int i;
+    int objectIndex;
 
     public override bool StartMove(Vector3 position) {
         // Objects within 0.1 units of their target are skipped, so their previous tween is left
@@ -53,15 +53,15 @@ public class MoveMultipleTo : MoveTo {
 
         // Stops and removes an earlier tween for the same slot, so a restarted move does not fight
         // the old one.
-        if (tweens[i] != null) {
-            tweens[i].destroy();
-            Go.removeTween(tweens[i]);
+        if (tweens[objectIndex] != null) {
+            tweens[objectIndex].destroy();
+            Go.removeTween(tweens[objectIndex]);
         }
 
-        tweens[i] = GetTween(position);
+        tweens[objectIndex] = GetTween(position);
 
-        Go.addTween(tweens[i]);
-        tweens[i].play();
+        Go.addTween(tweens[objectIndex]);
+        tweens[objectIndex].play();
         return true;
     }
 }
