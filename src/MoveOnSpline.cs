@@ -281,7 +281,7 @@ public class MoveOnSpline : StayOnSpline, IMovement
     /// </summary>
     public bool startMoving(SplineAligned target)
     {
-        return MoveTo((ISplinePosition)target);
+        return MoveTo(target);
     }
 
     /// <summary>

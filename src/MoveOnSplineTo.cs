@@ -29,7 +29,7 @@ public class MoveOnSplineTo : MonoBehaviour
         if (mover == null || nextTarget >= targets.Length)
             return;
 
-        success = mover.MoveTo((ISplinePosition)targets[nextTarget], true);
+        success = mover.MoveTo(targets[nextTarget], true);
         if (!success)
             return;
 

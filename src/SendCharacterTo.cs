@@ -54,7 +54,7 @@ public class SendCharacterTo : MonoBehaviour {
         character.sentByPlayer = showTargetMarker;
 
         // Input is locked and the arrival listener added only when the move was accepted.
-        if (character.MoveTo((ISplinePosition)position, true)) {
+        if (character.MoveTo(position, true)) {
             if (disableMovement) {
                 character.stoppedMoving.AddListener(CharacterReachedTarget);
                 SingletonBehavior<GameController>.Instance.AllowMovement = false;
