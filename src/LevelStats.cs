@@ -53,11 +53,11 @@ public class LevelStats : SingletonBehavior<LevelStats>
 			}
 			if (_cameraTarget != null)
 			{
-				float num = SingletonBehavior<StatsManager>.Instance.Time - cameraTargetActivationTime;
-				CameraTargetStats value2 = cameraTargetStats[_cameraTarget];
-				value2.timeActive += num;
-				value2.timesFocussed++;
-				cameraTargetStats[_cameraTarget] = value2;
+				float focusDuration = SingletonBehavior<StatsManager>.Instance.Time - cameraTargetActivationTime;
+				CameraTargetStats stats = cameraTargetStats[_cameraTarget];
+				stats.timeActive += focusDuration;
+				stats.timesFocussed++;
+				cameraTargetStats[_cameraTarget] = stats;
 			}
 			_cameraTarget = value;
 			if (_cameraTarget != null && !cameraTargetStats.ContainsKey(_cameraTarget))
@@ -113,13 +113,13 @@ public class LevelStats : SingletonBehavior<LevelStats>
 		CameraTarget = null;
 		string LEVEL = LevelName;
 		string category = "Level";
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary.Add("Time:Completed:" + LEVEL, SingletonBehavior<StatsManager>.Instance.levelTime);
-		dictionary.Add("Hills Shaped:Completed:" + LEVEL, SingletonBehavior<SplineSelector>.Instance.NumDrags);
+		Dictionary<string, object> eventData = new Dictionary<string, object>();
+		eventData.Add("Time:Completed:" + LEVEL, SingletonBehavior<StatsManager>.Instance.levelTime);
+		eventData.Add("Hills Shaped:Completed:" + LEVEL, SingletonBehavior<SplineSelector>.Instance.NumDrags);
 		// If EndTransitionStarted never ran, the start time is 0 and this reports the whole
 		// StatsManager time.
-		dictionary.Add("Memory Time:Completed:" + LEVEL, SingletonBehavior<StatsManager>.Instance.Time - endTransitionStartTime);
-		SingletonBehavior<AnalyticsManager>.Instance.Submit(category, dictionary);
+		eventData.Add("Memory Time:Completed:" + LEVEL, SingletonBehavior<StatsManager>.Instance.Time - endTransitionStartTime);
+		SingletonBehavior<AnalyticsManager>.Instance.Submit(category, eventData);
 		SingletonBehavior<AnalyticsManager>.Instance.SubmitProgression(LevelProgressionString, AnalyticsManager.ProgressionType.Complete, SingletonBehavior<StatsManager>.Instance.levelTimeRounded);
 		SendCameraTargetStats(true);
 		SendHillStats(true);
@@ -135,15 +135,15 @@ public class LevelStats : SingletonBehavior<LevelStats>
 		CameraTarget = null;
 		string LEVEL = LevelName;
 		string category = "Level";
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary.Add("Time:Aborted:" + LEVEL, SingletonBehavior<StatsManager>.Instance.levelTime);
-		dictionary.Add("Hills Shaped:Aborted:" + LEVEL, SingletonBehavior<SplineSelector>.Instance.NumDrags);
-		SingletonBehavior<AnalyticsManager>.Instance.Submit(category, dictionary);
+		Dictionary<string, object> eventData = new Dictionary<string, object>();
+		eventData.Add("Time:Aborted:" + LEVEL, SingletonBehavior<StatsManager>.Instance.levelTime);
+		eventData.Add("Hills Shaped:Aborted:" + LEVEL, SingletonBehavior<SplineSelector>.Instance.NumDrags);
+		SingletonBehavior<AnalyticsManager>.Instance.Submit(category, eventData);
 		category = "Camera Target";
-		dictionary.Clear();
+		eventData.Clear();
 		// The key alone carries the data; the value is null.
-		dictionary.Add("Abort Screen:" + LEVEL + ":" + targetName, null);
-		SingletonBehavior<AnalyticsManager>.Instance.Submit(category, dictionary);
+		eventData.Add("Abort Screen:" + LEVEL + ":" + targetName, null);
+		SingletonBehavior<AnalyticsManager>.Instance.Submit(category, eventData);
 		SingletonBehavior<AnalyticsManager>.Instance.SubmitProgression(LevelProgressionString, AnalyticsManager.ProgressionType.Abort, SingletonBehavior<StatsManager>.Instance.levelTimeRounded);
 		SendCameraTargetStats(false);
 		SendHillStats(false);
@@ -154,75 +154,75 @@ public class LevelStats : SingletonBehavior<LevelStats>
 		string outcome = (finished ? "Completed:" : "Aborted:");
 		// Active pooled targets that were never focused get zero entries, so they are still
 		// reported.
-		ICollection<CameraTarget> objects = PoolActive<CameraTarget>.GetObjects();
-		foreach (CameraTarget item in objects)
+		ICollection<CameraTarget> activeTargets = PoolActive<CameraTarget>.GetObjects();
+		foreach (CameraTarget target in activeTargets)
 		{
-			if (!cameraTargetStats.ContainsKey(item))
+			if (!cameraTargetStats.ContainsKey(target))
 			{
-				cameraTargetStats.Add(item, default(CameraTargetStats));
+				cameraTargetStats.Add(target, default(CameraTargetStats));
 			}
 		}
-		Dictionary<string, object> dictionary = new Dictionary<string, object>(cameraTargetStats.Count);
-		Dictionary<string, object> dictionary2 = new Dictionary<string, object>(cameraTargetStats.Count);
+		Dictionary<string, object> activeTimes = new Dictionary<string, object>(cameraTargetStats.Count);
+		Dictionary<string, object> focusCounts = new Dictionary<string, object>(cameraTargetStats.Count);
 		foreach (KeyValuePair<CameraTarget, CameraTargetStats> cameraTargetStat in cameraTargetStats)
 		{
 			// Only logTime targets are sent. If cleaned names collide, the first is kept and the
 			// rest are logged.
 			if (cameraTargetStat.Key.logTime)
 			{
-				string text = SingletonBehavior<AnalyticsManager>.Instance.CleanupNameString(cameraTargetStat.Key.gameObject.name);
-				if (!dictionary.ContainsKey(text))
+				string targetName = SingletonBehavior<AnalyticsManager>.Instance.CleanupNameString(cameraTargetStat.Key.gameObject.name);
+				if (!activeTimes.ContainsKey(targetName))
 				{
-					dictionary.Add(text, cameraTargetStat.Value.timeActive);
-					dictionary2.Add(text, cameraTargetStat.Value.timesFocussed);
+					activeTimes.Add(targetName, cameraTargetStat.Value.timeActive);
+					focusCounts.Add(targetName, cameraTargetStat.Value.timesFocussed);
 				}
 				else
 				{
-					Debugger.LogWarning("Analytics: More than one Camera Target with the same name exist: " + text, cameraTargetStat.Key);
+					Debugger.LogWarning("Analytics: More than one Camera Target with the same name exist: " + targetName, cameraTargetStat.Key);
 				}
 			}
 		}
 		string postfix = LevelName;
 		string category = "Camera Target:Time:" + outcome + postfix;
-		SingletonBehavior<AnalyticsManager>.Instance.Submit(category, dictionary);
+		SingletonBehavior<AnalyticsManager>.Instance.Submit(category, activeTimes);
 		// Unlike the time category, this one has no outcome in its name.
 		category = "Camera Target:Activations:" + postfix;
-		SingletonBehavior<AnalyticsManager>.Instance.Submit(category, dictionary2);
+		SingletonBehavior<AnalyticsManager>.Instance.Submit(category, focusCounts);
 	}
 
 	private void SendHillStats(bool finished)
 	{
 		string outcome = (finished ? "Completed:" : "Aborted:");
 		// Active pooled hills that were never dragged are reported with 0.
-		ICollection<Terraform> objects = PoolActive<Terraform>.GetObjects();
-		foreach (Terraform item in objects)
+		ICollection<Terraform> activeHills = PoolActive<Terraform>.GetObjects();
+		foreach (Terraform hill in activeHills)
 		{
-			if (!draggedHills.ContainsKey(item.gameObject))
+			if (!draggedHills.ContainsKey(hill.gameObject))
 			{
-				draggedHills.Add(item.gameObject, 0);
+				draggedHills.Add(hill.gameObject, 0);
 			}
 		}
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
+		Dictionary<string, object> dragCounts = new Dictionary<string, object>();
 		foreach (KeyValuePair<GameObject, int> draggedHill in draggedHills)
 		{
-			string text = SingletonBehavior<AnalyticsManager>.Instance.CleanupNameString(draggedHill.Key.GetPath());
+			string hillPath = SingletonBehavior<AnalyticsManager>.Instance.CleanupNameString(draggedHill.Key.GetPath());
 			// Keeps the last 64 characters, so an 80-character path loses its first 16. Truncation
 			// can make keys collide; the first one is kept.
-			if (text.Length > 64)
+			if (hillPath.Length > 64)
 			{
-				text = text.Substring(text.Length - 64);
+				hillPath = hillPath.Substring(hillPath.Length - 64);
 			}
-			if (!dictionary.ContainsKey(text))
+			if (!dragCounts.ContainsKey(hillPath))
 			{
-				dictionary.Add(text, draggedHill.Value);
+				dragCounts.Add(hillPath, draggedHill.Value);
 			}
 			else
 			{
-				Debugger.LogWarning("Analytics: More than one hill with the same path exist: " + text, draggedHill.Key);
+				Debugger.LogWarning("Analytics: More than one hill with the same path exist: " + hillPath, draggedHill.Key);
 			}
 		}
 		string postfix = LevelName;
 		string category = "Hill:Terraform Shaped:" + outcome + postfix;
-		SingletonBehavior<AnalyticsManager>.Instance.Submit(category, dictionary);
+		SingletonBehavior<AnalyticsManager>.Instance.Submit(category, dragCounts);
 	}
 }
