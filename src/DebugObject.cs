@@ -58,9 +58,9 @@ public class DebugObject : MonoBehaviour
     public static void DeleteAll()
     {
         DebugObject[] debugObjects = GameObject.FindObjectsOfType<DebugObject>();
-        foreach(DebugObject obj in debugObjects)
+        foreach(DebugObject debugObject in debugObjects)
         {
-            Destroy(obj.gameObject);
+            Destroy(debugObject.gameObject);
         }
     }
 

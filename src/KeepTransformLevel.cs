@@ -2,12 +2,12 @@ using UnityEngine;
 
 public class KeepTransformLevel : MonoBehaviour
 {
-    static	Quaternion quaternion = Quaternion.identity;
+    static	Quaternion levelRotation = Quaternion.identity;
 
 	void Update ()
     {
         // Forces identity rotation every frame, cancelling any parent rotation.
-        transform.rotation = quaternion;
+        transform.rotation = levelRotation;
 
     }
 }

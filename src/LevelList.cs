@@ -42,8 +42,8 @@ public class LevelList : ScriptableObject
         for(int i = this.startLevelIndex; i < this.list.Length; i++)
         {
             levelName = this.list[i];
-            int testType = LevelLoader.GetLevelNumber(levelName);
-            if (testType > GameState.LevelProgress)
+            int levelNumber = LevelLoader.GetLevelNumber(levelName);
+            if (levelNumber > GameState.LevelProgress)
             {
                 Debug.Log("Found it! levelName: " + levelName);
                 return levelName;

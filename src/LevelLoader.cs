@@ -297,12 +297,12 @@ public class LevelLoader : MonoBehaviour
 
     public static int GetLevelNumber(string levelName)
     {
-        int num;
+        int levelNumber;
         // Names must start with two digits, e.g. "03 …" gives 3. Names shorter than two characters
         // make Substring throw. A non-numeric prefix logs a warning and returns 0.
-        if (int.TryParse(levelName.Substring(0, 2), out num))
+        if (int.TryParse(levelName.Substring(0, 2), out levelNumber))
         {
-            return num;
+            return levelNumber;
         }
         Debug.LogWarning("Could not parse level number from level name of level: " + levelName);
         return 0;

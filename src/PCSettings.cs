@@ -188,7 +188,7 @@ public class PCSettings : PoolActive<PCSettings> {
 		// Example: width 400, margins 80 and 10 bars give xMin 120 and a spacing of 240/9 ≈ 26.7.
 		// The lines then run from x = -120 to +120 about the centre.
 		float xMin = width/2 - volumeBarMargins;
-		float x = (width - 2*volumeBarMargins) / (volumeBarCount - 1);
+		float spacing = (width - 2*volumeBarMargins) / (volumeBarCount - 1);
 		volumeLines = new Text[volumeBarCount];
 		for (int i = 0; i < volumeBarCount; i++) {
 			GameObject instance = GameObject.Instantiate(volumeLinePrefab, contentRectTransform) as GameObject;
@@ -199,7 +199,7 @@ public class PCSettings : PoolActive<PCSettings> {
 			lineRectTransform.pivot = half;
 
             Vector3 pos = Vector3.zero;
-            pos.x = -xMin + i * x;
+            pos.x = -xMin + i * spacing;
 			lineRectTransform.localPosition = pos;
 			volumeLines[i] = instance.GetComponent<Text>();
 		}
