@@ -191,7 +191,7 @@ public class PCSettings : PoolActive<PCSettings> {
 		float spacing = (width - 2*volumeBarMargins) / (volumeBarCount - 1);
 		volumeLines = new Text[volumeBarCount];
 		for (int i = 0; i < volumeBarCount; i++) {
-			GameObject instance = GameObject.Instantiate(volumeLinePrefab, contentRectTransform) as GameObject;
+			GameObject instance = GameObject.Instantiate(volumeLinePrefab, contentRectTransform);
 			RectTransform lineRectTransform = (instance.transform as RectTransform);
 			Vector2 half = new Vector2(0.5f, 0.5f);
 			lineRectTransform.anchorMin = half;

@@ -49,7 +49,7 @@ public class StatsManager : SingletonBehavior<StatsManager> {
 
     public int levelTimeRounded {
         get {
-            return (int)Mathf.RoundToInt(levelTime);
+            return Mathf.RoundToInt(levelTime);
         }
     }
 
