@@ -136,7 +136,7 @@ public class BreakOnCollision : MonoBehaviour
 			// Otherwise each piece is stepped back by the running z offset, the depth of those before it.
 			newPosition.z -= debrisStartPositionZOffset> 0 ? debrisStartPositionZOffset*i : zOffset;
 
-			GameObject debris = Instantiate(debrisPrefab, newPosition,Quaternion.identity) as GameObject;
+			GameObject debris = Instantiate(debrisPrefab, newPosition,Quaternion.identity);
 
 			// at random, scale it
 			debris.transform.localScale *= debrisScaleFactor.Random;

@@ -698,7 +698,7 @@ public class WaterfallGPUInteractable : MonoBehaviour, IPointerDownHandler, IPoi
         Vector2 texelSizeUV = new Vector2(1f / ResolutionX, 1f / ResolutionY);
 
         // One texel below the top. With ResolutionY 50 this is 0.98.
-        waterUpdateMat.SetFloat(ShaderProperyIDs._FlowingWaterHeight, (float)1f - texelSizeUV.y);
+        waterUpdateMat.SetFloat(ShaderProperyIDs._FlowingWaterHeight, 1f - texelSizeUV.y);
         waterUpdateMat.SetFloat(ShaderProperyIDs._TexelSizeX, texelSizeUV.x);
         waterUpdateMat.SetFloat(ShaderProperyIDs._TexelSizeY, texelSizeUV.y);
         waterUpdateMat.SetFloat(ShaderProperyIDs._LeftEdge, waterCoverage.x);
