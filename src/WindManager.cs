@@ -64,7 +64,7 @@ public class WindManager : SingletonBehavior<WindManager>
 	private Camera cam;
 	private Vector3 position;
 	private Vector3 direction;
-	private float negHypHalf;
+	private float negScreenDiagonal;
 	private float lastWindTime;
 
 	[Range(0,10)]
@@ -77,7 +77,7 @@ public class WindManager : SingletonBehavior<WindManager>
 		cam = GetComponent<Camera>();		
 		// Negative screen diagonal in pixels, e.g. 1920x1080 gives about -2203; it puts the wind
 		// origin one diagonal away against the wind direction.
-		negHypHalf = -Mathf.Sqrt(cam.pixelHeight*cam.pixelHeight + cam.pixelWidth*cam.pixelWidth);
+		negScreenDiagonal = -Mathf.Sqrt(cam.pixelHeight*cam.pixelHeight + cam.pixelWidth*cam.pixelWidth);
 		// test for FPS-independent strength range
 		OnValidate();
 	}
@@ -150,7 +150,7 @@ public class WindManager : SingletonBehavior<WindManager>
 			lastWindTime = Time.time;
 
 			//calculated in wind direction inverse
-			position = cam.ScreenToWorldPoint(new Vector3(direction.x*negHypHalf, direction.y*negHypHalf, direction.z));
+			position = cam.ScreenToWorldPoint(new Vector3(direction.x*negScreenDiagonal, direction.y*negScreenDiagonal, direction.z));
 			// The origin is kept in the camera's z plane.
 			position.z = cam.transform.position.z;
 
