@@ -26,11 +26,11 @@ public class MagicListener : MonoBehaviour {
         if (Application.isPlaying) {
             // Point at screen centre at the character's depth, so the gizmo shows the position
             // seen through the camera rather than the camera itself.
-            Vector3 cameraForward = camera.ViewportToWorldPoint(new Vector3(
+            Vector3 viewCenter = camera.ViewportToWorldPoint(new Vector3(
                 0.5f, 0.5f, character.position.z - camera.transform.position.z
             ));
             Vector3 listenerPosition = Vector3.Lerp(
-                character.position, cameraForward, cameraInfluenceFactor
+                character.position, viewCenter, cameraInfluenceFactor
             );
             Gizmos.color = Color.blue;
             Gizmos.DrawSphere(listenerPosition, 0.25f);

@@ -254,11 +254,11 @@ public class RadialWave : MonoBehaviour
         Vector3[] directions = new Vector3[resolution];
         // Divides by resolution - 1 so the last direction repeats the first at 2π, closing the
         // ring. The z component keeps the angle in radians.
-        var zTempAngle = 2 * Mathf.PI / (resolution - 1f);
+        var angleStep = 2 * Mathf.PI / (resolution - 1f);
 
         for (int i = 0; i < directions.Length; i++)
         {
-            var angle = zTempAngle * i;
+            var angle = angleStep * i;
             directions[i].x = Mathf.Sin(angle);
             directions[i].y = Mathf.Cos(angle);
             directions[i].z = angle;

@@ -262,11 +262,11 @@ public class WaterfallGPUInteractable : MonoBehaviour, IPointerDownHandler, IPoi
 
     public void CreateColliderParticles()
     {
-        int num = waterColliders.Length;
-        colliderParticles = new GameObject[num];
+        int colliderCount = waterColliders.Length;
+        colliderParticles = new GameObject[colliderCount];
 
         Transform visualEffects = transform.Find("Visuals Effects");
-        for (int i = 0; i < num; ++i)
+        for (int i = 0; i < colliderCount; ++i)
         {
             colliderParticles[i] = Instantiate(fingerParticlesPrefab, transform);
             colliderParticles[i].name = fingerParticlesPrefab.name + " " + i;
@@ -281,11 +281,11 @@ public class WaterfallGPUInteractable : MonoBehaviour, IPointerDownHandler, IPoi
         }
 
 
-        colliderParticlesT = new Transform[num];
-        colliderParticlesLeftEdgeT = new Transform[num];
-        colliderParticlesRightEdgeT = new Transform[num];
-        colliderParticlesCloudParticleShapes = new ParticleSystem.ShapeModule[num];
-        for (int i = 0; i < num; ++i)
+        colliderParticlesT = new Transform[colliderCount];
+        colliderParticlesLeftEdgeT = new Transform[colliderCount];
+        colliderParticlesRightEdgeT = new Transform[colliderCount];
+        colliderParticlesCloudParticleShapes = new ParticleSystem.ShapeModule[colliderCount];
+        for (int i = 0; i < colliderCount; ++i)
         {
             colliderParticlesT[i] = colliderParticles[i].transform;
             colliderParticlesLeftEdgeT[i] = colliderParticles[i].transform.Find("Left Edge");
@@ -760,11 +760,11 @@ public class WaterfallGPUInteractable : MonoBehaviour, IPointerDownHandler, IPoi
         //particles within visual effects, as children of visual effects
         for (int i = 0; i < visualEffects.childCount; ++i)
         {
-            Renderer[] renderers2 = visualEffects.GetChild(i).GetComponentsInChildren<ParticleSystemRenderer>(true);
+            Renderer[] childRenderers = visualEffects.GetChild(i).GetComponentsInChildren<ParticleSystemRenderer>(true);
 
-            for (int j = 0; j < renderers2.Length; ++j)
+            for (int j = 0; j < childRenderers.Length; ++j)
             {
-                fadeOutParticlesRenderers.Add(renderers2[j]);
+                fadeOutParticlesRenderers.Add(childRenderers[j]);
             }
         }
 
