@@ -108,11 +108,11 @@ public class Bird : MonoBehaviour
 				updateFlightPathCounter = 0f;
 			}
 
-			float		velocity = controller.velocity * Time.deltaTime;
+			float		step = controller.velocity * Time.deltaTime;
 			// The bird stops closing in once within pathRadius of the target, which lets it trail
 			// the target instead of snapping onto it.
 			if (Vector3.Distance (transform.position, target.transform.position) > controller.pathRadius) {
-				transform.position = Vector3.MoveTowards (transform.position, target.transform.position, velocity);
+				transform.position = Vector3.MoveTowards (transform.position, target.transform.position, step);
 			}
 
 

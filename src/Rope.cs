@@ -54,8 +54,8 @@ public class Rope : MonoBehaviour
 	    }
 	    else
 	    {
-		    Vector3 vec = end.position-start.position;
-		    initialDistance = vec.magnitude;
+		    Vector3 startToEnd = end.position-start.position;
+		    initialDistance = startToEnd.magnitude;
 		    // Slack allowed before clamping. For example, distance 5 with overLength 0.1 gives
 		    // 5.5.
 		    initialOverlength = initialDistance + initialDistance * overLength;
@@ -139,15 +139,15 @@ public class Rope : MonoBehaviour
 
 	    splineMesh = spline.GetComponent<SplineMesh>();
 
-	    Vector3 vec = end.position-start.position;
-	    initialDistance = vec.magnitude;
+	    Vector3 startToEnd = end.position-start.position;
+	    initialDistance = startToEnd.magnitude;
 	    initialOverlength = initialDistance + initialDistance * overLength;
 
 	    // For example, overlength 5.5 over 3 elements gives about 1.83 each.
 	    float distancePerElement = initialOverlength / elementCount;
 	    
 	    // Aligns each prefab's up axis along the rope.
-	    Quaternion rotationToEnd = Quaternion.FromToRotation(Vector3.up, vec.normalized);
+	    Quaternion rotationToEnd = Quaternion.FromToRotation(Vector3.up, startToEnd.normalized);
 
 	    Rigidbody prevJointBody = start.GetComponentInChildren<Rigidbody>();
 	    Vector3 prevEnd = start.position;
@@ -187,7 +187,7 @@ public class Rope : MonoBehaviour
 		    // end.
 		    float yOffset = i == 0 ? distancePerElement / 2f : distancePerElement;
 		    
-		    lastElement.transform.position += yOffset * vec.normalized;
+		    lastElement.transform.position += yOffset * startToEnd.normalized;
 		    prevEnd = lastElement.transform.position;
 
 		    // Each element's joint links to the previous body. The first links to start's
@@ -223,20 +223,20 @@ public class Rope : MonoBehaviour
 		    // a child Rigidbody and locks the element's local top (0,1,0) to its origin.
 		    if (useHingeJoints)
 			{
-				HingeJoint j = lastElement.AddComponent<HingeJoint>();
-				j.axis = new Vector3(0,0,1);
-				j.connectedBody = end.GetComponent<Rigidbody>();
+				HingeJoint hinge = lastElement.AddComponent<HingeJoint>();
+				hinge.axis = new Vector3(0,0,1);
+				hinge.connectedBody = end.GetComponent<Rigidbody>();
 			}
 			else
 			{
-				ConfigurableJoint j = lastElement.AddComponent<ConfigurableJoint>();
-				j.xMotion = ConfigurableJointMotion.Locked;
-				j.yMotion = ConfigurableJointMotion.Locked;
-				j.zMotion = ConfigurableJointMotion.Locked;
-				j.anchor = new Vector3(0,1,0);
-				j.autoConfigureConnectedAnchor = false;
-				j.connectedAnchor = Vector3.zero;
-				j.connectedBody = end.GetComponentInChildren<Rigidbody>();
+				ConfigurableJoint joint = lastElement.AddComponent<ConfigurableJoint>();
+				joint.xMotion = ConfigurableJointMotion.Locked;
+				joint.yMotion = ConfigurableJointMotion.Locked;
+				joint.zMotion = ConfigurableJointMotion.Locked;
+				joint.anchor = new Vector3(0,1,0);
+				joint.autoConfigureConnectedAnchor = false;
+				joint.connectedAnchor = Vector3.zero;
+				joint.connectedBody = end.GetComponentInChildren<Rigidbody>();
 			}
 		    
 		    GameObject splineEndNode = spline.AddSplineNode();

@@ -49,7 +49,7 @@ public class WaveSpawner : MonoBehaviour {
 
     private void OnDrawGizmosSelected() {
         var m = transform.localToWorldMatrix;
-        var g = Gizmos.matrix;
+        var previousMatrix = Gizmos.matrix;
         // The area box follows the transform, then the matrix is restored so spawn markers draw in
         // world space.
         Gizmos.matrix *= m;
@@ -59,7 +59,7 @@ public class WaveSpawner : MonoBehaviour {
         size.y = Size.y;
         Gizmos.DrawCube(position, size);
 
-        Gizmos.matrix = g;
+        Gizmos.matrix = previousMatrix;
 
         Gizmos.color = SpawnColor;
 
