@@ -29,7 +29,7 @@ public class FlatlasAnimator : MonoBehaviour
 		if (object_transform != null) {
 			// Ensures the Render hierarchy exists; on first use this also adds the FlatlasObject
 			// component to the child.
-			Transform render = FlatlasObjectMaker.CreateOrGetRender(object_transform);
+			FlatlasObjectMaker.CreateOrGetRender(object_transform);
 			FlatlasObject flatlasObject = object_transform.GetComponent<FlatlasObject>();
 
 

@@ -15,8 +15,7 @@ public class ParticleRandomizer : MonoBehaviour {
             // A playing system must be stopped before its seed changes, then restarted so it uses
             // the new seed.
             if (child.main.playOnAwake) child.Stop();
-            var rng = (uint)Random.Range(0, int.MaxValue);
-            child.randomSeed = rng;
+            child.randomSeed = (uint)Random.Range(0, int.MaxValue);
             if (child.main.playOnAwake) child.Play();
         }
     }

@@ -48,11 +48,10 @@ public class WaveSpawner : MonoBehaviour {
 
 
     private void OnDrawGizmosSelected() {
-        var m = transform.localToWorldMatrix;
         var previousMatrix = Gizmos.matrix;
         // The area box follows the transform, then the matrix is restored so spawn markers draw in
         // world space.
-        Gizmos.matrix *= m;
+        Gizmos.matrix *= transform.localToWorldMatrix;
 
         Gizmos.color = Color;
         size.x = Size.x;
