@@ -39,7 +39,7 @@ public class ApplyForceController : PooledDeactivatable
 			return;
 		}
 		// The upper bound is exclusive for ints, so this picks range.x or range.y with equal odds.
-		int num = UnityEngine.Random.Range(0, 2);
+		int pick = UnityEngine.Random.Range(0, 2);
 		for (int i = 0; i < components.Length; i++)
 		{
 			if (!(components[i] == null))
@@ -48,7 +48,7 @@ public class ApplyForceController : PooledDeactivatable
 				{
 					components[i].mode = ForceMode.Impulse;
 				}
-				if (num == 0)
+				if (pick == 0)
 				{
 					components[i].ApplyControlled(touchData.worldPoint, range.x);
 				}

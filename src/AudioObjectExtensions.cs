@@ -8,26 +8,26 @@ public static class AudioObjectExtensions
 	/// </summary>
 	public static AudioObject StartAudio(this GameObject gameObject, bool onlyOnce = false)
 	{
-		var observer = gameObject.GetComponent<AudioObject>();
+		var audioObject = gameObject.GetComponent<AudioObject>();
 
-		if(observer == null)
-			observer = gameObject.AddComponent<AudioObject>();
+		if(audioObject == null)
+			audioObject = gameObject.AddComponent<AudioObject>();
 
-		if(!onlyOnce || !observer.isPlaying)
-			observer.Play();
+		if(!onlyOnce || !audioObject.isPlaying)
+			audioObject.Play();
 
-		return observer;
+		return audioObject;
 	}
 
 	public static AudioObject EndAudio(this GameObject gameObject)
 	{
-		var observer = gameObject.GetComponent<AudioObject>();
+		var audioObject = gameObject.GetComponent<AudioObject>();
 		
-		if(observer == null)
-			observer = gameObject.AddComponent<AudioObject>();
+		if(audioObject == null)
+			audioObject = gameObject.AddComponent<AudioObject>();
 
-		observer.Stop();
+		audioObject.Stop();
 
-		return observer;
+		return audioObject;
 	}
 }

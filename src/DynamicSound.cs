@@ -289,7 +289,7 @@ public class DynamicSound : MonoBehaviour
 		// The lerp sets inProgress synchronously, so this waits until the neutral value is
 		// reached.
 		while (inProgress)
-			yield return YieldingofendOfLoop;
+			yield return NextStep;
 
 		// finally end it
 		source.gameObject.EndAudio();
@@ -316,7 +316,7 @@ public class DynamicSound : MonoBehaviour
 		while (true) // lerp until result is "close enough"
 		{
 			// time and this yield must both use the fixed step, or deltaTime could stay zero.
-			yield return YieldingofendOfLoop;
+			yield return NextStep;
 			count++;
 
 			var deltaTime = time - lastChange;
@@ -354,7 +354,7 @@ public class DynamicSound : MonoBehaviour
 	}
 
 	float time { get { return Time.fixedTime; } }
-	YieldInstruction YieldingofendOfLoop { get { return new WaitForFixedUpdate(); } }
+	YieldInstruction NextStep { get { return new WaitForFixedUpdate(); } }
 	#region Events subclass
 
 	[System.Serializable]

@@ -23,17 +23,17 @@ public class PlaySoundOnEmission : MonoBehaviour {
         if (soundObject == null)
             return;
         // GetParticles copies at most the buffer length and returns how many particles are alive.
-        int newParticles = system.GetParticles(particles);
+        int aliveParticles = system.GetParticles(particles);
         // Edge-triggered: audio is scheduled once when the count goes from zero to some, not once
         // per particle.
-        if (!wasEmitting && newParticles > 0)
+        if (!wasEmitting && aliveParticles > 0)
         {
             wasEmitting = true;
             // Invoke finds the method by name, so renaming PlayAudio needs this string changed
             // too.
             Invoke("PlayAudio", delay);
         }
-        else if (wasEmitting && newParticles <= 0)
+        else if (wasEmitting && aliveParticles <= 0)
         {
             wasEmitting = false;
         }

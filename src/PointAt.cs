@@ -13,21 +13,21 @@ public class PointAt : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		Vector3 d = target.position - transform.position;
-		float a = Vector3.Angle(d, initialDirection);
+		Vector3 toTarget = target.position - transform.position;
+		float angle = Vector3.Angle(toTarget, initialDirection);
 
 		// Vector3.Angle returns only 0 to 180; the y comparison adds the sign, so a target
 		// straight below gives -90.
 		if (initialDirection == Vector3.right) {
 			if (target.position.y < transform.position.y) {
-				a *= -1;
+				angle *= -1;
 			}
 		} else if (initialDirection == Vector3.left) {
 			if (target.position.y > transform.position.y) {
-				a *= -1;
+				angle *= -1;
 			}
 		}
-		Quaternion q = Quaternion.Euler (0.0f, 0.0f, a);
+		Quaternion q = Quaternion.Euler (0.0f, 0.0f, angle);
 
 		transform.rotation = q;
 	}

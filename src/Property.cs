@@ -41,18 +41,18 @@ public class Property<T> : Property
 		}
 	}
 
-	AccessType GetAccessType(MemberInfo memberInfo, FieldType fieldInfo)
+	AccessType GetAccessType(MemberInfo memberInfo, FieldType fieldType)
 	{
-		var member = AccessType.No;
+		var access = AccessType.No;
 
-		switch(fieldInfo)
+		switch(fieldType)
 		{
 			case FieldType.Field:
 				{
-					var fieldInfo_ = (FieldInfo)memberInfo;
-					if(IsCompatible(fieldInfo_.FieldType))
+					var fieldInfo = (FieldInfo)memberInfo;
+					if(IsCompatible(fieldInfo.FieldType))
 					{
-						member |= AccessType.Get | AccessType.Set;
+						access |= AccessType.Get | AccessType.Set;
 					}
 				}
 				break;
@@ -63,11 +63,11 @@ public class Property<T> : Property
 					{
 						if(propertyInfo.CanRead)
 						{
-							member |= AccessType.Get;
+							access |= AccessType.Get;
 						}
 						if(propertyInfo.CanWrite)
 						{
-							member |= AccessType.Set;
+							access |= AccessType.Set;
 						}
 					}
 				}
@@ -75,27 +75,27 @@ public class Property<T> : Property
 			case FieldType.Method:
 				{
 					var methodInfo = (MethodInfo)memberInfo;
-					var method = methodInfo.GetParameters();
+					var parameters = methodInfo.GetParameters();
 					// A zero-parameter method can always be called, and also read if its return
 					// type fits; one compatible parameter makes it a setter; more parameters give
 					// no access.
-					if(method.Length == 0)
+					if(parameters.Length == 0)
 					{
-						member |= AccessType.Call;
+						access |= AccessType.Call;
 						if(IsCompatible(methodInfo.ReturnType))
 						{
-							member |= AccessType.Get;
+							access |= AccessType.Get;
 						}
 					}
-					else if(method.Length == 1 && IsCompatible(method[0].ParameterType))
+					else if(parameters.Length == 1 && IsCompatible(parameters[0].ParameterType))
 					{
-						member |= AccessType.Set;
+						access |= AccessType.Set;
 					}
 				}
 				break;
 		}
 
-		return member;
+		return access;
 	}
 
 	public TypeInfo GetTypeInfo(MemberInfo memberInfo)
@@ -314,8 +314,8 @@ public class Property : ISerializationCallbackReceiver
 				var property = ((PropertyInfo)memberInfo);
 				return property.CanWrite ? property.PropertyType : typeof(void);
 			case FieldType.Method:
-				var method = ((MethodInfo)memberInfo).GetParameters();
-				return method.Length == 1 ? method[0].ParameterType : typeof(void);
+				var parameters = ((MethodInfo)memberInfo).GetParameters();
+				return parameters.Length == 1 ? parameters[0].ParameterType : typeof(void);
 		}
 
 		return typeof(void);

@@ -68,16 +68,16 @@ public static class StateMachineExtensions
 	/// </summary>
 	public static AnimatorClipInfo PrevailingAnimation (this Animator animator, int layerIndex)
 	{
-		AnimatorClipInfo cli = new AnimatorClipInfo ();
+		AnimatorClipInfo prevailing = new AnimatorClipInfo ();
 
 		var animationList = animator.GetCurrentAnimatorClipInfo (layerIndex);
-		foreach (var a in animationList) {
-			if (a.weight > cli.weight) {
-				cli = a;
+		foreach (var clipInfo in animationList) {
+			if (clipInfo.weight > prevailing.weight) {
+				prevailing = clipInfo;
 			}
 		}
 
-		return cli;
+		return prevailing;
 	}
 
 	public static bool IsPrevailingAnimation (this AnimationEvent animationEvent, Animator animator)

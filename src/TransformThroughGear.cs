@@ -45,9 +45,9 @@ public abstract class TransformThroughGear : MonoBehaviour
                 Debugger.LogWarning(this.GetPath() + " has an Intersector that is NULL. Continueing for now.");
                 continue;
             }
-            SplineEvents spline = intersector.GetComponent<SplineEvents>();
-            if (spline != null)
-                eventsToUpdate[setTo++] = spline;
+            SplineEvents splineEvents = intersector.GetComponent<SplineEvents>();
+            if (splineEvents != null)
+                eventsToUpdate[setTo++] = splineEvents;
         }
     }
 
