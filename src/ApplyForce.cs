@@ -111,7 +111,7 @@ public class ApplyForce : PooledDeactivatable
 			// Wind has no z part. The local force leaves the cached force unchanged.
 			windDirection.z = 0f;
 			Vector3 force = windDirection * windStrength;
-			if ((bool)body)
+			if (body)
 			{
 				body.AddForce(force, mode);
 			}

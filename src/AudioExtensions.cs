@@ -5,13 +5,13 @@ public static class AudioExtensions
 	public static double lengthDouble(this UnityEngine.AudioClip clip)
 	{
 		// Exact length from samples, e.g. 88200 samples at 44100 Hz gives 2.0 s.
-		return (double)clip.samples / (double)clip.frequency;
+		return (double)clip.samples / clip.frequency;
 	}
 
 	public static double endTime(this UnityEngine.AudioSource source){
 		
 		int restSamples = source.clip.samples - source.timeSamples;
-		double restTime = (double)restSamples / (double)source.clip.frequency;
+		double restTime = (double)restSamples / source.clip.frequency;
 		
 		// The DSP time at which the clip ends from the current sample. Pitch is not taken into
 		// account here.

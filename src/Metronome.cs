@@ -72,7 +72,7 @@ public class Metronome : SingletonBehavior<Metronome> {
         if (dirty) {
             // At 120 bpm and 4 beats per bar, a bar is 2.0 s and a beat 0.5 s. A bpm of 0 gives
             // infinity.
-            _barDuration = beatsPerBar * 60.0 / (double)bpm;
+            _barDuration = beatsPerBar * 60.0 / bpm;
             _beatDuration = 60.0 / bpm;
             dirty = false;
         }

@@ -24,7 +24,7 @@ public class SingletonBehavior<T> : MonoBehaviour where T: SingletonBehavior<T>
         // Only the registered instance may clear the slot, so disabling any other instance throws.
         if (instance == this)
         {
-            instance = (T)null;
+            instance = null;
         }
         else
         {
