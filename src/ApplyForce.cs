@@ -91,8 +91,7 @@ public class ApplyForce : PooledDeactivatable
 		{
 			// For example, direction (0,1,0) with randomized 1.5 and strength 4 gives a force of
 			// (0,6,0).
-			Vector3 vector = new Vector3(direction.x * randomized, direction.y * randomized, direction.z * randomized);
-			force = vector * strength;
+			force = direction * randomized * strength;
 			if (applyAtCenter)
 			{
 				body.AddForce(force, mode);

@@ -105,7 +105,6 @@ public class Metronome : SingletonBehavior<Metronome> {
     private double NextUnitClock(double unitDuration, int offsetFromCurrent) {
         double currentUnit = AudioSettings.dspTime / unitDuration;
         ulong currentUnitCount = (ulong)currentUnit;
-        double ret = unitDuration * (ulong)((long)currentUnitCount + offsetFromCurrent);
-        return ret;
+        return unitDuration * (ulong)((long)currentUnitCount + offsetFromCurrent);
     }
 }

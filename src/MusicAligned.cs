@@ -79,9 +79,7 @@ public class MusicAligned : MonoBehaviour, IPlayableAudio
 
     private void DoPlay()
     {
-        var alreadyInitialized = this.isPlaying;
-
-        if (alreadyInitialized)
+        if (this.isPlaying)
         {
             // With checkPlaying set, a source that reports playing is left alone instead of being
             // restarted.
@@ -102,9 +100,7 @@ public class MusicAligned : MonoBehaviour, IPlayableAudio
         else
         {
             double quantLength = 1d / (int)quantization;
-            var nextSubBarClock = SingletonBehavior<Metronome>.Instance.NextSubBarClock(quantLength);
-
-            this.futureClock = nextSubBarClock;
+            this.futureClock = SingletonBehavior<Metronome>.Instance.NextSubBarClock(quantLength);
             source.PlayScheduled(this.futureClock);
         }
     }

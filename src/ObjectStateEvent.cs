@@ -47,8 +47,7 @@ public class ObjectStateEvent : MonoBehaviour {
     [Conditional("UNITY_EDITOR")]
     void Log(string eventName, UnityEvent sentEvent) {
         if (log) {
-            var t = string.Format("ObjectStateEvent.{0}() event", eventName);
-            sentEvent.PrintSubscriptions(t);
+            sentEvent.PrintSubscriptions(string.Format("ObjectStateEvent.{0}() event", eventName));
         }
     }
 }

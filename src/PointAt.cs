@@ -27,8 +27,7 @@ public class PointAt : MonoBehaviour {
 				angle *= -1;
 			}
 		}
-		Quaternion q = Quaternion.Euler (0.0f, 0.0f, angle);
 
-		transform.rotation = q;
+		transform.rotation = Quaternion.Euler (0.0f, 0.0f, angle);
 	}
 }

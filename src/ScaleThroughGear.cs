@@ -14,12 +14,11 @@ public class ScaleThroughGear : TransformThroughGear {
     }
 
     protected override void UpdateTransform(Vector3 transmission) {
-        Vector3 newScale = transmission;
         // Growth is added to the starting scale, so a zero transmission restores the original
         // size.
-        transform.localScale = newScale + initialScale;
+        transform.localScale = transmission + initialScale;
 
         // position
-        transform.position = (scaleDirection * newScale / 2) + initialPosition;
+        transform.position = (scaleDirection * transmission / 2) + initialPosition;
     }
 }
