@@ -58,13 +58,13 @@ public class ApplyForce : PooledDeactivatable
 
 	public void ApplyAction()
 	{
-		Apply(base.transform.position);
+		Apply(transform.position);
 	}
 
 	public void Apply(Vector3 tapWorldPosition)
 	{
 		// Inactive components ignore taps.
-		if (base.isActiveAndEnabled)
+		if (isActiveAndEnabled)
 		{
 			force = direction * strength;
 			// At center, the tap position is ignored and no torque comes from the offset.
@@ -87,7 +87,7 @@ public class ApplyForce : PooledDeactivatable
 	public void ApplyControlled(Vector3 tapWorldPosition, float randomized)
 	{
 		// Returns when Start has not yet fetched the body.
-		if (base.isActiveAndEnabled && !(body == null))
+		if (isActiveAndEnabled && body != null)
 		{
 			// For example, direction (0,1,0) with randomized 1.5 and strength 4 gives a force of
 			// (0,6,0).
@@ -105,7 +105,7 @@ public class ApplyForce : PooledDeactivatable
 
 	public void ApplyWind(Vector3 windDirection, float windStrength)
 	{
-		if (base.isActiveAndEnabled)
+		if (isActiveAndEnabled)
 		{
 			// Wind has no z part. The local force leaves the cached force unchanged.
 			windDirection.z = 0f;

@@ -13,13 +13,13 @@ public class ApplyForceController : PooledDeactivatable
 
 	public void ApplyRandomize(TouchData touchData)
 	{
-		if (base.isActiveAndEnabled)
+		if (isActiveAndEnabled)
 		{
 			// One factor is shared by all components, so a single tap scales them alike.
 			float randomized = UnityEngine.Random.Range(range.x, range.y);
 			for (int i = 0; i < components.Length; i++)
 			{
-				if (!(components[i] == null))
+				if (components[i] != null)
 				{
 					// The mode change stays on the component after this call.
 					if (changeForceToImpulse)
@@ -34,7 +34,7 @@ public class ApplyForceController : PooledDeactivatable
 
 	public void ApplyChangeDirection(TouchData touchData)
 	{
-		if (!base.isActiveAndEnabled)
+		if (!isActiveAndEnabled)
 		{
 			return;
 		}
@@ -42,7 +42,7 @@ public class ApplyForceController : PooledDeactivatable
 		int pick = UnityEngine.Random.Range(0, 2);
 		for (int i = 0; i < components.Length; i++)
 		{
-			if (!(components[i] == null))
+			if (components[i] != null)
 			{
 				if (changeForceToImpulse)
 				{
@@ -62,13 +62,13 @@ public class ApplyForceController : PooledDeactivatable
 
 	public void ApplyWind(Vector3 direction, float strength)
 	{
-		if (!base.isActiveAndEnabled)
+		if (!isActiveAndEnabled)
 		{
 			return;
 		}
 		for (int i = 0; i < components.Length; i++)
 		{
-			if (!(components[i] == null))
+			if (components[i] != null)
 			{
 				// Wind switches the mode back to Force, so an earlier impulse setting is not
 				// reused.
